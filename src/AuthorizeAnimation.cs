@@ -7,7 +7,7 @@ public class AuthorizeAnimation {
 	/// Returns true only when the clip exists and is not already mid-play; replaying the same clip
 	/// is allowed between loops unless it is locked.
 	/// </summary>
-	public static bool AuthorizePlayAnimation(tk2dSpriteAnimator animator , string animationName , bool lockedAnimation) {
+	public static bool AuthorizePlayAnimation(tk2dSpriteAnimator animator , string animationName , bool lockedAnimation = false) {
 		bool ret = false;
 		if(animator == null)
 		    return false;

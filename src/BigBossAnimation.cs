@@ -265,7 +265,7 @@ public class BigBossAnimation : PlayerAnimation {
     /// Plays one clip name on the body, head and both hands. Each part is checked on its own, so a
     /// part without a clip of that name, or still locked, keeps its current clip.
     /// </summary>
-    public override void PlayAnimation(string animationName, bool lockedAnimation, bool removePause)
+    public override void PlayAnimation(string animationName, bool lockedAnimation = false, bool removePause = false)
     {
         // Null or empty names are ignored so an unset clip field in the inspector plays nothing
         // rather than failing the clip lookup.
@@ -349,7 +349,7 @@ public class BigBossAnimation : PlayerAnimation {
 		// object, so it can pass in front of or behind players; otherwise it takes the fixed order
 		// for the layer it is on.
 		if (playerController.go_rightHandGroundRef.activeSelf) {
-			spr_rightHand.SortingOrder = LayerSorting.CalculateOrderInLayer (playerController.go_rightHandGroundRef.transform.position.y, f_sortingLayerStartPositionBase, f_sortingLayerSteps, 1, 0, true);
+			spr_rightHand.SortingOrder = ParticlesLayerOrder.CalculateOrderInLayer (null, playerController.go_rightHandGroundRef.transform.position.y, f_sortingLayerStartPositionBase, f_sortingLayerSteps, 1, 0, true);
 		} else {
 			if (meshR_rightHand.sortingLayerName == playerController.str_backgroundLayer) {
 				spr_rightHand.SortingOrder = i_rightHandBackgroundLayer;
@@ -358,7 +358,7 @@ public class BigBossAnimation : PlayerAnimation {
 			}
 		}
 		if (playerController.go_leftHandGroundRef.activeSelf) {
-			spr_leftHand.SortingOrder = LayerSorting.CalculateOrderInLayer (playerController.go_leftHandGroundRef.transform.position.y, f_sortingLayerStartPositionBase, f_sortingLayerSteps, 1, 0, true);
+			spr_leftHand.SortingOrder = ParticlesLayerOrder.CalculateOrderInLayer (null, playerController.go_leftHandGroundRef.transform.position.y, f_sortingLayerStartPositionBase, f_sortingLayerSteps, 1, 0, true);
 		} else {
 			if (meshR_leftHand.sortingLayerName == playerController.str_backgroundLayer) {
 				spr_leftHand.SortingOrder = i_leftHandBackgroundLayer;

@@ -66,14 +66,14 @@ public class BigBossColliderInfo : PlayerColliderInfo {
 					}
 					break;
 				case COLLIDER_TYPE.HIT:
-					if (normalPlayerColliderInfo.GetColliderType () == COLLIDER_TYPE.NORMAL && otherPlayerController.GetPlayerIsOwner () && otherPlayerController.GenericHitConfirmation (playerController.GetLastAttackInfo (), playerController.GetFriendlyFireOn (), playerController.PlayerIsEnemy (), playerController.go_leftHandGroundRef.transform.position)) {
+					if (normalPlayerColliderInfo.GetColliderType () == COLLIDER_TYPE.BODY && otherPlayerController.GetPlayerIsOwner () && otherPlayerController.GenericHitConfirmation (playerController.GetLastAttackInfo (), playerController.GetFriendlyFireOn (), playerController.PlayerIsEnemy (), playerController.go_leftHandGroundRef.transform.position)) {
 						playerController.ConfirmHit (GetCollider (), normalPlayerColliderInfo.GetCollider (), otherPlayerController, true);
 						otherPlayerController.ReceiveHit (GetCollider (), normalPlayerColliderInfo.GetCollider (), playerController, playerController.GetLastAttackInfo (), playerController.transform.position, false, false);
 					}
 					break;
 				case COLLIDER_TYPE.GRAB_HIT:
 					// A grab hit only lands on the player the boss is currently holding.
-					if (normalPlayerColliderInfo.GetColliderType () == COLLIDER_TYPE.NORMAL && otherPlayerController.GetPlayerIsOwner () && otherPlayerController == playerController.GetPlayerCapturedByMe ()) {
+					if (normalPlayerColliderInfo.GetColliderType () == COLLIDER_TYPE.BODY && otherPlayerController.GetPlayerIsOwner () && otherPlayerController == playerController.GetPlayerCapturedByMe ()) {
 						playerController.ConfirmHit (GetCollider (), normalPlayerColliderInfo.GetCollider (), otherPlayerController, true);
 						otherPlayerController.ReceiveHit (GetCollider (), normalPlayerColliderInfo.GetCollider (), playerController, playerController.GetLastAttackInfo (), playerController.transform.position, false, false);
 					}

@@ -23,6 +23,8 @@ public class BigBossController : PlayerController {
 		PUNCH_DOUBLE_LOOP,
 		PUNCH_DOUBLE_RECOVERY,
 		SPECIAL,
+		LOCOMOTION,
+		INVULNERABLE,
 	}
 
 	public enum ACTION_TYPE {
@@ -1533,7 +1535,7 @@ public class BigBossController : PlayerController {
 					if (bcs == null) {
 						continue;
 					}
-					if (!bcs.GetColliderInUse() && bcs.GetColliderType() == PlayerColliderInfo.COLLIDER_TYPE.DEFAULT) {
+					if (!bcs.GetColliderInUse() && bcs.GetColliderType() == PlayerColliderInfo.COLLIDER_TYPE.BODY) {
 						bcs.ConfigureCollider(colDef, scale, OrientationIsRight, firstOriented);
 						break;
 					}
@@ -1679,7 +1681,7 @@ public class BigBossController : PlayerController {
 					if (bcs == null) {
 						continue;
 					}
-					if (!bcs.GetColliderInUse() && bcs.GetColliderType() == PlayerColliderInfo.COLLIDER_TYPE.DEFAULT) {
+					if (!bcs.GetColliderInUse() && bcs.GetColliderType() == PlayerColliderInfo.COLLIDER_TYPE.BODY) {
 						bcs.ConfigureCollider(colDef, scale, OrientationIsRight, firstOriented);
 						break;
 					}
@@ -2371,7 +2373,7 @@ public class BigBossController : PlayerController {
 	public void PlayAudio (BigBossAudioBank.BOSS_SFX sfx, int channel, bool loop) {
 		// No sound plays without sources, a BigBossAudioBank, or a bank id. A channel past the
 		// source list is ignored.
-		if (list_sources == null || audioBank_myBank == null || enum_bankId == Project.GameWindow.AudioBank.AUDIO_BANK.NONE) {
+		if (list_sources == null || audioBank_myBank == null || enum_bankId == AudioBank.BANK_ID.NONE) {
 			return;
 		}
 		
@@ -2402,7 +2404,7 @@ public class BigBossController : PlayerController {
 	}
 
 	public void PlayAudio (AudioClip clip, int channel) {
-		if (list_sources == null || enum_bankId == Project.GameWindow.AudioBank.AUDIO_BANK.NONE || clip == null) {
+		if (list_sources == null || enum_bankId == AudioBank.BANK_ID.NONE || clip == null) {
 			return;
 		}
 		

@@ -2475,7 +2475,7 @@ public class BossController : PlayerController {
 	public void PlayAudio(BossAudioBank.BOSS_SFX sfx, int channel, bool loop){
 		// Channel indexes list_sources. Looping clips replace the source's clip; one-shots layer
 		// at the saved SFX volume.
-		if(list_sources == null || audioBank_myBank == null || enum_bankId == AudioController.BANKS.NONE)
+		if(list_sources == null || audioBank_myBank == null || enum_bankId == AudioBank.BANK_ID.NONE)
 			return;
 		if(channel >= list_sources.Count)
 			return;

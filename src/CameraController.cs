@@ -1,5 +1,4 @@
 using UnityEngine;
-using CustomEnums;
 using System.Collections.Generic;
 
 /// <summary>

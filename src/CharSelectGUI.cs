@@ -349,7 +349,7 @@ public class CharSelectGUI : MonoBehaviour
 				}
 				else
 				{
-					if (GameState.currentPlayMode == GameState.Game_Mode.STORY)
+					if (GameState.currentPlayMode == GameState.Game_Mode.CAMPAIGN)
 					{
 						PlatformEnvironment.GetAppOwnerSaveData().GetContinueData().DisableData();
 					}
@@ -362,7 +362,7 @@ public class CharSelectGUI : MonoBehaviour
 		// Everyone selecting or unavailable case - Wait until they stop counting as able to press button.
 		bool isReady = true;
 		bool isLookingForConfirmedSlot = false;
-		if (GameState.currentPlayMode == GameState.Game_Mode.STORY && !GameState.isOnline)
+		if (GameState.currentPlayMode == GameState.Game_Mode.CAMPAIGN && !GameState.isOnline)
 		{
 			for (int i = 0; i < charSlotArr.Length; i++)
 			// One player subcase

@@ -38,7 +38,7 @@ public class CyberBrunoColliderInfo : PlayerColliderInfo {
 			case COLLIDER_TYPE.HIT:
 				// Only the owning side of the hurt player confirms the hit, so one hit is not
 				// applied by each client.
-				if(npci_player.GetColliderType() == COLLIDER_TYPE.HURT && npc_controller.GetPlayerIsOwner() && npc_controller.GenericHitConfirmation(cbc_controller.GetLastAttackInfo(),cbc_controller.GetFriendlyFireOn(),cbc_controller.PlayerIsEnemy(),cbc_controller.GetGroundReference())){
+				if(npci_player.GetColliderType() == COLLIDER_TYPE.BODY && npc_controller.GetPlayerIsOwner() && npc_controller.GenericHitConfirmation(cbc_controller.GetLastAttackInfo(),cbc_controller.GetFriendlyFireOn(),cbc_controller.PlayerIsEnemy(),cbc_controller.GetGroundReference())){
 					cbc_controller.ConfirmHit(GetCollider(),npci_player.GetCollider(),npc_controller);
 					// Attacker confirms before the target reacts; both receive the same last
 					// attack info.

@@ -261,7 +261,7 @@ public class CyberBrunoController : PlayerController {
 		return returnValue;
 	}
 
-	public override void ConfirmHit(BoxCollider myCollider, BoxCollider otherCollider, PlayerController other, bool playSound) {
+	public override void ConfirmHit(BoxCollider myCollider, BoxCollider otherCollider, PlayerController other, bool playSound = true) {
 		if (CONFIRM_HIT != null) {
 			CONFIRM_HIT(this, other);
 		}
@@ -1827,7 +1827,7 @@ public class CyberBrunoController : PlayerController {
 	/// Channel 0 plays one-shots. An out-of-range channel or a bank of another type is ignored.
 	/// </summary>
 	public void PlayAudio(CyberBrunoAudioBank.BOSS_SFX sfx, int channel, bool loop) {
-		if (list_sources == null || audioBank_myBank == null || enum_bankId == AUDIO_BANK.NONE) {
+		if (list_sources == null || audioBank_myBank == null || enum_bankId == AudioBank.BANK_ID.NONE) {
 			return;
 		}
 		if (channel >= list_sources.Count) {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using XInputDotNetPure;
-using DT2D.Controle;
 
 public class DonaGracaIA : Enemy
 {

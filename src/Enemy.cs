@@ -69,7 +69,6 @@ public class Enemy : MonoBehaviour
     protected Vector2 v2_minWalkBackDistance = new Vector2(90,30);
     protected Vector2 v2_middleWalkBackDistance = new Vector2(100, 40);
     protected Vector2 v2_maxWalkBackDistance = new Vector2(110, 50);
-    protected float f_currentPEEKINGTime;
     protected bool b_selectVerticalDirectionInWalkBackAction;
     protected bool b_upDirectionInWalkBackAction;
     protected float f_peekingTime = 1.0f;
@@ -406,12 +405,12 @@ public class Enemy : MonoBehaviour
         GetNewTarget();
 
         //Peek for awhile.
-        if (f_currentPEEKINGTime > 0f)
+        if (f_peekingTime > 0f)
         {
-            f_currentPEEKINGTime -= Time.deltaTime;
-            if (f_currentPEEKINGTime <= 0f)
+            f_peekingTime -= Time.deltaTime;
+            if (f_peekingTime <= 0f)
             {
-                f_currentPEEKINGTime = 0f;
+                f_peekingTime = 0f;
             }
             return true;
         }

@@ -160,7 +160,7 @@ public class EnemyHUD : MonoBehaviour
             case 53:
             case 54:
                 faceBaseName = "Hud_Sujinho/";
-                if(m_levelBonus < GameState.Level.I)
+                if(m_levelBonus < GameState.Level.LevelEX1)
                 {
                     bonusIndex = aEnemyController.i_characterID - 50;
                 }
@@ -173,7 +173,7 @@ public class EnemyHUD : MonoBehaviour
             case 63:
             case 64:
                 faceBaseName = "Hud_Sapo/";
-                if (m_levelBonus < GameState.Level.I)
+                if (m_levelBonus < GameState.Level.LevelEX1)
                 {
                     bonusIndex = aEnemyController.i_characterID - 60;
                 }
@@ -186,7 +186,7 @@ public class EnemyHUD : MonoBehaviour
             case 73:
             case 74:
                 faceBaseName = "Hud_Allejo/";
-                if (m_levelBonus < GameState.Level.I)
+                if (m_levelBonus < GameState.Level.LevelEX1)
                 {
                     bonusIndex = aEnemyController.i_characterID - 70;
                 }
@@ -199,7 +199,7 @@ public class EnemyHUD : MonoBehaviour
             case 83:
             case 84:
                 faceBaseName = "Hud_Tetinha/";
-                if (m_levelBonus < GameState.Level.I)
+                if (m_levelBonus < GameState.Level.LevelEX1)
                 {
                     bonusIndex = aEnemyController.i_characterID - 80;
                 }
@@ -212,7 +212,7 @@ public class EnemyHUD : MonoBehaviour
             case 93:
             case 94:
                 faceBaseName = "Hud_Punk/";
-                if (m_levelBonus < GameState.Level.I)
+                if (m_levelBonus < GameState.Level.LevelEX1)
                 {
                     bonusIndex = aEnemyController.i_characterID - 90;
                 }
@@ -225,7 +225,7 @@ public class EnemyHUD : MonoBehaviour
             case 103:
             case 104:
                 faceBaseName = "Hud_Tigre/";
-                if (m_levelBonus < GameState.Level.I)
+                if (m_levelBonus < GameState.Level.LevelEX1)
                 {
                     bonusIndex = aEnemyController.i_characterID - 100;
                 }
@@ -238,7 +238,7 @@ public class EnemyHUD : MonoBehaviour
             case 113:
             case 114:
                 faceBaseName = "Hud_Alice/";
-                if (m_levelBonus < GameState.Level.I)
+                if (m_levelBonus < GameState.Level.LevelEX1)
                 {
                     bonusIndex = aEnemyController.i_characterID - 110;
                 }
@@ -252,7 +252,7 @@ public class EnemyHUD : MonoBehaviour
             case 124:
             case 125:
                 faceBaseName = "Hud_DonaGraca/";
-                if (m_levelBonus < GameState.Level.I)
+                if (m_levelBonus < GameState.Level.LevelEX1)
                 {
                     bonusIndex = aEnemyController.i_characterID - 120;
                 }
@@ -265,7 +265,7 @@ public class EnemyHUD : MonoBehaviour
             case 133:
             case 134:
 			    faceBaseName = "Hud_Boxeador/";
-                if (m_levelBonus < GameState.Level.I)
+                if (m_levelBonus < GameState.Level.LevelEX1)
                 {
                     bonusIndex = aEnemyController.i_characterID - 130;
                 }
@@ -278,7 +278,7 @@ public class EnemyHUD : MonoBehaviour
             case 144:
             case 145:
 			    faceBaseName = "Hud_Sadiv/";
-                if (m_levelBonus < GameState.Level.I)
+                if (m_levelBonus < GameState.Level.LevelEX1)
                 {
                     bonusIndex = aEnemyController.i_characterID - 140;
                 }

@@ -278,7 +278,7 @@ public class EspirroController : PlayerController {
 		}
 	}
 	
-	public override bool ReceiveHit(BoxCollider myCollider, BoxCollider otherCollider, PlayerController hitMe, AttackInfo receivedAttackInfo, Vector3 damageOrigin, bool forceHitSuccess, bool blockRPC = false) {
+	public override bool ReceiveHit(BoxCollider myCollider, BoxCollider otherCollider, PlayerController hitMe, AttackInfo receivedAttackInfo, Vector3 damageOrigin, bool forceHitSuccess = false, bool blockRPC = false) {
 		bool b_myHit = (GetPlayerState() == PLAYER_STATE.RECEIVE_DAMAGE) ? true : false;
 		
 		if(receivedAttackInfo == null){
@@ -1953,7 +1953,7 @@ public class EspirroController : PlayerController {
 		}
 
 		if(controller_evandrinho != null) {
-			controller_evandrinho.ChangeAudioVolume(EvandrinhoAudioBank.EVANDRINHO_SFX.VILLAIN, 0f, 3f, 3f);
+			controller_evandrinho.StopAudio(0);
 		}
 		
 		PlayAudio(EspirroAudioBank.BOSS_SFX.WATER, 0, false);
@@ -2499,7 +2499,7 @@ public class EspirroController : PlayerController {
 	}
 	
 	public void PlayAudio(EspirroAudioBank.BOSS_SFX sfx, int channel, bool loop) {
-		if(list_sources == null || audioBank_myBank == null || enum_bankId == 0) {
+		if(list_sources == null || audioBank_myBank == null || enum_bankId == AudioBank.BANK_ID.NONE) {
 			return;
 		}
 		

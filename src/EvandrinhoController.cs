@@ -472,7 +472,7 @@ public class EvandrinhoController : PlayerController
 
 	public void PlayAudio(EspirroAudioBank.BOSS_SFX sfx, int channel, bool loop)
 	{
-		if(list_sources == null || audioBank_myBank == null || enum_bankId == BANK_ID.NONE)
+		if(list_sources == null || audioBank_myBank == null || enum_bankId == AudioBank.BANK_ID.NONE)
 			return;
 
 		// Channels outside the source list are ignored.

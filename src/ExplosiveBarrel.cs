@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Trigger handler for the barrel's hit zones. Only a HIT zone touching a player's HURT zone does
+/// Trigger handler for the barrel's hit zones. Only a HIT zone touching a player's BODY zone does
 /// anything, and only on the client that owns that player, so each hit is applied once.
 /// </summary>
 [Serializable]
@@ -34,7 +34,7 @@ public class ExplosiveBarrelColliderInfo : PlayerColliderInfo {
 		
 		switch(type) {
 		    case COLLIDER_TYPE.HIT:
-				if(info.GetColliderType() == COLLIDER_TYPE.HURT && controller.GetPlayerIsOwner()) {
+				if(info.GetColliderType() == COLLIDER_TYPE.BODY && controller.GetPlayerIsOwner()) {
                     // The barrel's ground reference is the landing point chosen in KamikazeAttack,
                     // so lane checks use where it lands rather than its current height in the air.
                     if(controller.GenericHitConfirmation(eb_barrel.GetLastAttackInfo(), false, true, eb_barrel.GetGroundReference())) {
@@ -238,7 +238,7 @@ public class ExplosiveBarrel : DynamicObject {
         // depth.
         float z_Pos = GetGroundReference().y;
 		if(spr_base != null) {
-			spr_base.SortingOrder = LayerSorting.CalculateOrderInLayer(z_Pos, f_sortingLayerStartPositionBase, f_sortingLayerSteps) + 1;
+			spr_base.SortingOrder = ParticlesLayerOrder.CalculateOrderInLayer(null, z_Pos, f_sortingLayerStartPositionBase, f_sortingLayerSteps, 1, 0, true) + 1;
 		}
     }
 

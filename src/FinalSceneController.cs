@@ -1005,7 +1005,7 @@ public class FinalSceneController : MonoBehaviour
             }
         }
 
-        if (GameState.currentDifficulty == GameState.Game_Difficulty.EASY)
+        if (GameState.currentDifficulty == GameState.Game_Difficulty.IZZY)
         {
             for (int i = 0; i < playerAmount; i++)
             {

@@ -136,7 +136,7 @@ public class GalleryGUI : MonoBehaviour {
       // between its cancel and confirm buttons.
       if (exitPopupPanel.activeSelf)
       {
-        if (m_input.RightPressed(out ipf) || m_input.LeftPressed(out ipf))
+        if (m_input.RightPressed(ref ipf) || m_input.LeftPressed(ref ipf))
         {
           GUIState.CurSelectedItem.selectorElement.SetActive(false);
           GUIState.CurSelectedItem = GUIState.CurSelectedItem == exitPopupCancelBtn ? exitPopupConfirmBtn : exitPopupCancelBtn;
@@ -144,36 +144,36 @@ public class GalleryGUI : MonoBehaviour {
 
           AudioPlayerMenus.Instance.PlayButtonSfx();
         }
-        else if (m_input.GUIActionPress(out ipf))
+        else if (m_input.GUIActionPress(ref ipf))
         {
           GUIState.CurSelectedItem.SimulateClick();
         }
-        else if (m_input.GUIBackPress(out ipf))
+        else if (m_input.GUIBackPress(ref ipf))
         {
           OnBackBtn();
         }
       }
-      else if (m_input.RightPressed(out ipf))
+      else if (m_input.RightPressed(ref ipf))
       {
         AudioPlayerMenus.Instance.PlayButtonSfx();
         m_containerList[m_containerIdx].ChangeCurIdx(1, 0);
       }
-      else if (m_input.LeftPressed(out ipf))
+      else if (m_input.LeftPressed(ref ipf))
       {
         AudioPlayerMenus.Instance.PlayButtonSfx();
         m_containerList[m_containerIdx].ChangeCurIdx(-1, 0);
       }
-      else if (m_input.UpPressed(out ipf))
+      else if (m_input.UpPressed(ref ipf))
       {
         AudioPlayerMenus.Instance.PlayButtonSfx();
         m_containerList[m_containerIdx].ChangeCurIdx(0, -1);
       }
-      else if (m_input.DownPressed(out ipf))
+      else if (m_input.DownPressed(ref ipf))
       {
         AudioPlayerMenus.Instance.PlayButtonSfx();
         m_containerList[m_containerIdx].ChangeCurIdx(0, 1);
       }
-      else if (m_input.GUIActionPress(out ipf))
+      else if (m_input.GUIActionPress(ref ipf))
       {
         if (galleryOverlayGUI.ImageIsOpened)
         {
@@ -184,7 +184,7 @@ public class GalleryGUI : MonoBehaviour {
           m_containerList[m_containerIdx].OnItemChosen(null);
         }
       }
-      else if (m_input.GUIBackPress(out ipf))
+      else if (m_input.GUIBackPress(ref ipf))
       {
         OnBackBtn();
       }

@@ -39,8 +39,8 @@ public class HardIzzyColliderInfo : PlayerColliderInfo {
             switch(type) {
                 case COLLIDER_TYPE.HIT:
                     // A player is hit only on its owner's client, and only when the boss's HIT
-                    // zone meets a HURT zone. Friendly fire and enemy status come from the boss.
-                    if(info.GetColliderType() == COLLIDER_TYPE.HURT && player.GetPlayerIsOwner()) {
+                    // zone meets a BODY zone. Friendly fire and enemy status come from the boss.
+                    if(info.GetColliderType() == COLLIDER_TYPE.BODY && player.GetPlayerIsOwner()) {
                         if(player.GenericHitConfirmation(controller.GetLastAttackInfo(), controller.GetFriendlyFireOn(), controller.PlayerIsEnemy(), controller.GetGroundReference())) {
                             controller.ConfirmHit(GetCollider(), info.GetCollider(), player, true);
                             player.ReceiveHit(GetCollider(), info.GetCollider(), controller, controller.GetLastAttackInfo(), controller.transform.position);

@@ -1767,7 +1767,7 @@ public class HardIzzyController : PlayerController
 	{
 		if (list_sources == null ||
 		    audioBank_myBank == null ||
-		    enum_bankId == MasterAudioBank.AUDIO_BANKS.EMPTY)
+		    enum_bankId == AudioBank.BANK_ID.NONE)
 		{
 			return;
 		}

@@ -25,7 +25,7 @@ public class HardIzzyVO
     public void Reset()
     {
             i_playerState = (int) HardIzzyController.PLAYER_STATE.IDLE;
-            i_currentAction = (int)HardIzzyController.ACTION_STATE.FREE;
+            i_currentAction = (int)HardIzzyController.ACTION_TYPE.NONE;
             i_currentHitsToStun = 0;
             // Life starts at zero here, so it has to be filled in before it is read as the boss's
             // health.

@@ -329,7 +329,7 @@ public class InGameGUI : MonoBehaviour
             {
                 m_playerHUDArr[i].gameObject.SetActive(false);
 
-                if(m_gameSession.GetPlayer(i).SlotState == PlayerSlot.PlayableState.NeedJoinOrStart)
+                if(m_gameSession.GetPlayer(i).SlotState == PlayerSlot.PlayableState.WaitForJoin)
                 {
                     if (Application.platform == RuntimePlatform.XboxOne)
                     {
@@ -550,7 +550,7 @@ public class InGameGUI : MonoBehaviour
                             // slot that is waiting to join and not already selecting. In practice
                             // the first such slot sets up selection. SetWaitForJoin assigns an
                             // input, and later slots may still match within the same loop.
-                            if (m_pausedPlayerInput.PlayerID == -1 && m_gameSession.GetPlayer(i).SlotState == PlayerSlot.PlayableState.NeedJoinOrStart && !playerSelectArr[i].gameObject.activeSelf && m_gameSession.GetPlayer(i).AssignedInput == null)
+                            if (m_pausedPlayerInput.PlayerID == -1 && m_gameSession.GetPlayer(i).SlotState == PlayerSlot.PlayableState.WaitForJoin && !playerSelectArr[i].gameObject.activeSelf && m_gameSession.GetPlayer(i).AssignedInput == null)
                             {
                                 m_gameSession.GetPlayer(i).SetWaitForJoin(m_pausedPlayerInput);
                                 updateSlot = true;
@@ -605,7 +605,7 @@ public class InGameGUI : MonoBehaviour
 
                     for(int i = 0; i < playerHUDStateTxtArr.Length; i++)
                     {
-                        if((m_gameSession.GetPlayer(i).SlotState == PlayerSlot.PlayableState.NeedJoinOrStart && !playerSelectArr[i].gameObject.activeSelf)
+                        if((m_gameSession.GetPlayer(i).SlotState == PlayerSlot.PlayableState.WaitForJoin && !playerSelectArr[i].gameObject.activeSelf)
                             || m_gameSession.GetPlayer(i).SlotState == PlayerSlot.PlayableState.GameOver)
                         {
                             playerHUDStateTxtArr[i].gameObject.SetActive(blinkVisible);

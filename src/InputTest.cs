@@ -19,7 +19,7 @@ public class InputTest : MonoBehaviour {
 
 		playerInput = PlatformEnvironment.GetPlayerInput(0);
 		// Key 1 becomes Start so the test works without a gamepad.
-		playerInput.SetKeyBinding(PlayerInput.INPUT_TYPE.START, KeyCode.Alpha1);
+		playerInput.SetKeyBinding(PlayerInput.INPUT_TYPE.START, (int)KeyCode.Alpha1);
 	}
 	
 	// Update is called once per frame

@@ -1435,7 +1435,7 @@ public class JujurandirController : PlayerController
     public void PlayAudio(JujurandirAudioBank.BOSS_SFX sfx, int channel, bool loop)
     {
         // Audio Setup...
-        if (list_sources == null || audioBank_myBank == null || enum_bankId == MasterAudioBank.BankID.NONE) return;
+        if (list_sources == null || audioBank_myBank == null || enum_bankId == AudioBank.BANK_ID.NONE) return;
         if (channel >= list_sources.Count) return;
         if (list_sources[channel] == null) return;
         if (!(audioBank_myBank is JujurandirAudioBank)) return;

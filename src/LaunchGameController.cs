@@ -71,7 +71,7 @@ public class LaunchGameController : MonoBehaviour {
     void OnLoadTaskResult (Platform.IPlatformInput aPlayer, SaveData.Result aResult) {
         // Clearing the user is the signal that ends the wait loop in LoadData.
         m_currentUser = null;
-        if (aResult != SaveData.Result.Ok && aResult != SaveData.Result.TaskIgnored && aResult != SaveData.Result.Canceled) {
+        if (aResult != SaveData.Result.Success && aResult != SaveData.Result.TaskIgnored && aResult != SaveData.Result.Canceled) {
             if (m_resultCallback != null) {
                 m_resultCallback (Mode.SaveLoading, aResult);
                 m_waitDialogDismiss = true;
@@ -81,7 +81,7 @@ public class LaunchGameController : MonoBehaviour {
 
     void OnSaveTaskResult (Platform.IPlatformInput aPlayer, SaveData.Result aResult) {
         m_currentUser = null;
-        if (aResult != SaveData.Result.Ok && aResult != SaveData.Result.TaskIgnored && aResult != SaveData.Result.Canceled) {
+        if (aResult != SaveData.Result.Success && aResult != SaveData.Result.TaskIgnored && aResult != SaveData.Result.Canceled) {
             if (m_resultCallback != null) {
                 m_resultCallback (Mode.CreatingSave, aResult);
                 m_waitDialogDismiss = true;
@@ -143,7 +143,7 @@ public class LaunchGameController : MonoBehaviour {
             }
 
             int idx=0;
-            System.Collections.Generic.List<string> aJoystickList = PlatformEnvironment.GetConnectedControllerList();
+            System.Collections.Generic.List<Platform.IPlatformInput> aJoystickList = PlatformEnvironment.GetConnectedControllerList();
             // Applies the stored joystick profile to every controller connected at launch.
             while (idx < aJoystickList.Count) {
                 saveData.GetFromJoystickProfile (aJoystickList [idx]);

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using FloatingPointFix;
 
 /// <summary>
 /// A vehicle hazard. It plays horn and passing sounds, damages players and containers through its

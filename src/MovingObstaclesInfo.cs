@@ -1,5 +1,4 @@
 using UnityEngine;
-using FloatingPointFix;
 
 /// <summary>
 /// The hit collider of a MovingObstacles. Root and hit are filled by the obstacle's OnStart; until

@@ -23,9 +23,9 @@ public class MultSpriteLerp : MonoBehaviour
 	public bool UseCloudGroup;
 	public List<CloudGroup> CloudGroupSprites = new List<CloudGroup>()
 	{
-		new CloudGroup { description = Language.Get("Prop_MultSpriteLerp_TimeofDay1") },
-		new CloudGroup { description = Language.Get("Prop_MultSpriteLerp_TimeofDay2") },
-		new CloudGroup { description = Language.Get("Prop_MultSpriteLerp_TimeofDay3") }
+		new CloudGroup { description = "Time of Day 1" },
+		new CloudGroup { description = "Time of Day 2" },
+		new CloudGroup { description = "Time of Day 3" }
 	};
 
 

@@ -126,7 +126,7 @@ public class NetworkCharSelectOnRoom : MonoBehaviour
 				bool allReady = true;
 				foreach (string key in charactersInfo.Keys) {
 					CharacterInfo info = charactersInfo[key];
-					if (info.State != (int) CharSelectSlot.ViewState.ConfirmedCharacter
+					if (info.State != (int) CharSelectSlot.ViewState.CharacterConfirmed
 						|| (info.Local && charSelectGUI.charSlotArr [info.Slot].selectedAudioSource.isPlaying)) {
 						allReady = false;
 						break;
@@ -213,7 +213,7 @@ public class NetworkCharSelectOnRoom : MonoBehaviour
 		// The reserved slot starts as WaitingInput without input; its properties are published
 		// last, after the other slots.
 		if (SlotReserved >= 0)
-			firstPlayerInfo = AddOrReplaceCharacterInfo(SlotReserved, (int) CharSelectSlot.ViewState.WaitingInput, null);
+			firstPlayerInfo = AddOrReplaceCharacterInfo(SlotReserved, (int) CharSelectSlot.ViewState.WaitingInputAction, null);
 
 		ExitGames.Client.Photon.Hashtable hashtable = PhotonNetwork.room.customProperties;
 
@@ -247,7 +247,7 @@ public class NetworkCharSelectOnRoom : MonoBehaviour
 			if (!TryReadSlot(strKey, out slot))
 				continue;
 
-			NetworkDummyInput input = new NetworkDummyInput();
+			IPlatformInput input = new NetworkDummyInput();
 			input.AssociateWithPlayer(photonPlayerId);
 			AddOrReplaceCharacterInfo(slot, state, input);
 		}
@@ -267,13 +267,13 @@ public class NetworkCharSelectOnRoom : MonoBehaviour
 
 			if (info.State == (int)CharSelectSlot.ViewState.SelectingCharacter) {
 				charSelectGUI.charSlotArr [slot].EnableCharSelection (info.Input);
-			} else if (info.State == (int)CharSelectSlot.ViewState.CharAlreadyTakenByOtherPlayer) {
+			} else if (info.State == (int)CharSelectSlot.ViewState.CheckingCharacterAvailable) {
 				charSelectGUI.charSlotArr [slot].EnableCharSelection (info.Input);
 				charSelectGUI.charSlotArr [slot].SetCharacterAsCheckingAvailable ();
-			} else if (info.State == (int)CharSelectSlot.ViewState.SelectedCharacter) {
+			} else if (info.State == (int)CharSelectSlot.ViewState.CharacterSelected) {
 				charSelectGUI.charSlotArr [slot].EnableCharSelection (info.Input);
 				charSelectGUI.charSlotArr [slot].SetCharacterAsSelected ();
-			} else if (info.State == (int)CharSelectSlot.ViewState.ConfirmedCharacter) {
+			} else if (info.State == (int)CharSelectSlot.ViewState.CharacterConfirmed) {
 				charSelectGUI.charSlotArr [slot].EnableCharSelection (info.Input);
 				charSelectGUI.CharacterConfirmed (charSelectGUI.charSlotArr [slot]);
 				charSelectGUI.charSlotArr [slot].ConfirmSelectedCharacter ();
@@ -539,7 +539,7 @@ public class NetworkCharSelectOnRoom : MonoBehaviour
 							charInfo.Input.AssociateWithPlayer (charInfo.PlayerId);
 						}
 
-						if (charInfo.State == (int) CharSelectSlot.ViewState.WaitingInput)
+						if (charInfo.State == (int) CharSelectSlot.ViewState.WaitingInputAction)
 							charSelectGUI.charSlotArr[slot].EnableCharSelection(charInfo.Input);
 						
 						if (charInfo.PlayerId != photonPlayerId) {//Nao desativa se for o slot ativo
@@ -550,16 +550,16 @@ public class NetworkCharSelectOnRoom : MonoBehaviour
 						if (charInfo.State != state)
 							charSelectGUI.charSlotArr[slot].SetCharacterAsSelecting();
 						
-					} else if (state == (int) CharSelectSlot.ViewState.CharAlreadyTakenByOtherPlayer) {
+					} else if (state == (int) CharSelectSlot.ViewState.CheckingCharacterAvailable) {
 						charSelectGUI.charSlotArr[slot].SetCharacterAsCheckingAvailable();
-					} else if (state == (int) CharSelectSlot.ViewState.SelectedCharacter) {
+					} else if (state == (int) CharSelectSlot.ViewState.CharacterSelected) {
 						charSelectGUI.charSlotArr[slot].SetCharacterAsSelected();
-					} else if (state == (int) CharSelectSlot.ViewState.ConfirmedCharacter) {
+					} else if (state == (int) CharSelectSlot.ViewState.CharacterConfirmed) {
 						if (charInfo.State != state) {
 							charSelectGUI.CharacterConfirmed(charSelectGUI.charSlotArr[slot]);
 							charSelectGUI.charSlotArr [slot].ConfirmSelectedCharacter ();
 						}
-					} else if (state == (int) CharSelectSlot.ViewState.WaitingInput) {
+					} else if (state == (int) CharSelectSlot.ViewState.WaitingInputAction) {
 						charSelectGUI.charSlotArr[slot].InitAsWaitInputAction ();
 						
 					} else if (state == (int) CharSelectSlot.ViewState.Available) {
@@ -601,11 +601,11 @@ public class NetworkCharSelectOnRoom : MonoBehaviour
 				if (state != (int) CharSelectSlot.ViewState.Available) {
 					//Slot não estava na minha lista local, criando um dummyplayer
 					
-					NetworkDummyInput input = new NetworkDummyInput();
+					IPlatformInput input = new NetworkDummyInput();
 					input.AssociateWithPlayer(0);
 					CharacterInfo info = AddOrReplaceCharacterInfo(slot, state, input);
 
-					if (state == (int) CharSelectSlot.ViewState.WaitingInput)
+					if (state == (int) CharSelectSlot.ViewState.WaitingInputAction)
 						charSelectGUI.charSlotArr[slot].InitAsWaitInputAction ();
 					else {
 						charSelectGUI.charSlotArr[slot].InitAsWaitInputAction ();

@@ -251,7 +251,7 @@ public class NetworkEventManager : Photon.MonoBehaviour, IPunObservable
 		}
 	}
 
-	public void RPCSendPlayerSlotRequest(int photonPlayerId, Platform.IPlatformInput aInput)
+	public void RPCSendPlayerSlotRequest(int photonPlayerId, Platform.IPlatformInput aInput = null)
 	{
 		flagPlayerSlotRequesting = true;
 		photonView.RPC("RPCPlayerSlotRequest", PhotonTargets.MasterClient, new object[]
@@ -275,7 +275,7 @@ public class NetworkEventManager : Photon.MonoBehaviour, IPunObservable
 			}
 			if (photonPlayer != null)
 			{
-				if (CurrentLevel < GameState.Level.LoadingScreen)
+				if (CurrentLevel < GameState.Level.LevelTransition)
 				{
 					StartCoroutine(PhotonManager.GetInstance().TryAllocateNewSlot(photonPlayer, -1));
 				}
@@ -558,7 +558,7 @@ public class NetworkEventManager : Photon.MonoBehaviour, IPunObservable
 		case NetworkEventManager.OnlineGameState.StartingGameplay:
 		{
 			List<PlayerSlot> list = null;
-			if (GameState.currentPlayMode == GameState.PlayMode.Versus_CPU)
+			if (GameState.currentPlayMode == GameState.Game_Mode.CAMPAIGN)
 			{
 				if (m_gui == null)
 				{
@@ -657,7 +657,7 @@ public class NetworkEventManager : Photon.MonoBehaviour, IPunObservable
 			if (m_onlineGameState == NetworkEventManager.OnlineGameState.InGameplay || m_onlineGameState == NetworkEventManager.OnlineGameState.StartingGameplay)
 			{
 				List<PlayerSlot> list = null;
-				if (GameState.currentPlayMode == GameState.PlayMode.Versus_CPU)
+				if (GameState.currentPlayMode == GameState.Game_Mode.CAMPAIGN)
 				{
 					if (m_gui == null)
 					{
@@ -681,7 +681,7 @@ public class NetworkEventManager : Photon.MonoBehaviour, IPunObservable
 				{
 					int num2 = int.Parse(array[k]);
 					PlayerSlot player = m_gameSession.GetPlayer(num2);
-					if (GameState.currentPlayMode == GameState.PlayMode.Versus_CPU)
+					if (GameState.currentPlayMode == GameState.Game_Mode.CAMPAIGN)
 					{
 						m_gui.playerHitCounterArr[player.SlotIdx].SetActive(false);
 						m_gui.playerSelectArr[player.SlotIdx].gameObject.SetActive(false);

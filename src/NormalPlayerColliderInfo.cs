@@ -74,7 +74,7 @@ public class NormalPlayerColliderInfo : PlayerColliderInfo {
 				}
 		else if (GetColliderType () == COLLIDER_TYPE.FOOT) {
 			ItemColliderInfo itemCollider = collider.gameObject.GetComponent<ItemColliderInfo>();
-			if(itemCollider != null && itemCollider.GetItem() != null && itemCollider.enum_type == ItemColliderInfo.COLLIDER_TYPE.ITEM )
+			if(itemCollider != null && itemCollider.GetItem() != null && itemCollider.enum_type == ItemColliderInfo.COLLIDER_TYPE.BODY )
 			{
 				
 				// Blocked items and items already in use are never registered as standing under
@@ -147,7 +147,7 @@ public class NormalPlayerColliderInfo : PlayerColliderInfo {
 						if(dad.GetLastAttackInfo() == null)
 							return;
 
-						if(otherPlayer.GetColliderType() == COLLIDER_TYPE.PLAYER)
+						if(otherPlayer.GetColliderType() == COLLIDER_TYPE.BODY)
 						{
 							// While stunned, the player's body can only deal its configured
 							// stun-air damage, and only while airborne and only to someone other
@@ -349,7 +349,7 @@ public class NormalPlayerColliderInfo : PlayerColliderInfo {
 						} else if (GetColliderType () == COLLIDER_TYPE.HIT) {
 						
 						
-									if (otherPlayer.GetColliderType () == COLLIDER_TYPE.PLAYER) {
+									if (otherPlayer.GetColliderType () == COLLIDER_TYPE.BODY) {
 											
 											if(!laneConfirmation)
 												return;
@@ -405,7 +405,7 @@ public class NormalPlayerColliderInfo : PlayerColliderInfo {
 
 								// Grab hits only land on the player this character currently
 								// holds. They also need friendly fire or opposing teams.
-								if (otherPlayer.GetColliderType () == COLLIDER_TYPE.PLAYER && dad.GetPlayerCapturedByMe() == enemy ) {
+								if (otherPlayer.GetColliderType () == COLLIDER_TYPE.BODY && dad.GetPlayerCapturedByMe() == enemy ) {
 									if(dad.GetFriendlyFireOn() || (dad.PlayerIsEnemy() && !enemy.PlayerIsEnemy()) || (!dad.PlayerIsEnemy() && enemy.PlayerIsEnemy() ))
 									{
 										dad.ConfirmHit(GetCollider(), otherPlayer.GetCollider(), enemy, true);
@@ -459,7 +459,7 @@ public class NormalPlayerColliderInfo : PlayerColliderInfo {
 					return;
 
 				ItemColliderInfo itemCollider = collider.gameObject.GetComponent<ItemColliderInfo>();
-				if(itemCollider != null && itemCollider.GetItem() != null && itemCollider.enum_type == ItemColliderInfo.COLLIDER_TYPE.ITEM && GetPlayerController() as NormalPlayerController != null )
+				if(itemCollider != null && itemCollider.GetItem() != null && itemCollider.enum_type == ItemColliderInfo.COLLIDER_TYPE.BODY && GetPlayerController() as NormalPlayerController != null )
 				{
 					NormalPlayerController dad = (NormalPlayerController)GetPlayerController();
 					dad.SetItemInFoot(null);

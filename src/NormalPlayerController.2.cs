@@ -673,15 +673,11 @@ public partial class NormalPlayerController : PlayerController
 
     /// <summary>
     /// Compares only the vertical gap between the ground reference and the object. Both bounds are
-    /// exclusive, and a null object counts as not in the lane.
+    /// exclusive.
     /// </summary>
-    public bool CheckObjectInLane(GameObject objectPosition, float min, float max)
+    public bool CheckObjectInLane(Vector2 objectPosition, float min, float max)
     {
-        if (objectPosition == null)
-        {
-            return false;
-        }
-        Vector2 distance = GetGroundReference() - new Vector2(objectPosition.transform.position.x, objectPosition.transform.position.y);
+        Vector2 distance = GetGroundReference() - objectPosition;
         if (distance.y > min && distance.y < max)
         {
             return true;
@@ -779,7 +775,7 @@ public partial class NormalPlayerController : PlayerController
     /// while in the air. It also clears inverted controls. Unless blockRpc is set, the reset is
     /// sent to other clients; receivers should pass blockRpc = true so they do not send it again.
     /// </summary>
-    public void ResetPlayer(Vector2 position, float invincibility, bool stopUpdateProcessor, float distance, bool blockRpc = false)
+    public void ResetPlayer(Vector2 position, float invincibility, bool stopUpdateProcessor = false, float distance = 60f, bool blockRpc = false)
     {
         CurrentLife = GetMaxLife();
         if (CurrentSpecial < GetMaxSpecial() / 2)
@@ -1028,9 +1024,9 @@ public partial class NormalPlayerController : PlayerController
     /// Channel indexes the source list; an index past the end or an empty slot skips playback. A
     /// negative channel is not checked here. Volume comes from the owner's SFX preference.
     /// </summary>
-    public void PlayAudio(AudioClip clip, int channel, bool playOnSpeaker)
+    public void PlayAudio(AudioClip clip, int channel, bool playOnSpeaker = false)
     {
-        if (list_sources == null || enum_bankId == PlayerAudioBank.CHARACTER_BANK_ID.UNKNOW || clip == null)
+        if (list_sources == null || enum_bankId == AudioBank.BANK_ID.NONE || clip == null)
         {
             return;
         }
@@ -1061,9 +1057,9 @@ public partial class NormalPlayerController : PlayerController
         }
     }
 
-    public void PlayAudio(PlayerAudioBank.PLAYERS_SFX sfx, int channel, bool playOnSpeaker)
+    public void PlayAudio(PlayerAudioBank.PLAYERS_SFX sfx, int channel, bool playOnSpeaker = false)
     {
-        if (list_sources == null || GetAudioBank() == null || enum_bankId == PlayerAudioBank.CHARACTER_BANK_ID.UNKNOW)
+        if (list_sources == null || GetAudioBank() == null || enum_bankId == AudioBank.BANK_ID.NONE)
         {
             return;
         }
@@ -1094,9 +1090,9 @@ public partial class NormalPlayerController : PlayerController
         }
     }
 
-    public override void PlayAudio(AttackAudioSetup setup, int channel, bool playOnSpeaker)
+    public override void PlayAudio(AttackAudioSetup setup, int channel, bool playOnSpeaker = false)
     {
-        if (list_sources == null || GetAudioBank() == null || enum_bankId == PlayerAudioBank.CHARACTER_BANK_ID.UNKNOW)
+        if (list_sources == null || GetAudioBank() == null || enum_bankId == AudioBank.BANK_ID.NONE)
         {
             return;
         }

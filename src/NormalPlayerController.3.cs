@@ -62,7 +62,7 @@ public partial class NormalPlayerController : PlayerController
     }
 
     //item
-    public void CatchItem(Item item, bool blockRpc)
+    public void CatchItem(Item item, bool blockRpc = false)
     {
         if (item == null)
         {
@@ -506,7 +506,7 @@ public partial class NormalPlayerController : PlayerController
 
         CapturedMovimentationXY();
     }
-    public override void BreakGrab(bool selfCall, bool blockRpc = false)
+    public override void BreakGrab(bool selfCall = true, bool blockRpc = false)
     {
         // The grabber keeps its attack flag and captured state here. Everyone else has attack and
         // captured state reset.
@@ -787,7 +787,7 @@ public partial class NormalPlayerController : PlayerController
 
     }
 
-    public override bool ReceiveHit(BoxCollider myCollider, BoxCollider otherCollider, PlayerController hitMe, AttackInfo receivedAttackInfo, Vector3 damageOrigin, bool forceHitSuccess, bool blockRPC = false)
+    public override bool ReceiveHit(BoxCollider myCollider, BoxCollider otherCollider, PlayerController hitMe, AttackInfo receivedAttackInfo, Vector3 damageOrigin = default(Vector3), bool forceHitSuccess = false, bool blockRPC = false)
     {
         // Snapshot taken before any state changes below, so the RPC filter at the end can tell a
         // fresh hit from a hit that lands while already in RECEIVE_DAMAGE.

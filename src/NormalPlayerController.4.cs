@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Xml.Schema;
 using System.Xml.Serialization;
 
-using iBlitzPhotonBridge;
-
 public partial class NormalPlayerController : PlayerController
 {
 	public void EnergyBallConfirmHit( EnergyBall a_ball )
@@ -860,7 +858,7 @@ public partial class NormalPlayerController : PlayerController
 		if ( info_jump.b_jumpEnabled && GetPlayerInput().JumpPressed && !InAir && !GetInPrepareToJumpState() && !b_makeJump && GetPlayerIsOwner() )
 		{
 			ActionStruct tempStruct = new ActionStruct();
-			tempStruct.i_action = (int) AttackInfo.ATTACK_TYPE.JUMP;
+			tempStruct.i_action = (int) PLAYER_ACTIONS.JUMP;
 			tempStruct.f_timeToCallNextAction = f_minTimeToExecuteJumpAction;
 			tempStruct.list_attackTypes = new List<AttackInfo.ATTACK_TYPE>();
 			

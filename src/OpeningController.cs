@@ -24,7 +24,7 @@ public class OpeningController : MonoBehaviour {
         // Clears any block left over from the previous scene; otherwise confirm could never start
         // the fade.
         GUIState.IsAllInputBlocked = false;
-        m_masterInput = Platform.PlatformEnvironment.GetMasterInput();
+        m_masterInput = PlatformEnvironment.GetMasterInput();
         m_masterInput.GenerateCommonKeyInputEvents(true);
     }
 

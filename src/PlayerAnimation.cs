@@ -42,8 +42,8 @@ public class PlayerAnimation : MonoBehaviour
     public float f_sortingLayerStartPositionBase = 5.0f;
 
     /// <summary>
-    /// Order-in-layer step passed to LayerSorting together with the start position and the ground
-    /// reference y.
+    /// Order-in-layer step passed to ParticlesLayerOrder.CalculateOrderInLayer together with the
+    /// start position and the ground reference y.
     /// </summary>
     public float f_sortingLayerSteps = 0.2f;
     /// <summary>
@@ -151,7 +151,7 @@ public class PlayerAnimation : MonoBehaviour
     {
         float f_referencePosition = GetPlayerController().GetGroundReference().y;
 
-        return LayerSorting.CalculateOrderInLayer(f_referencePosition, f_sortingLayerStartPositionBase, f_sortingLayerSteps);
+        return ParticlesLayerOrder.CalculateOrderInLayer(null, f_referencePosition, f_sortingLayerStartPositionBase, f_sortingLayerSteps, 1, 0, true);
     }
 
     /// <summary>
@@ -380,7 +380,7 @@ public class PlayerAnimation : MonoBehaviour
     /// the element; element success hides base and front, so the element overlay and the normal
     /// layers are never shown together.
     /// </summary>
-    public virtual void PlayAnimation(string animationName, bool lockedAnimation, bool removePause)
+    public virtual void PlayAnimation(string animationName, bool lockedAnimation = false, bool removePause = false)
     {
         if (string.IsNullOrEmpty(animationName))
         {

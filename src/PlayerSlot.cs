@@ -13,6 +13,20 @@ public class PlayerSlot
         GameOver
     }
 
+    /// <summary>
+    /// Step of the pre-game flow a slot has reached, as read from the "characterId;actionState"
+    /// room properties by GameSession.CreateOrUpdate: the three selection steps keep the slot
+    /// selecting, Play joins it and Exit drops it.
+    /// </summary>
+    public enum SelectActionState
+    {
+        SelectCharacter = 0,
+        SelectDifficulty,
+        SelectLevel,
+        Play,
+        Exit
+    }
+
     private int m_slotIdx;
     private PlayableState m_playableState;
     private PlayerStatsAccessor m_stats;

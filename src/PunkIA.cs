@@ -1,9 +1,4 @@
 using UnityEngine;
-using Architecture;
-using Architecture.Events;
-using Architecture.Events.Core;
-using LevelElements;
-using Character.Scripts;
 
 /*
  * Classe que controla a pos√ß√£o ideal dos inimigos para coloc√°-los em posi√ß√£o de luta

@@ -358,7 +358,7 @@ public class SaveData
 			public void IncreaseTotalLostLives()
 			{
 				// Lost lives and defeated enemies are only counted in campaign play.
-				if (GameState.currentPlayMode == GameState.Play_Mode.Campaign)
+				if (GameState.currentPlayMode == GameState.Game_Mode.CAMPAIGN)
 					totalLostLives++;
 			}
 
@@ -366,7 +366,7 @@ public class SaveData
 			{
 				// Outside campaign mode, or for an ID out of range, this returns 0 rather than the
 				// stored count.
-				if (GameState.currentPlayMode == GameState.Play_Mode.Campaign && aCharID >= 50 && (aCharID-50) < totalDeadEnemies.Length)
+				if (GameState.currentPlayMode == GameState.Game_Mode.CAMPAIGN && aCharID >= 50 && (aCharID-50) < totalDeadEnemies.Length)
 					return totalDeadEnemies[aCharID - 50];
 				else
 					return 0;
@@ -374,7 +374,7 @@ public class SaveData
 
 			public void IncreaseDefeatedEnemy(int aCharID)
 			{
-				if (GameState.currentPlayMode == GameState.Play_Mode.Campaign && aCharID >= 50 && (aCharID - 50) < totalDeadEnemies.Length)
+				if (GameState.currentPlayMode == GameState.Game_Mode.CAMPAIGN && aCharID >= 50 && (aCharID - 50) < totalDeadEnemies.Length)
 					totalDeadEnemies[aCharID-50]++;
 			}
 		}
@@ -461,7 +461,7 @@ public class SaveData
 
 			// The Last difficulty starts at -1, so any stage, including 0, counts as progress
 			// under SetStageProgressForDifficulty.
-			stageProgressList[(int)GameState.Game_Difficulty.Last] = -1;
+			stageProgressList[(int)GameState.Game_Difficulty.ELITE] = -1;
 
 			levelEx1Unlocked = 0;
 			levelEx2Unlocked = 0;
@@ -652,7 +652,7 @@ public class SaveData
 	public void SetStageProgressForDifficulty(GameState.Game_Difficulty aDifficulty, GameState.Level aStage)
 	{
 		// Progress only moves forward: a lower stage or one past FinalLevel is ignored.
-		if (aStage <= GameState.Level.FinalLevel && (int)aStage > m_saveData.stageProgressList[(int)aDifficulty])
+		if (aStage <= GameState.Level.Level6 && (int)aStage > m_saveData.stageProgressList[(int)aDifficulty])
 			m_saveData.stageProgressList[(int)aDifficulty] = (int)aStage;
 	}
 
@@ -800,10 +800,11 @@ public class SaveData
 		}
 
 		// Platinum fires when all 32 bits of achieves1 and bits 0..4 of achieves2 are set, that is
-		// IDs 0..36.
+		// IDs 0..36. Unlocking Platinum records it here too, so it must not fire again from its own
+		// call, or the two calls would recurse without end.
 		bool achieves1Filled = m_saveData.achieves1 == UInt32.MaxValue;
 		bool achieves2Filled = (m_saveData.achieves2 & 31u) == 31u;
-		if (achieves1Filled && achieves2Filled)
+		if (achieves1Filled && achieves2Filled && aAchievement != GameAchievement.Platinum)
 			PlatformEnvironment.UnlockAchievement(GameAchievement.Platinum, aInput);
 	}
 

@@ -68,7 +68,7 @@ public class SaveScreenController : MonoBehaviour
 
         // TaskIgnored counts as success; any other non-Ok result stops the queue until
         // ContinueOperation is called.
-        if (aResult != SaveData.Result.Ok && aResult != SaveData.Result.TaskIgnored)
+        if (aResult != SaveData.Result.Success && aResult != SaveData.Result.TaskIgnored)
         {
             if (m_resultCallback != null)
             {

@@ -281,7 +281,7 @@ public class StageController : Photon.MonoBehaviour
   //////////////////////////////////////////////////////
   ///////////////// Character List /////////////////////
 
-  public void AddRemoveCharacters(PlayerController player, bool remove)
+  public void AddRemoveCharacters(PlayerController player, bool remove = false)
   {
     if (player.b_isEnemy)
     {
@@ -490,7 +490,7 @@ public class StageController : Photon.MonoBehaviour
 
   public Vector2 Respawn(Vector2 deadPos)
   {
-    IntPoint validPoint = map_collision.GetValidPoint(deadPos, CameraBasedWalkableRegion);
+    CollisionStruct validPoint = map_collision.GetValidPoint(deadPos, CameraBasedWalkableRegion);
     return validPoint.v2_point;
   }
 
@@ -819,7 +819,7 @@ public class StageController : Photon.MonoBehaviour
               if (enemy.enemy_config.GetCurrentTarget() == player)
               {
                 if (enemy.enemy_config.GetCurrentAction() != Enemy.IA_ACTION.PEEKING && 
-                    enemy.enemy_config.GetCurrentAction() != Enemy.IA_ACTION.DO_NOTHING )
+                    enemy.enemy_config.GetCurrentAction() != Enemy.IA_ACTION.NONE )
                   attackers++;
               }
             }
@@ -984,7 +984,7 @@ public class StageController : Photon.MonoBehaviour
     if (gameSession == null)
       gameSession = GameObject.FindObjectOfType<GameSession>();
 
-    if (GameState.currentPlayMode != GameState.PlayMode.Campaign)
+    if (GameState.currentPlayMode != GameState.Game_Mode.CAMPAIGN)
       return;
 
     // Character ids below 50 are not counted toward enemy statistics.

@@ -2,6 +2,7 @@ using UnityEngine;
 
 public class TigradaInfinityBlitz_ColliderInfo : PlayerColliderInfo 
 {
+    public int types_receiveHit;
 
     #region Events
 

@@ -60,7 +60,7 @@ public class TigradaHitInfo : PlayerColliderInfo{
 		switch(colliderType)
 		{
 		case PlayerColliderInfo.COLLIDER_TYPE.HIT:
-			if (nPCI.GetColliderType () == PlayerColliderInfo.TARGET_TYPE.TARGET_BODY) {
+			if (nPCI.GetColliderType () == PlayerColliderInfo.COLLIDER_TYPE.BODY) {
 				// The spark is shown and the hit applied only when the player confirms the hit
 				// against the obstacle's ground reference.
 				if (player.GenericHitConfirmation (hit, true, true, Root.GetGroundReference ())) {

@@ -52,7 +52,7 @@ public class TitleSceneController : MonoBehaviour {
 	{
 		// OK, TaskIgnored and Canceled end the step with no dialog; any other result raises one,
 		// and LoadData then waits for it to be dismissed.
-		if(aResult != SaveData.Result.OK &&
+		if(aResult != SaveData.Result.Success &&
 		   aResult != SaveData.Result.TaskIgnored &&
 		   aResult != SaveData.Result.Canceled)
 		{
@@ -71,7 +71,7 @@ public class TitleSceneController : MonoBehaviour {
 	
 	private void OnSaveTaskResult(Platform.IPlatformInput aPlayer, SaveData.Result aResult)
 	{
-		if(aResult != SaveData.Result.OK &&
+		if(aResult != SaveData.Result.Success &&
 		   aResult != SaveData.Result.TaskIgnored &&
 		   aResult != SaveData.Result.Canceled)
 		{

@@ -239,7 +239,7 @@ public class TitleSceneGUI : MonoBehaviour {
 			{ 
 				// In single-user mode, only the app owner's input, or any input when the owner is
 				// the master input, may start.
-				if(PlatformEnvironment.UserManagementMode == Platform.Mode.Single)
+				if(PlatformEnvironment.UserManagementMode == PlatformEnvironment.UserMode.SingleUser)
 				{
 					if(m_input == PlatformEnvironment.GetAppOwnerInput() ||
 					   PlatformEnvironment.GetAppOwnerInput() == m_masterInput)
@@ -254,7 +254,7 @@ public class TitleSceneGUI : MonoBehaviour {
 			}
 			else if(m_masterInput.GUIActionPress(ref m_input))
 			{
-				if(PlatformEnvironment.UserManagementMode == Platform.Mode.Single)
+				if(PlatformEnvironment.UserManagementMode == PlatformEnvironment.UserMode.SingleUser)
 				{
 					if(m_input == PlatformEnvironment.GetAppOwnerInput() ||
 					   PlatformEnvironment.GetAppOwnerInput() == m_masterInput)
@@ -294,7 +294,7 @@ public class TitleSceneGUI : MonoBehaviour {
 			}
 			else 
 			{
-				if(PlatformEnvironment.UserManagementMode == Platform.Mode.Single)
+				if(PlatformEnvironment.UserManagementMode == PlatformEnvironment.UserMode.SingleUser)
 				{
 					if(m_input == PlatformEnvironment.GetAppOwnerInput() ||
 					   PlatformEnvironment.GetAppOwnerInput() == m_masterInput)

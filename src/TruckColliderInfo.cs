@@ -43,10 +43,10 @@ public class TruckColliderInfo : PlayerColliderInfo
 
         switch (otherPlayerHitType)
         {
-            // Only a HIT collider of the truck affects a player, and only that player's DEFAULT
+            // Only a HIT collider of the truck affects a player, and only that player's BODY
             // collider.
             case PlayerColliderInfo.COLLIDER_TYPE.HIT:
-                if (playerCollider.GetColliderType() == PlayerColliderInfo.COLLIDER_TYPE.DEFAULT)
+                if (playerCollider.GetColliderType() == PlayerColliderInfo.COLLIDER_TYPE.BODY)
                 {
                     if (player.GenericHitConfirmation(hit, true, true, Root.GetGroundReference()))
                     {

@@ -37,13 +37,13 @@ public class Wave : EventTrigger
 
     //Waves config
     [Header("Easy")]
-    public WaveConfig     waveConfig_easy = null;
+    public WaveConfig     waveConfig_easy;
     [Header("Normal")]
-    public WaveConfig     waveConfig_normal = null;
+    public WaveConfig     waveConfig_normal;
     [Header("Hard")]
-    public WaveConfig     waveConfig_hard = null;
+    public WaveConfig     waveConfig_hard;
     [Header("Elite")]
-    public WaveConfig     waveConfig_elite = null;
+    public WaveConfig     waveConfig_elite;
 
 
     //Enemies creation

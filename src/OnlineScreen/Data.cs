@@ -243,7 +243,7 @@ namespace OnlineScreen
                     int tLevel = (int)value["Level"];
                     switch (tLevel)
                     {
-                        case (int)GameState.Level.Character:
+                        case (int)GameState.Level.CharSelect:
                             m_stage = Stage.CharSelect;
                             break;
                         case (int)GameState.Level.LevelSelect:

@@ -234,7 +234,7 @@ namespace OnlineScreen
                 if (tRoomProperties.ContainsKey("Level"))
                 {
                     int tSelectedLevel = (int)tRoomProperties["Level"];
-                    return tSelectedLevel == (int)GameState.Level.Character;
+                    return tSelectedLevel == (int)GameState.Level.CharSelect;
                 }
                 else
                 {
@@ -325,7 +325,7 @@ namespace OnlineScreen
                         Hashtable tRoomProperties = PhotonNetwork.room.customProperties;
                         GameState.Game_Mode tRoomGameMode = (GameState.Game_Mode)tRoomProperties["Mode"];
                         GameState.Game_Difficulty tRoomDifficulty = GameState.Game_Difficulty.NORMAL;
-                        if(tRoomGameMode == GameState.Game_Mode.STORY)
+                        if(tRoomGameMode == GameState.Game_Mode.CAMPAIGN)
                         {
                             tRoomDifficulty = (GameState.Game_Difficulty)tRoomProperties["Difficult"];
                         }

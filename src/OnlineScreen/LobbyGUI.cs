@@ -190,7 +190,7 @@ namespace OnlineScreen
                     var b = ( GameState.currentPlayMode == GameState.Game_Mode.VERSUS );
 
                     GameState.currentPlayMode = ( ( b ) ?
-                        GameState.Game_Mode.ONE_PLAYER : GameState.Game_Mode.VERSUS );
+                        GameState.Game_Mode.CAMPAIGN : GameState.Game_Mode.VERSUS );
 
                     PhotonNetwork.LoadLevel( "OnlineLobby" );
                 }

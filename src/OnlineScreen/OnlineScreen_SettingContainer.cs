@@ -1,6 +1,5 @@
 using UnityEngine;
 using Platform;
-using PlayerInteraction;
 using System;
 using UnityEngine.UI;
 using ExitGames.Client.Photon;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using PlatformEnvironment;
 using System.Collections.Generic;
 using GalbeLor.Tools.Localization;
 

@@ -1,5 +1,4 @@
 using System;
-using SaveData;
 
 using UnityEngine;
 using UnityEngine.UI;

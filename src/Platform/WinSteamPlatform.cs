@@ -1,5 +1,4 @@
 using System;
-using SaveData;
 
 using UnityEngine;
 using UnityEngine.UI;
@@ -14,7 +13,7 @@ namespace Platform
 	/// Platform for the Steam build. Detection is the same as in WinGenericPlatform: controllers
 	/// are added one second after Awake.
 	/// </summary>
-	public class WinSteamPlatform : SteamPlayPlatform
+	public class WinSteamPlatform : PCGamePlatform
 	{
 		
 		public WinSteamPlatform ()

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using UnityEngine;
 using XInputDotNetPure;
-using SaveData;
 
 namespace Platform
 {
@@ -570,12 +569,10 @@ namespace Platform
 			switch ( (PlayerInput.INPUT_TYPE)( aKeyCode ) )
 			{
 
-			// The base. prefix selects the UserInput direction members, not the stick and d-pad
-			// properties defined in this class.
-			case ( PlayerInput.INPUT_TYPE.DOWN ) : { lPressed = base.DownPressed; } break;
-			case ( PlayerInput.INPUT_TYPE.UP ) : { lPressed = base.UpPressed; } break;
-			case ( PlayerInput.INPUT_TYPE.LEFT ) : { lPressed = base.LeftPressed; } break;
-			case ( PlayerInput.INPUT_TYPE.RIGHT ) : { lPressed = base.RightPressed; } break;
+			case ( PlayerInput.INPUT_TYPE.DOWN ) : { lPressed = this.DownPressed; } break;
+			case ( PlayerInput.INPUT_TYPE.UP ) : { lPressed = this.UpPressed; } break;
+			case ( PlayerInput.INPUT_TYPE.LEFT ) : { lPressed = this.LeftPressed; } break;
+			case ( PlayerInput.INPUT_TYPE.RIGHT ) : { lPressed = this.RightPressed; } break;
 
 			case ( PlayerInput.INPUT_TYPE.GUIACTION ) : { lPressed = this.GUIActionPress; } break;
 			case ( PlayerInput.INPUT_TYPE.GUIBACK ) : { lPressed = this.GUIBackPress; } break;
@@ -596,10 +593,10 @@ namespace Platform
 			switch ( (PlayerInput.INPUT_TYPE)( aKeyCode ) )
 			{
 				
-			case ( PlayerInput.INPUT_TYPE.DOWN ) : { lPressed = base.DownDown; } break;
-			case ( PlayerInput.INPUT_TYPE.UP ) : { lPressed = base.UpDown; } break;
-			case ( PlayerInput.INPUT_TYPE.LEFT ) : { lPressed = base.LeftDown; } break;
-			case ( PlayerInput.INPUT_TYPE.RIGHT ) : { lPressed = base.RightDown; } break;
+			case ( PlayerInput.INPUT_TYPE.DOWN ) : { lPressed = this.DownDown; } break;
+			case ( PlayerInput.INPUT_TYPE.UP ) : { lPressed = this.UpDown; } break;
+			case ( PlayerInput.INPUT_TYPE.LEFT ) : { lPressed = this.LeftDown; } break;
+			case ( PlayerInput.INPUT_TYPE.RIGHT ) : { lPressed = this.RightDown; } break;
 
 			case ( PlayerInput.INPUT_TYPE.GUIACTION ) : { lPressed = this.GUIActionHeld; } break;
 			case ( PlayerInput.INPUT_TYPE.GUIBACK ) : { lPressed = this.GUIBackHeld; } break;
@@ -620,10 +617,10 @@ namespace Platform
 			switch ( (PlayerInput.INPUT_TYPE)( aKeyCode ) )
 			{
 				
-			case ( PlayerInput.INPUT_TYPE.DOWN ) : { lPressed = base.DownRelease; } break;
-			case ( PlayerInput.INPUT_TYPE.UP ) : { lPressed = base.UpRelease; } break;
-			case ( PlayerInput.INPUT_TYPE.LEFT ) : { lPressed = base.LeftRelease; } break;
-			case ( PlayerInput.INPUT_TYPE.RIGHT ) : { lPressed = base.RightRelease; } break;
+			case ( PlayerInput.INPUT_TYPE.DOWN ) : { lPressed = this.DownRelease; } break;
+			case ( PlayerInput.INPUT_TYPE.UP ) : { lPressed = this.UpRelease; } break;
+			case ( PlayerInput.INPUT_TYPE.LEFT ) : { lPressed = this.LeftRelease; } break;
+			case ( PlayerInput.INPUT_TYPE.RIGHT ) : { lPressed = this.RightRelease; } break;
 
 			case ( PlayerInput.INPUT_TYPE.GUIACTION ) : { lPressed = this.GUIActionRelease; } break;
 			case ( PlayerInput.INPUT_TYPE.GUIBACK ) : { lPressed = this.GUIBackRelease; } break;

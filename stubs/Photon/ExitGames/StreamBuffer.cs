@@ -1,0 +1,121 @@
+// Stand-in for ExitGames.Client.Photon.StreamBuffer (Photon's client library): a growable byte buffer
+// with a read/write position, used by the custom-type serializers registered through PhotonPeer.
+using System;
+
+namespace ExitGames.Client.Photon
+{
+    public class StreamBuffer
+    {
+        private byte[] buf;
+        private int pos;
+        private int len;
+
+        public StreamBuffer(int size = 0)
+        {
+            buf = new byte[Math.Max(size, 0)];
+        }
+
+        /// <summary>A buffer holding a copy of these bytes, positioned at 0.</summary>
+        public StreamBuffer(byte[] data)
+        {
+            buf = data == null ? new byte[0] : (byte[])data.Clone();
+            len = buf.Length;
+        }
+
+        public bool CanRead { get { return true; } }
+        public bool CanSeek { get { return true; } }
+        public bool CanWrite { get { return true; } }
+        public int Length { get { return len; } }
+        public int Capacity { get { return buf.Length; } }
+        /// <summary>Bytes left from Position to Length.</summary>
+        public int Available { get { return Math.Max(0, len - pos); } }
+
+        public int Position
+        {
+            get { return pos; }
+            set
+            {
+                if (value < 0) throw new ArgumentOutOfRangeException("value");
+                pos = value;
+                if (pos > len) { EnsureCapacity(pos); len = pos; }
+            }
+        }
+
+        public byte[] GetBuffer() { return buf; }
+
+        public byte[] ToArray()
+        {
+            byte[] result = new byte[len];
+            Buffer.BlockCopy(buf, 0, result, 0, len);
+            return result;
+        }
+
+        public byte[] ToArrayFromPos()
+        {
+            int count = Available;
+            byte[] result = new byte[count];
+            if (count > 0) Buffer.BlockCopy(buf, pos, result, 0, count);
+            return result;
+        }
+
+        public void SetLength(long value)
+        {
+            if (value < 0) throw new ArgumentOutOfRangeException("value");
+            EnsureCapacity((int)value);
+            len = (int)value;
+            if (pos > len) pos = len;
+        }
+
+        public long Seek(long offset, System.IO.SeekOrigin origin)
+        {
+            long target = origin == System.IO.SeekOrigin.Begin ? offset
+                : origin == System.IO.SeekOrigin.Current ? pos + offset : len + offset;
+            Position = (int)target;
+            return pos;
+        }
+
+        public void Flush() { }
+
+        public void Write(byte[] buffer, int offset, int count)
+        {
+            if (buffer == null) throw new ArgumentNullException("buffer");
+            if (offset < 0 || count < 0 || offset + count > buffer.Length) throw new ArgumentOutOfRangeException("count");
+            EnsureCapacity(pos + count);
+            Buffer.BlockCopy(buffer, offset, buf, pos, count);
+            pos += count;
+            if (pos > len) len = pos;
+        }
+
+        public void WriteByte(byte value)
+        {
+            EnsureCapacity(pos + 1);
+            buf[pos++] = value;
+            if (pos > len) len = pos;
+        }
+
+        /// <summary>Copies up to count bytes from Position; returns how many were copied.</summary>
+        public int Read(byte[] buffer, int offset, int count)
+        {
+            if (buffer == null) throw new ArgumentNullException("buffer");
+            if (offset < 0 || count < 0 || offset + count > buffer.Length) throw new ArgumentOutOfRangeException("count");
+            int n = Math.Min(count, Available);
+            if (n > 0) Buffer.BlockCopy(buf, pos, buffer, offset, n);
+            pos += n;
+            return n;
+        }
+
+        /// <summary>The next byte, or -1 at the end (as System.IO.Stream does).</summary>
+        public int ReadByte()
+        {
+            if (pos >= len) return -1;
+            return buf[pos++];
+        }
+
+        private void EnsureCapacity(int needed)
+        {
+            if (needed <= buf.Length) return;
+            int size = Math.Max(needed, Math.Max(16, buf.Length * 2));
+            Array.Resize(ref buf, size);
+        }
+    }
+}

@@ -1,0 +1,138 @@
+// Stand-in for Photon PUN's PhotonPlayer: a player in a room (this client's own player is
+// PhotonNetwork.player), with its actor ID, name and custom properties.
+using System;
+using ExitGames.Client.Photon;
+
+public class PhotonPlayer : IComparable<PhotonPlayer>, IComparable<int>, IEquatable<PhotonPlayer>, IEquatable<int>
+{
+    private int actorID = -1;
+    private string nameField = "";
+    private Hashtable customPropertiesField = new Hashtable();
+
+    /// <summary>True for the player of this client.</summary>
+    public readonly bool isLocal;
+
+    /// <summary>Any object a game wants to tie to the player.</summary>
+    public object TagObject;
+
+    public PhotonPlayer(bool isLocal, int actorID, string name)
+    {
+        this.isLocal = isLocal;
+        this.actorID = actorID;
+        this.nameField = name ?? "";
+    }
+
+    /// <summary>Actor number in the room; -1 for the local player outside a room.</summary>
+    public int ID { get { return actorID; } }
+
+    internal void ChangeID(int newID) { actorID = newID; }
+
+    public string name
+    {
+        get { return nameField; }
+        set
+        {
+            if (isLocal) PhotonNetwork.SetPlayerNameInternal(value);
+            nameField = value ?? "";
+        }
+    }
+
+    public string NickName { get { return name; } set { name = value; } }
+
+    public string userId { get; internal set; }
+
+    public bool isMasterClient
+    {
+        get
+        {
+            if (PhotonNetwork.offlineMode) return isLocal;
+            Room room = PhotonNetwork.room;
+            return room != null && room.masterClientIdField == actorID;
+        }
+    }
+
+    public bool isInactive { get; internal set; }
+
+    /// <summary>The live custom properties (string keys).</summary>
+    public Hashtable customProperties
+    {
+        get { return customPropertiesField; }
+        internal set { customPropertiesField = value ?? new Hashtable(); }
+    }
+
+    /// <summary>The custom properties plus the name under key 255, as PUN reports them.</summary>
+    public Hashtable allProperties
+    {
+        get
+        {
+            Hashtable all = (Hashtable)customPropertiesField.Clone();
+            all[(byte)255] = name;
+            return all;
+        }
+    }
+
+    /// <summary>
+    /// Merges propertiesToSet (string keys only; a null value removes the key) into this player's
+    /// properties, then OnPhotonPlayerPropertiesChanged(new object[] { player, changed }) goes to all
+    /// MonoBehaviours. With expectedValues, nothing is applied unless every expected key currently has
+    /// that value.
+    /// </summary>
+    public void SetCustomProperties(Hashtable propertiesToSet, Hashtable expectedValues = null, bool webForward = false)
+    {
+        if (propertiesToSet == null) return;
+        PunServer.SetPlayerProperties(this, propertiesToSet, expectedValues);
+    }
+
+    /// <summary>The player with this actor ID in the current room (or the local player), or null.</summary>
+    public static PhotonPlayer Find(int ID)
+    {
+        return PunServer.FindPlayer(ID);
+    }
+
+    public PhotonPlayer Get(int id) { return Find(id); }
+
+    public PhotonPlayer GetNext() { return GetNextFor(ID); }
+
+    public PhotonPlayer GetNextFor(PhotonPlayer currentPlayer)
+    {
+        return currentPlayer == null ? null : GetNextFor(currentPlayer.ID);
+    }
+
+    /// <summary>The player with the next higher actor ID in the room, wrapping to the lowest.</summary>
+    public PhotonPlayer GetNextFor(int currentPlayerId)
+    {
+        PhotonPlayer[] list = PhotonNetwork.playerList;
+        PhotonPlayer next = null, lowest = null;
+        foreach (PhotonPlayer p in list)
+        {
+            if (lowest == null || p.ID < lowest.ID) lowest = p;
+            if (p.ID > currentPlayerId && (next == null || p.ID < next.ID)) next = p;
+        }
+        return next ?? lowest;
+    }
+
+    public int CompareTo(PhotonPlayer other) { return other == null ? -1 : ID.CompareTo(other.ID); }
+    public int CompareTo(int other) { return ID.CompareTo(other); }
+    public bool Equals(PhotonPlayer other) { return other != null && other.ID == ID; }
+    public bool Equals(int other) { return ID == other; }
+
+    /// <summary>Players are equal when their actor IDs are (as in PUN).</summary>
+    public override bool Equals(object p)
+    {
+        PhotonPlayer other = p as PhotonPlayer;
+        return other != null && other.ID == ID;
+    }
+
+    public override int GetHashCode() { return ID; }
+
+    public override string ToString()
+    {
+        if (string.IsNullOrEmpty(name)) return string.Format("#{0:00}{1}", ID, isMasterClient ? "(master)" : "");
+        return string.Format("'{0}'{1}", name, isMasterClient ? "(master)" : "");
+    }
+
+    public string ToStringFull()
+    {
+        return string.Format("#{0:00} '{1}'{2} {3}", ID, name, isInactive ? " (inactive)" : "", customPropertiesField);
+    }
+}
