@@ -55,7 +55,8 @@ public static class Program
         return list;
     }
 
-    public static int Main(string[] args)
+    /// <summary>Registers the build's scene list with the engine (the tests use it too).</summary>
+    public static void RegisterScenes()
     {
         // component classes of the Game assembly by simple name (a class outside any namespace wins)
         var classes = new Dictionary<string, Type>();
@@ -81,7 +82,11 @@ public static class Program
             }
             EngineHost.RegisterSceneObjects(scene.Key, objects.ToArray());
         }
+    }
 
+    public static int Main(string[] args)
+    {
+        RegisterScenes();
         bool loaded = args.Length > 0 ? EngineHost.LoadScene(args[0]) : EngineHost.LoadScene(0);
         if (!loaded) return 1;
 
