@@ -13,7 +13,7 @@ public static class Program
     private static readonly string[] Stage =
     {
         "Camera+CameraController+StageReferences+PhotonManager", "StageController", "InGameGUI", "CameraTargetController",
-        "AudioPlayer", "MasterAudioBank", "ItemSceneManager", "DialogBox", "StageClearEvent", "OnBossDeadEvent"
+        "AudioPlayer", "MasterAudioBank", "ItemSceneManager", "DialogBox", "StageClearEvent", "OnBossDeadEvent", "ActionListManager"
     };
 
     private static readonly string[] Versus =
@@ -29,7 +29,7 @@ public static class Program
         Add("BetaAccess", "BetaAccessGUI", "BetaAccessController", "BetaData", "BetaSession", "BetaAnimatedProgress");
         Add("LaunchGameScene", "LaunchGameController+RefreshLocalizedStrings", "LaunchGameGUI", "GoogleAnalyticsHelper");
         Add("Splashes", "SplashesSceneController", "SplashesSceneGUI");
-        Add("Opening", "OpeningController", "PlayAudioEvent_Intro");
+        Add("Opening", "OpeningController", "PlayAudioEvent_Intro", "AudioPlayerMenus", "ActionListManager");
         Add("TitleScreen", "TitleSceneController", "TitleSceneGUI", "TitleSceneCheckSaveDataGUI", "MainMenuGUI", "OptionsGUI",
             "ControlsGUI", "KeyboardConfigPage", "GenericJoystickConfigPage", "XInputConfigPage", "DualShockConfigPage",
             "RefreshLocalizedStrings", "AudioPlayerMenus");
@@ -41,17 +41,17 @@ public static class Program
         Add("LevelTransitionScreen", "LevelTransitionController", "LevelTransitionGUI");
         Add("ComboShopScene", "ComboShopController", "ComboShopGUI", "NetworkComboShop");
         Add("OnlineLobby", "LobbyGUI", "LobbyController", "CreateRoomGUI", "RoomListGUI", "RoomInfoGUI", "InsertPasswordGUI",
-            "SearchGUI", "PopupGUI", "NetworkEventManager", "PhotonManager");
-        Add("Gallery", "GalleryController", "GalleryGUI", "GalleryGridContainer", "GalleryOverlayGUI");
-        Add("Credits", "CreditsController", "CreditsGUI", "CreditsMask");
-        Add("EndGameOver", "GameOverAnimation");
+            "SearchGUI", "PopupGUI", "NetworkEventManager+PhotonManager");
+        Add("Gallery", "GalleryController", "GalleryGUI", "GalleryGridContainer", "GalleryOverlayGUI", "AudioPlayerMenus");
+        Add("Credits", "CreditsController", "CreditsGUI", "CreditsMask", "AudioPlayerMenus");
+        Add("EndGameOver", "GameOverAnimation", "AudioPlayerMenus");
         Add("Quarto_Final_Jogo", "AnimationControlQuarto3D");
-        Add("Ending", "FinalSceneController");
+        Add("Ending", "FinalSceneController", "AudioPlayerMenus");
         for (int i = 1; i <= 8; i++) Add("Level0" + i, Stage);
         for (int i = 1; i <= 8; i++) Add("Versus_Level0" + i, Versus);
         Add("InitTest", "InitTest", "Life");
         Add("DialogsTest", "DialogsTestSceneController", "DialogBox");
-        Add("UITest", "UITest");
+        Add("UITest", "UITest", "StageController");
         return list;
     }
 

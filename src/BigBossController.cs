@@ -908,16 +908,19 @@ public class BigBossController : PlayerController {
 		// only on a level change.
 		if (CurrentLife >= f_secondRangeValue && CurrentLife >= f_firstRangeValue && GetCurrentLifeLevel() != LIFE_LEVEL.HIGH) {
 			SetLifeLevel(LIFE_LEVEL.HIGH);
+			b_inFirstRange = false; b_inSecondRange = false;
 			if (wave_myWave != null) {
 				wave_myWave.ForceLists(GetCurrentSetup().waveConfig_Config);
 			}
 		} else if (CurrentLife < f_firstRangeValue && CurrentLife >= f_secondRangeValue && GetCurrentLifeLevel() != LIFE_LEVEL.MID) {
 			SetLifeLevel(LIFE_LEVEL.MID);
+			b_inFirstRange = true; b_inSecondRange = false;
 			if (wave_myWave != null) {
 				wave_myWave.ForceLists(GetCurrentSetup().waveConfig_Config);
 			}
 		} else if (CurrentLife < f_secondRangeValue && GetCurrentLifeLevel() != LIFE_LEVEL.LOW) {
 			SetLifeLevel(LIFE_LEVEL.LOW);
+			b_inSecondRange = true;
 			if (wave_myWave != null) {
 				wave_myWave.ForceLists(GetCurrentSetup().waveConfig_Config);
 			}

@@ -410,8 +410,8 @@ public class BossController : PlayerController {
 			// either not attacking or in the window opened by the AuthorizeDamage animation event.
 			if(GetPlayerState() != PLAYER_STATE.RECEIVE_DAMAGE && !InAir && !GetInPrepareToJumpState()){
 				if(!AttackInAction || b_authorizeHit){
-					if((receivedAttackInfo.enum_attackType == AttackInfo.ATTACK_TYPE.AIR_KICK &&
-						receivedAttackInfo.enum_attackType == AttackInfo.ATTACK_TYPE.AIR_PUNCH)){
+					if((receivedAttackInfo.enum_attackType != AttackInfo.ATTACK_TYPE.AIR_KICK &&
+						receivedAttackInfo.enum_attackType != AttackInfo.ATTACK_TYPE.AIR_PUNCH)){
 						BreakGrab(true);
 						PlayReceiveHitSound();
 						currentDamage = enemyAttackConfigs.f_damage * setup.f_damageFactor;

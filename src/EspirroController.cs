@@ -726,8 +726,8 @@ public class EspirroController : PlayerController {
 		//Verifica se morreu e inicia o evento
 		if(!IsGhost && CurrentLife <= 0 && GetPlayerIsOwner()) {
 			// A death already started is restarted when the state has since moved away from
-			// DEATH_WALK or DROP_EVANDRINHO, for example after an incoming VO.
-			if(DeadActionStartCalled && GetPlayerState() != PLAYER_STATE.DEATH_WALK && GetPlayerState() != PLAYER_STATE.DROP_EVANDRINHO) {
+			// DEATH_WALK, DEATH_FALLING or DROP_EVANDRINHO, for example after an incoming VO.
+			if(DeadActionStartCalled && GetPlayerState() != PLAYER_STATE.DEATH_WALK && GetPlayerState() != PLAYER_STATE.DEATH_FALLING && GetPlayerState() != PLAYER_STATE.DROP_EVANDRINHO) {
 				DeadActionStartCalled = false;
 			}
 			

@@ -19,10 +19,6 @@ public class EspirroGhostController : MonoBehaviour
 	//Efeito de piscar
 	[Header("Blink")]
 	public float f_blinkInterval;
-	/// <summary>
-	/// Read nowhere in this class; the born countdown only runs once something else sets
-	/// f_currentBornTime.
-	/// </summary>
 	public float f_bornBlinkTime;
 
 	/// <summary>
@@ -150,8 +146,8 @@ public class EspirroGhostController : MonoBehaviour
 		b_inDeath = false;
 		b_inAction = true;
 
-		f_currentBornTime = 0f;
-		f_currentBlinkTime = 0f;
+		f_currentBornTime = f_bornBlinkTime;
+		f_currentBlinkTime = f_blinkInterval;
 	}
 
 	/// <summary>

@@ -6,13 +6,16 @@ public sealed class GoogleAnalyticsHelper : MonoBehaviour {
 	private static string accountid;
 	public static GoogleAnalyticsHelper instance;
 	public static string originalResolution;
+	// Property id and address of the analytics server, set in the scene; LogEvent returns early
+	// while the address is empty, so nothing is sent until one is set.
+	public string propertyID = "";
+	public string domainURL = "";
 	
 	public void Awake (){
 		instance = this;
 		DontDestroyOnLoad(transform.gameObject);
 		
-		// LogEvent returns early while domain is empty, so nothing is sent before Settings runs.
-		Settings("UA-XXXXXXXX-X", "http://www.game-studio.example");
+		Settings(propertyID, domainURL);
 		LogEvent("Jogo_Iniciado", "Iniciado", 0);
 	}
 	
@@ -99,7 +102,7 @@ public sealed class GoogleAnalyticsHelper : MonoBehaviour {
 		foreach(string key in requestParams.Keys) {
 			requestParamList.Add(key + "=" + requestParams[key]);
 		}
-		string getUrl = "http://www.google-analytics.com/__utm.gif?" + string.Join("&", (string[])requestParamList.ToArray(typeof(string)));
+		string getUrl = domain + "/__utm.gif?" + string.Join("&", (string[])requestParamList.ToArray(typeof(string)));
 		WWW request = new WWW (getUrl);
 		// This busy-waits on the main thread for up to 10 seconds of real time.
 		float timeOut=Time.realtimeSinceStartup+10;

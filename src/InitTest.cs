@@ -14,10 +14,7 @@ public class InitTest : MonoBehaviour {
 
 	public int i_player1Id = 0;
 	public int i_player2Id = 1;
-	/// <summary>
-	/// Players 2 and 3 both default to controller index 1.
-	/// </summary>
-	public int i_player3Id = 1;
+	public int i_player3Id = 2;
 	public int i_player4Id = 3;
 
 	public string str_scene;

@@ -29,6 +29,8 @@ public class PlayableCharacterList : MonoBehaviour
         // returned component itself goes unused by callers.
         GameObject lChars = (GameObject) GameObject.Instantiate(Resources.Load <GameObject>("PlayableCharacters/PlayableCharacters"));
         DontDestroyOnLoad(lChars);
+        // A prefab without the list (its art and data missing) gives an empty roster, so the save can still be made.
+        if (_instance == null) lChars.AddComponent<PlayableCharacterList>().charList = new List<PlayableCharacter>();
         return lChars.GetComponent<PlayableCharacterList>();
     }
 

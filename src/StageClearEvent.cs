@@ -118,9 +118,7 @@ public class StageClearEvent : MonoBehaviour
             }
             else if (GameState.EnteredBonusStage == GameState.Level.LevelEX2)
             {
-                // The EX2 branch also saves LevelEX1 as the current stage, although it loads
-                // Level08.
-                PlatformEnvironment.GetAppOwnerSaveData().GetContinueData().SetCurStage(GameState.Level.LevelEX1);
+                PlatformEnvironment.GetAppOwnerSaveData().GetContinueData().SetCurStage(GameState.Level.LevelEX2);
                 TempLoadAsync.LevelName = "Level08";
                 PhotonNetwork.LoadLevel("LoadingAsync");
             }

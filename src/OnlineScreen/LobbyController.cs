@@ -23,10 +23,12 @@ namespace OnlineScreen
 
         public int PlayerCount { get { return Connected ? PhotonNetwork.countOfPlayers : 0; } }
 
+        // Address of the server-maintenance check (scene data; empty, the request fails and the lobby connects).
+        public string serverCheckUrl;
+
         private IEnumerator CheckingServer()
         {
-            string url = "http://www.gamestudio.example/games/velleVanOJogo/Scripts/vellevan_server_check.php";
-            WWW www = new WWW(url);
+            WWW www = new WWW(serverCheckUrl);
 
             int serverMaintenance = 0;
 
