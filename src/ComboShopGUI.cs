@@ -114,10 +114,8 @@ public class ComboShopGUI : MonoBehaviour
         if (GameState.isOnline)
         {
             this.m_networkComboShop = FindObjectOfType<NetworkComboShop>();
-            // Checks for the "NextLevel" key but reads "Level"; an absent "Level" key would throw
-            // here.
             if (PhotonNetwork.room.customProperties.ContainsKey("NextLevel"))
-                nextLevel = (GameState.Level)PhotonNetwork.room.customProperties["Level"];
+                nextLevel = (GameState.Level)PhotonNetwork.room.customProperties["NextLevel"];
             NetworkEventManager evtMgr = FindObjectOfType<NetworkEventManager>();
             if (evtMgr != null)
                 evtMgr.CurrentOnlineGameState = NetworkEventManager.OnlineGameState.ComboShopScene;

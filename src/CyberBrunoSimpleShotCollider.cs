@@ -94,8 +94,8 @@ public class CyberBrunoSimpleShotCollider : EnergyBallColliderInfo {
                     return;
                 }
 
-                //Caso o collider do jogador normal seja de hit e o hit seja confirmado
-                if (colliderInfo_player.GetColliderType() == COLLIDER_TYPE.HIT && normalController_player.GenericHitConfirmation(energyBall_ball.attackInfo_myAttackInfo, playerController_attacker.GetFriendlyFireOn(), playerController_attacker.PlayerIsEnemy(), energyBall_ball.GetGroundReference()) == true) {
+                //Caso o collider do jogador normal seja de corpo e o hit seja confirmado
+                if (colliderInfo_player.GetColliderType() == COLLIDER_TYPE.BODY && normalController_player.GenericHitConfirmation(energyBall_ball.attackInfo_myAttackInfo, playerController_attacker.GetFriendlyFireOn(), playerController_attacker.PlayerIsEnemy(), energyBall_ball.GetGroundReference()) == true) {
                     //Confirma o hit para o Collider Owner
                     playerController_attacker.ConfirmHit(GetCollider(), colliderInfo_player.GetCollider(), normalController_player);
 

@@ -537,7 +537,7 @@ public class Enemy : MonoBehaviour
                 }
                 else
                 {
-                    if (absDistance.y < v2_middleWalkBackDistance.x)
+                    if (absDistance.y < v2_middleWalkBackDistance.y)
                     {
                         stop = true;
                     }
@@ -562,7 +562,7 @@ public class Enemy : MonoBehaviour
                 }
                 else
                 {
-                    if (absDistance.y > v2_middleWalkBackDistance.x)
+                    if (absDistance.y > v2_middleWalkBackDistance.y)
                     {
                         stop = true;
                     }
@@ -872,7 +872,7 @@ public class Enemy : MonoBehaviour
                 }
                 else
                 {
-                    if (absDistance.y < v2_middleWalkBackDistance.x)
+                    if (absDistance.y < v2_middleWalkBackDistance.y)
                     {
                         stop = true;
                     }
@@ -897,7 +897,7 @@ public class Enemy : MonoBehaviour
                 }
                 else
                 {
-                    if (absDistance.y > v2_middleWalkBackDistance.x)
+                    if (absDistance.y > v2_middleWalkBackDistance.y)
                     {
                         stop = true;
                     }

@@ -2326,7 +2326,9 @@ public class InGameGUI : MonoBehaviour
 
         if(m_curViewState == ViewState.PausePopup)
         {
-            OnResumeBtn();
+            // Closed at once: the delayed OnResumeBtn would set Main again after this dialog opens.
+            pausePopupPanel.SetActive(false);
+            GUIState.CurSelectedItem.selectorElement.SetActive(false);
         }
 
         // The drop button ignores presses for 1.5s so a press in flight does not immediately drop

@@ -648,7 +648,6 @@ public class MahIA : Enemy
 						}
 					}
 				}
-			}
 
 			f_currentLimitTimeToStopChangeSide -= Time.deltaTime;
 			
@@ -661,6 +660,7 @@ public class MahIA : Enemy
 				b_selectAttack = true;
 				
 				SetCurrentAction(IA_ACTION.HUNT);
+			}
 			}
 		}
 		

@@ -55,6 +55,8 @@ public class MovingObstacles : DynamicLevelObject
     {
         base.MovimentationProcessor ();
 
+        UpdateGround();
+
         if (IsRunning)
         {
             // The horn plays once per visit, when the vehicle first overlaps the camera.

@@ -274,7 +274,7 @@ public class NormalPlayerAnimation : PlayerAnimation {
                     // a sprite change; otherwise the current animation keeps playing.
                     if (lPlayer.GetTimeToRecoveryFromDamage() <= 0)
                     {
-                        if (lPlayer.GetCapturedState() == PlayerController.CAPTURED_STATE.NEUTRAL)
+                        if (lPlayer.GetCapturedState() == PlayerController.CAPTURED_STATE.NORMAL)
                         {
 
                             this.PlayAnimation(lPlayer.info_animations.str_captured, true, false);

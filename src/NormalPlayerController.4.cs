@@ -333,7 +333,7 @@ public partial class NormalPlayerController : PlayerController
 		{
 			ResetFidgetTime();
 		}
-		else
+		else if ( GetPlayerState() != PLAYER_STATE.IDLE || AttackInAction )
 		{
 			ResetFidgetTime();
 		}

@@ -90,14 +90,14 @@ public class PlayerProximityTrigger : MonoBehaviour
                 }
             }
 
-            // Empty or skipped slots are never flagged, so with fewer than four eligible players
-            // this never triggers.
+            // Only the players tested above can hold the trigger back; empty or skipped slots do not.
             if( m_allPlayersMustTrigger )
             {
                 m_allTriggered = true;
                 for( int i = 0 ; i < m_triggeredPlayer.Length ; i++ )
                 {
-                    if( !m_triggeredPlayer[i] )
+                    if( !m_triggeredPlayer[i] && m_players[i] != null && m_players[i].PlayerController != null &&
+                        ( !m_checkLocalPlayersOnly || m_players[i].PlayerController.GetPlayerIsOwner() ) )
                     {
                         m_allTriggered = false;
                         break;

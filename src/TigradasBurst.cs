@@ -61,7 +61,7 @@ public class TigradasBurst : MonoBehaviour
 		Tigrada.SetSize(Size);
 		Tigrada.SetLane(0);
 		Tigrada.gameObject.SetActive(false);
-		m_tigradaFramesCount = Tigrada.GetComponentInChildren<tk2dSpriteAnimator>().DefaultClip.frames.Length;
+		m_tigradaFramesCount = Tigrada.GetComponentInChildren<tk2dSpriteAnimator>(true).DefaultClip.frames.Length;
 		// Rows come from QntOnEvent / MaxVertical with integer division; every third row adds two
 		// extra lanes.
 		for (int j = 0; j < QntOnEvent/MaxVertical; j++)

@@ -28,7 +28,7 @@ public class BossTests
 
     /// <summary>The boss object (inactive) with its art child: the animation class with every clip
     /// name field set to its own name and a library holding those clips.</summary>
-    static T Build<T, A>(out A art) where T : PlayerController where A : PlayerAnimation
+    internal static T Build<T, A>(out A art) where T : PlayerController where A : PlayerAnimation
     {
         var go = new GameObject(typeof(T).Name);
         go.SetActive(false);
@@ -182,7 +182,7 @@ public class BossTests
     /// <summary>A boss (inactive) on setups that differ only in life rules (life 100, ranges 60/30),
     /// each setup given to <paramref name="setup"/> first (null: damage factors 1), its stage data
     /// filled; the stage's points the setup names are laid out by the caller.</summary>
-    static T Boss<T, A>(out A art, Action<string, object> setup = null) where T : PlayerController where A : PlayerAnimation
+    internal static T Boss<T, A>(out A art, Action<string, object> setup = null) where T : PlayerController where A : PlayerAnimation
     {
         Stage(new Vector2(200, 0));
         var boss = Build<T, A>(out art);
@@ -257,7 +257,9 @@ public class BossTests
         Assert.False(boss.GetEspirroWithEvandrinho());
         boss.ReceiveHit(null, null, player, Blow(100), Vector3.zero, true);
         Assert.True(Until(() => cut.IsRunning));
-        Assert.Contains("\"achieves1\": " + (1 << (int)GameAchievement.BeatEspirro), PlatformEnvironment.GetSaveDataForPlayerInput(input).ToJsonData());
+        var json = PlatformEnvironment.GetSaveDataForPlayerInput(input).ToJsonData();
+        uint achieves1 = uint.Parse(System.Text.RegularExpressions.Regex.Match(json, "\"achieves1\": (\\d+)").Groups[1].Value);
+        Assert.NotEqual(0u, achieves1 & (1u << (int)GameAchievement.BeatEspirro));
     }
 
     /// <summary>Final boss: a ground hit puts it in damage; at the setup's minimum life it jumps to

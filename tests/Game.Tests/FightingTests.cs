@@ -15,12 +15,12 @@ public class FightingTests
         return go;
     }
 
-    static tk2dSpriteColliderDefinition Box(string name, float x, float w)
+    internal static tk2dSpriteColliderDefinition Box(string name, float x, float w)
     {
         return new tk2dSpriteColliderDefinition(name, new Vector3(x, 20, 0), new Vector3(w, 40, 10));
     }
 
-    static tk2dSpriteAnimationClip Clip(tk2dSpriteCollectionData data, string name, tk2dSpriteAnimationClip.WrapMode mode, params int[] ids)
+    internal static tk2dSpriteAnimationClip Clip(tk2dSpriteCollectionData data, string name, tk2dSpriteAnimationClip.WrapMode mode, params int[] ids)
     {
         return new tk2dSpriteAnimationClip(name, 10, mode, Array.ConvertAll(ids, i => new tk2dSpriteAnimationFrame(data, i)));
     }
@@ -32,14 +32,14 @@ public class FightingTests
             if (f.GetValue(info) == null && f.FieldType != typeof(SpecialContent)) f.SetValue(info, Activator.CreateInstance(f.FieldType));
     }
 
-    static AttackInfo Attack(AttackInfo.ATTACK_TYPE type, string clip, float damage)
+    internal static AttackInfo Attack(AttackInfo.ATTACK_TYPE type, string clip, float damage)
     {
         AttackInfo a = new AttackInfo { enum_attackType = type };
         a.list_configurations.Add(new AttackConfigurations { str_animation = clip, f_damage = damage, f_timeToDisableCombo = 1f });
         return a;
     }
 
-    static NormalPlayerController Fighter(bool enemy, float x, bool right, Action<NormalPlayerController> prefab = null)
+    internal static NormalPlayerController Fighter(bool enemy, float x, bool right, Action<NormalPlayerController> prefab = null)
     {
         GameObject root = new GameObject(enemy ? "Enemy" : "Hero");
         GameObject grab = Child(root, "GrabPivo"), captured = Child(root, "CapturedPivo");

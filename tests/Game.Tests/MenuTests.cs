@@ -11,7 +11,7 @@ public class MenuTests
 {
     // A clean run: roster and platform as the game makes them (the platform object is DontDestroyOnLoad, so an
     // engine reset takes it), then the scene.
-    static void Boot(bool clearRunFolder = true)
+    internal static void Boot(bool clearRunFolder = true)
     {
         Engine.Reset(clearRunFolder);
         GalbeLor.Tools.Localization.LocalizationTool.InitWithLanguage(GalbeLor.Tools.Localization.Language.English);
@@ -48,7 +48,7 @@ public class MenuTests
     }
 
     // The title screen's scene data: the clip, every menu's buttons, the options rows and the controls pane.
-    static TitleSceneGUI Title(bool boot = true)
+    internal static TitleSceneGUI Title(bool boot = true)
     {
         if (boot) Boot();
         EngineHost.LoadScene("TitleScreen");
@@ -82,7 +82,7 @@ public class MenuTests
         return gui;
     }
 
-    static void Keys(params KeyCode[] keys)
+    internal static void Keys(params KeyCode[] keys)
     {
         foreach (KeyCode k in keys) { Engine.Press(k); Engine.Frames(20); }
     }

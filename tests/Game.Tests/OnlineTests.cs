@@ -24,7 +24,7 @@ public class OnlineTests : System.IDisposable
     }
 
     // A clean run: server, roster, platform (with its save) and menu audio as the game makes them, then the lobby.
-    static LobbyController Lobby(LobbyGUI.Mode mode = LobbyGUI.Mode.CreateRoom)
+    internal static LobbyController Lobby(LobbyGUI.Mode mode = LobbyGUI.Mode.CreateRoom)
     {
         Engine.Reset(true);
         PhotonStandIn.Reset();
@@ -40,10 +40,14 @@ public class OnlineTests : System.IDisposable
         LobbyGUI.m_mode = mode;
         EngineHost.LoadScene("OnlineLobby");
         Engine.Frames(60);
+        // the maintenance check's request runs on a worker thread: the lobby connects when it has failed, after
+        // however many frames that takes on the real clock
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        while (!PhotonNetwork.insideLobby && clock.ElapsedMilliseconds < 10000) { Engine.Frames(1); System.Threading.Thread.Sleep(1); }
         return Engine.Find<LobbyController>();
     }
 
-    static Data Room(string name, string password)
+    internal static Data Room(string name, string password)
     {
         return new Data(new List<ISetting> { new Setting<string>("name", name), new Setting<string>("password", password),
             new Setting<int>("difficult", 3), new Setting<int>("versus", 2) });

@@ -19,7 +19,7 @@ public class StageTests
 
     // Roster prefab with two heroes, a fighter prefab, the platform made again so its save data sees the
     // roster, and a session with P1 in game, as CharSelectController.InitGameplay builds it.
-    private static PlayerSlot[] Boot()
+    internal static PlayerSlot[] Boot()
     {
         Engine.Reset(true);
         GameState.isOnline = false;
@@ -56,7 +56,7 @@ public class StageTests
     // Level01 from the host's list. Blank scene data leaves the HUD without its reference points (so it
     // spawns nobody and sees no player alive) and gives DialogBox a blank session of its own; the HUD is
     // built again here as the scene would hold it: four slots, the HUD prefabs, the loading text in a panel.
-    private static InGameGUI Level01(PlayerSlot[] slots)
+    internal static InGameGUI Level01(PlayerSlot[] slots)
     {
         EngineHost.LoadScene("Level01");
         Object.Destroy(Camera.main.GetComponentInChildren<InGameGUI>(true).gameObject);

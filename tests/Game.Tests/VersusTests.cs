@@ -80,7 +80,7 @@ public class VersusTests : System.IDisposable
     }
 
     // Online: this client is the master of a room on the server stand-in, with its network event manager.
-    private static void Online()
+    internal static void Online()
     {
         PhotonStandIn.Reset();
         PhotonNetwork.ConnectUsingSettings("versus");
