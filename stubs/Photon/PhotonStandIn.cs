@@ -39,6 +39,9 @@ public static class PhotonStandIn
     /// <summary>A simulated player leaves; in the current room OnPhotonPlayerDisconnected (and OnMasterClientSwitched) follow.</summary>
     public static void RemoveRemotePlayer(PhotonPlayer player) { PunServer.RemoveRemotePlayer(player); }
 
+    /// <summary>An RPC that a simulated player sent arrives at a view of this client.</summary>
+    public static void ReceiveRpc(PhotonView view, string methodName, object[] args, PhotonPlayer sender) { PunServer.ExecuteRpc(view, methodName, args, sender); }
+
     /// <summary>A room on the server made by another (simulated) client, hosted by a remote master.</summary>
     public static Room CreateRemoteRoom(string name, RoomOptions options = null, string hostName = null)
     {

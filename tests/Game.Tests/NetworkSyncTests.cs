@@ -70,7 +70,7 @@ public class NetworkSyncTests : System.IDisposable
         Engine.Frames(30);
         Assert.False(net.IsSyncDone);
 
-        PunServer.ExecuteRpc(net.photonView, "RPCSetSyncRequest", new object[] { guest.ID }, guest); // the guest's arrives
+        PhotonStandIn.ReceiveRpc(net.photonView, "RPCSetSyncRequest", new object[] { guest.ID }, guest); // the guest's arrives
         Engine.Frames(2);
         Assert.True(net.IsSyncDone);
         net.ResetSyncGameplay();
