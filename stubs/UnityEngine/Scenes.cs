@@ -184,7 +184,9 @@ namespace UnityEngine
                 EngineCore.s_suspendActivation--;
             }
 
-            EngineHost.WriteLine("[scene] loaded " + e.name + " (" + index + ")" + (additive ? " additively" : ""));
+            List<string> names = new List<string>();
+            foreach (Component c in residents) names.Add(c.GetType().Name);
+            EngineHost.WriteLine("[scene] loaded " + e.name + " (" + index + ")" + (additive ? " additively" : "") + ": " + string.Join(", ", names));
 
             // Awake/OnEnable: the residents first, then the objects made for their references.
             foreach (Component c in residents)
