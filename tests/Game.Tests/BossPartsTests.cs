@@ -10,7 +10,6 @@ using Xunit;
 // a boss view's state read back.
 public class BossPartsTests
 {
-    const BindingFlags Any = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
     static NormalPlayerController hero, other;
 
     /// <summary>A CyberBruno (asleep, the owner of the shots) facing its side, and two fighters landed at x/y.</summary>
@@ -28,7 +27,7 @@ public class BossPartsTests
 
     /// <summary>An object of type T (inactive) with an art child whose clips, named after T's own string
     /// fields ("loop" ones looping), show one sprite with a C_HIT box; its hit box a child of class C.</summary>
-    static T Part<T, C>(out C box, float damage) where T : Component where C : PlayerColliderInfo
+    internal static T Part<T, C>(out C box, float damage) where T : Component where C : PlayerColliderInfo
     {
         var go = new GameObject(typeof(T).Name); go.SetActive(false);
         T part = go.AddComponent<T>();
@@ -134,8 +133,6 @@ public class BossPartsTests
         Assert.InRange(tiger.transform.position.x, -106, -100); // stops at the far limit
     }
 
-    static object Get(object o, string field) { return o.GetType().GetField(field, Any).GetValue(o); }
-
     /// <summary>Sr Roberto's intro as its cut-scene runs it (dialogs off): the fake boss transforms, the show
     /// event presents it and hands over to the boss, whose fight Startbattle starts with its wave.</summary>
     [Fact]
@@ -158,8 +155,8 @@ public class BossPartsTests
         var start = go.AddComponent<BossStartEvent>();
         start.BossShowEvent = show;
         var container = new GameObject("mah").AddComponent<PlayerControllerContainer>();
-        container.GetType().GetField("playerController", Any).SetValue(container, hero);
-        typeof(BossStartEvent).GetField("m_character", Any).SetValue(start, container);
+        Engine.Set(container, "playerController", hero);
+        Engine.Set(start, "m_character", container);
         EngineHost.FillBlankSceneData(show);
         EngineHost.FillBlankSceneData(start);
         var lib = go.AddComponent<tk2dSpriteAnimation>();
@@ -169,15 +166,15 @@ public class BossPartsTests
         go.SetActive(true);
         Engine.Frames(150);
         var complex = ScriptableObject.CreateInstance<ActionComplexEvent>();
-        typeof(ActionComplexEvent).GetField("m_complexEventScript", Any).SetValue(complex, start);
+        Engine.Set(complex, "m_complexEventScript", start);
         complex.Run();
         for (int i = 0; i < 200000 && complex.isRunning; i++) { Engine.Frames(1); complex.Run(); }
         Assert.False(complex.isRunning);
         Assert.True(boss.gameObject.activeSelf);
         Assert.True(start.FrontGlassWall.activeSelf);
-        Assert.False((bool)Get(boss, "b_startBattle"));
+        Assert.False(Engine.Get<bool>(boss, "b_startBattle"));
         go.SendMessage("Startbattle");
-        Assert.True((bool)Get(boss, "b_startBattle"));
+        Assert.True(Engine.Get<bool>(boss, "b_startBattle"));
         Assert.Equal(100, boss.CurrentLife);
         Assert.True(show.Bosswave.activeSelf);
     }
@@ -203,12 +200,12 @@ public class BossPartsTests
         Engine.Frames(5);
         boss.CurrentLife = 59;
         Engine.Frames(2);
-        typeof(EspirroController).GetField("enum_playerState", Any).SetValue(boss, EspirroController.PLAYER_STATE.RECOVERY);
+        Engine.Set(boss, "enum_playerState", EspirroController.PLAYER_STATE.RECOVERY);
         for (int i = 0; i < 300 && !ctl.GetGhostInAction(); i++) Engine.Frames(1);
         Assert.True(ctl.GetGhostInAction());
         Assert.Equal(EspirroController.PLAYER_STATE.CLONE, boss.GetPlayerState());
         Assert.True(ghost.go_myContent.activeSelf);
-        Assert.True((bool)Get(ghost, "b_startBattle"));
+        Assert.True(Engine.Get<bool>(ghost, "b_startBattle"));
     }
 
     /// <summary>A boss's Network* view (NetworkHardIzzy): the state the owner writes, read on the copy, is taken.</summary>

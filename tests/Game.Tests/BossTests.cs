@@ -75,9 +75,7 @@ public class BossTests
         pgo.transform.position = playerAt;
         player.SetGroundReference(playerAt);
         stage.AddRemoveCharacters(player);
-        var slots = new PlayerSlot[4];
-        for (int i = 0; i < 4; i++) slots[i] = new PlayerSlot(i, true);
-        GameSession.Create(slots);
+        GameSession.Create(Engine.Slots());
     }
 
     /// <summary>The stage's OnBossDeadEvent watching the boss, its receiver a cut-scene.</summary>
@@ -142,11 +140,6 @@ public class BossTests
         return condition();
     }
 
-    static T Private<T>(object o, string field)
-    {
-        return (T)o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
-    }
-
     static AttackInfo Blow(float damage)
     {
         return new AttackInfo { list_configurations = { new AttackConfigurations { f_damage = damage } } };
@@ -173,7 +166,7 @@ public class BossTests
         Assert.True(Until(() => boss.AttackInAction));
         Assert.Equal(PlayerController.LIFE_LEVEL.MID, boss.GetCurrentLifeLevel());
         Assert.Equal("attackInfo_throwBarrelsFirst", art.animator_sprAnimatorBase.CurrentClip.name);
-        Assert.Equal(2, Private<int>(boss, "i_currentBarrels"));
+        Assert.Equal(2, Engine.Get<int>(boss, "i_currentBarrels"));
         boss.ReceiveHit(null, null, player, Blow(100), Vector3.zero, true);
         Engine.Frames(60);
         Assert.True(cut.IsRunning);
@@ -289,11 +282,11 @@ public class BossTests
         Assert.True(Until(() => boss.GetCurrentAction() == BossController.ACTION_TYPE.RECHARGE_LOOP));
         Assert.True(Until(() => boss.GetPlayerState() == BossController.PLAYER_STATE.IDLE && !boss.InAir));
         Assert.Equal(80, boss.CurrentLife, 3);
-        Assert.True(Private<bool>(boss, "b_inFirstRange"));
+        Assert.True(Engine.Get<bool>(boss, "b_inFirstRange"));
         boss.CurrentLife = 29;
         Assert.True(Until(() => boss.GetCurrentAction() == BossController.ACTION_TYPE.RECHARGE_LOOP));
         Assert.True(Until(() => boss.GetPlayerState() == BossController.PLAYER_STATE.IDLE && !boss.InAir));
-        Assert.True(Private<bool>(boss, "b_inSecondRange"));
+        Assert.True(Engine.Get<bool>(boss, "b_inSecondRange"));
         boss.CurrentLife = 45; // its enemy lane: a trip to call the wave
         Assert.True(Until(() => boss.GetCurrentAction() == BossController.ACTION_TYPE.CALL_ENEMIES));
         Assert.True(Until(() => boss.GetPlayerState() == BossController.PLAYER_STATE.IDLE && !boss.InAir));
@@ -323,7 +316,7 @@ public class BossTests
         boss.CurrentLife = 59;
         Assert.True(Until(() => boss.GetPlayerState() == BigBossController.PLAYER_STATE.JOKENPO));
         Assert.Equal(PlayerController.LIFE_LEVEL.MID, boss.GetCurrentLifeLevel());
-        Assert.Equal(3, Private<int>(boss, "i_spiritualHandsToCreate"));
+        Assert.Equal(3, Engine.Get<int>(boss, "i_spiritualHandsToCreate"));
         boss.CurrentLife = 0;
         Assert.True(Until(() => cut.IsRunning));
     }

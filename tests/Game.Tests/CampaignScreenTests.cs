@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
-using Platform;
 using UnityEngine;
 using Xunit;
 
@@ -16,18 +14,8 @@ public class CampaignScreenTests
     static void Boot(bool withPlayer = true)
     {
         Engine.Reset(true);
-        var roster = new GameObject("PlayableCharacters").AddComponent<PlayableCharacterList>();
-        roster.charList = new List<PlayableCharacter>();
-        for (int i = 1; i <= 5; i++)
-        {
-            var c = new GameObject("c" + i).AddComponent<PlayableCharacter>();
-            c.characterID = i; c.charName_ENG = c.charName_PTB = "HERO" + i; c.resourcePath = "Players/P" + i;
-            c.transform.parent = roster.transform;
-            roster.charList.Add(c);
-        }
-        Object.DontDestroyOnLoad(roster.gameObject);
-        typeof(PlatformEnvironment).GetField("s_impl", BindingFlags.NonPublic | BindingFlags.Static)
-            .SetValue(null, WinSteamPlatform.Create());
+        foreach (var c in Engine.Roster(5).charList) { c.charName_ENG = c.charName_PTB = "HERO" + c.characterID; c.resourcePath = "Players/P" + c.characterID; }
+        Engine.NewPlatform();
         EngineHost.FillBlankSceneData(new GameObject("AudioPlayerMenus").AddComponent<AudioPlayerMenus>());
         GameState.isOnline = false;
         GameState.currentPlayMode = GameState.Game_Mode.CAMPAIGN;
@@ -38,8 +26,7 @@ public class CampaignScreenTests
     // The session a finished character select leaves: player 1 with fighter 2 and some score.
     static PlayerSlot[] Session(int score = 0)
     {
-        var slots = new PlayerSlot[4];
-        for (int i = 0; i < 4; i++) slots[i] = new PlayerSlot(i, true);
+        var slots = Engine.Slots();
         slots[0].JoinGame(PlayableCharacterList.GetCharacter(2), PlatformEnvironment.GetPlayerInput(0));
         slots[0].IncreaseScore(score);
         Object.DontDestroyOnLoad(GameSession.Create(slots).gameObject);
@@ -70,17 +57,6 @@ public class CampaignScreenTests
             st[i].rightRedirect = new[] { st[(i + 1) % 8] };
         }
         return st;
-    }
-
-    static GUIButtonDispatcher Btn(Component target, string method)
-    {
-        var go = new GameObject(method);
-        go.AddComponent<BoxCollider>();
-        var item = go.AddComponent<tk2dUIItem>();
-        item.sendMessageTarget = go; item.SendMessageOnClickMethodName = "OnBtnClick";
-        var b = go.AddComponent<GUIButtonDispatcher>();
-        b.target = target.gameObject; b.onClickMethod = method; b.selectorElement = new GameObject("sel");
-        return b;
     }
 
     static CharSelectSlot[] CharSelect()
@@ -225,11 +201,11 @@ public class CampaignScreenTests
         {
             s.playerIdx = System.Array.IndexOf(gui.shopSlot, s);
             s.controller = gui.controller;
-            s.upgradeMenuItems = new List<GUIButtonDispatcher> { Btn(s, "OnComboPunchBtn"), Btn(s, "OnExtraLifeBtn") };
+            s.upgradeMenuItems = new List<GUIButtonDispatcher> { Engine.Button(s, "OnComboPunchBtn"), Engine.Button(s, "OnExtraLifeBtn") };
             s.shopItems = new List<ShopItem>(Many<ShopItem>("item", 2));
             s.shopItems[0].enum_item = ComboShopController.ComboItem.ComboPunch;
             s.shopItems[1].enum_item = ComboShopController.ComboItem.ExtraLife;
-            s.confirmMenuItems = new List<GUIButtonDispatcher> { Btn(s, "OnConfirmBuyBtn"), Btn(s, "OnCancelBuyBtn") };
+            s.confirmMenuItems = new List<GUIButtonDispatcher> { Engine.Button(s, "OnConfirmBuyBtn"), Engine.Button(s, "OnCancelBuyBtn") };
             EngineHost.FillBlankSceneData(s);
         }
         Engine.Frames(360);

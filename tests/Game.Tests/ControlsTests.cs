@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using DS4InputManaged;
 using GalbeLor.Tools.Localization;
 using Platform;
@@ -95,16 +94,7 @@ public class ControlsTests : System.IDisposable
 
     static int FramesToOpeningPressingReturn()
     {
-        EngineHost.LoadScene("Splashes");
-        var gui = Engine.Find<SplashesSceneGUI>();
-        gui.controller.nextScene = "Opening";
-        gui.splashes = new SplashesSceneGUI.Splash[4];
-        for (int i = 0; i < 4; i++)
-        {
-            var go = new GameObject("splash" + i);
-            if (i == 2) go.AddComponent<tk2dTextMesh>(); else go.AddComponent<tk2dSprite>();
-            gui.splashes[i] = new SplashesSceneGUI.Splash { splash = go };
-        }
+        MenuTests.Splashes();
         int n = 0;
         for (; n < 900 && EngineHost.ActiveSceneName != "Opening"; n += 5) { Engine.Press(KeyCode.Return); Engine.Frames(4); }
         return n;
@@ -113,7 +103,7 @@ public class ControlsTests : System.IDisposable
     [Fact]
     public void SplashesAreSkippableOnlyAfterTheFirstFullRun()
     {
-        typeof(SplashesSceneGUI).GetField("s_isFirstTime", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, true);
+        Engine.Set(typeof(SplashesSceneGUI), "s_isFirstTime", true);
         MenuTests.Boot();
         int first = FramesToOpeningPressingReturn();
         int second = FramesToOpeningPressingReturn();
@@ -148,7 +138,7 @@ public class ControlsTests : System.IDisposable
         check.warningDialogDismissBtn.SendMessageOnClickMethodName = "OnDismissWarningDialog";
         Engine.Frames(40);
         // CheckSignIn's steps when it promotes the pressing device (keyboard 1)
-        typeof(TitleSceneGUI).GetField("m_input", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(gui, Inputs[0]);
+        Engine.Set(gui, "m_input", Inputs[0]);
         Inputs[0].AssociateWithPlayer(0);
         gui.SwitchState(TitleSceneGUI.ViewState.CheckingSaveDataView);
         GUIState.IsAllInputBlocked = true;

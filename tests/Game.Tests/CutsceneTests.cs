@@ -12,30 +12,12 @@ public class CutsceneTests
 {
     const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
 
-    static void Set(object o, string field, object value)
-    {
-        FieldInfo f = null;
-        for (System.Type t = o.GetType(); f == null; t = t.BaseType) f = t.GetField(field, Any);
-        f.SetValue(o, value);
-    }
-
-    static T Get<T>(object o, string field) { return (T)o.GetType().GetField(field, Any).GetValue(o); }
-
     // The engine from a clean state, with what the boot scene leaves behind: the roster, the
     // platform and its save, and the strings.
     static SaveData Boot(Language language = Language.English)
     {
         Engine.Reset(true);
-        var roster = new GameObject("PlayableCharacters").AddComponent<PlayableCharacterList>();
-        roster.charList = new List<PlayableCharacter>();
-        for (int id = 1; id <= 11; id++)
-        {
-            var c = new GameObject("Char" + id).AddComponent<PlayableCharacter>();
-            c.characterID = id;
-            c.transform.parent = roster.transform;
-            roster.charList.Add(c);
-        }
-        Object.DontDestroyOnLoad(roster.gameObject);
+        Engine.Roster(11);
         System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(PlatformEnvironment).TypeHandle);
         FieldInfo impl = typeof(PlatformEnvironment).GetField("s_impl", Any);
         if ((impl.GetValue(null) as Object) == null) impl.SetValue(null, WinSteamPlatform.Create());
@@ -51,7 +33,7 @@ public class CutsceneTests
     static T Step<T>(params object[] fieldValues) where T : AC.Action
     {
         T step = ScriptableObject.CreateInstance<T>();
-        for (int i = 0; i < fieldValues.Length; i += 2) Set(step, (string)fieldValues[i], fieldValues[i + 1]);
+        for (int i = 0; i < fieldValues.Length; i += 2) Engine.Set(step, (string)fieldValues[i], fieldValues[i + 1]);
         return step;
     }
 
@@ -67,13 +49,12 @@ public class CutsceneTests
     {
         IPlatformInput input = PlatformEnvironment.GetConnectedControllerList()[0];
         input.AssociateWithPlayer(0);
-        var slots = new PlayerSlot[4];
-        for (int i = 0; i < 4; i++) slots[i] = new PlayerSlot(i, true);
+        var slots = Engine.Slots();
         slots[0].JoinGame(PlayableCharacterList.GetCharacter(characterId), input);
         var body = new GameObject("Player");
         body.SetActive(false);
         body.AddComponent<NormalPlayerController>().i_characterID = characterId;
-        Set(slots[0], "m_playerController", body.GetComponent<NormalPlayerController>());
+        Engine.Set(slots[0], "m_playerController", body.GetComponent<NormalPlayerController>());
         return GameSession.Create(slots);
     }
 
@@ -87,7 +68,7 @@ public class CutsceneTests
         var door = new GameObject("Door");
         AC.Cutscene inner = Cutscene(Step<ActionTemplate>());
         var load = (AC.Action)ScriptableObject.CreateInstance(loadStep);
-        Set(load, "m_loadLevel", "Credits");
+        Engine.Set(load, "m_loadLevel", "Credits");
         AC.Cutscene cs = Cutscene(
             Step<ActionGUIInputControl>("m_blockAllPlayers", true),
             Step<ActionEnableGameObject>("m_object", door, "m_enabled", false),
@@ -134,7 +115,7 @@ public class CutsceneTests
         box.Text = text;
         EngineHost.FillBlankSceneData(box);
         boxObject.SetActive(true);
-        Set(box, "_dialogsInfo", data);
+        Engine.Set(box, "_dialogsInfo", data);
 
         AC.Cutscene cs = Cutscene(Step<ActionDialog>("dialogObject", box, "_dialogId", 0));
         cs.Interact();
@@ -188,7 +169,7 @@ public class CutsceneTests
         if (fromEnding) Session(1);
         var gui = Engine.Find<CreditsGUI>();
         var lastLine = new GameObject("LastLine").transform;
-        lastLine.parent = Get<Transform>(gui, "m_creditsBody");
+        lastLine.parent = Engine.Get<Transform>(gui, "m_creditsBody");
         lastLine.localPosition = new Vector3(0, -1000, 0);
 
         Engine.Frames(5);
@@ -223,9 +204,9 @@ public class CutsceneTests
         EngineHost.LoadScene("Gallery");
         var gui = Engine.Find<GalleryGUI>();
         var page = Engine.Find<GalleryGridContainer>();
-        page.transform.parent = Get<Transform>(gui, "m_mainContainer");
-        Set(page, "m_columnSizeLimit", 2);
-        Set(page, "m_pickDynamicIndexes", true);
+        page.transform.parent = Engine.Get<Transform>(gui, "m_mainContainer");
+        Engine.Set(page, "m_columnSizeLimit", 2);
+        Engine.Set(page, "m_pickDynamicIndexes", true);
         for (int i = 0; i < 3; i++)
         {
             var cell = new GameObject("Art" + i);
@@ -237,7 +218,7 @@ public class CutsceneTests
             cell.transform.parent = page.transform;
             cell.transform.position = new Vector3(i % 2 * 100, -(i / 2) * 100, 0);
         }
-        Get<Transform>(gui.galleryOverlayGUI, "m_overlay").gameObject.SetActive(false);
+        Engine.Get<Transform>(gui.galleryOverlayGUI, "m_overlay").gameObject.SetActive(false);
         GUIButtonDispatcher confirm = gui.exitPopupConfirmBtn;
         confirm.target = gui.gameObject;
         confirm.onClickMethod = "OnConfirmExitBtn";
@@ -250,7 +231,7 @@ public class CutsceneTests
         Engine.Press(KeyCode.Return);
         Engine.Frames(40);
         Assert.True(gui.galleryOverlayGUI.ImageIsOpened);
-        Assert.Equal("Art 1", Get<tk2dTextMesh>(gui, "m_itemNameLabel").text);
+        Assert.Equal("Art 1", Engine.Get<tk2dTextMesh>(gui, "m_itemNameLabel").text);
 
         Engine.Press(KeyCode.Escape);
         Engine.Frames(40);

@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -7,13 +6,6 @@ using Xunit;
 // stage with its walk area (StageReferences anchors) and a lane to move in, as a stage scene holds them.
 public class EnemyTests
 {
-    static void Set(object o, string field, object value)
-    {
-        Type t = o.GetType();
-        while (t.GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance) == null) t = t.BaseType;
-        t.GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).SetValue(o, value);
-    }
-
     static StageController Stage()
     {
         StageController stage = new GameObject("Stage").AddComponent<StageController>();
@@ -91,7 +83,7 @@ public class EnemyTests
         Engine.Reset();
         Stage();
         NormalPlayerController hero = Hero();
-        NormalPlayerController foe = Foe(ai, 200, 0, e => Set(e, "i_changeSideChance", 100));
+        NormalPlayerController foe = Foe(ai, 200, 0, e => Engine.Set(e, "i_changeSideChance", 100));
         float minX = 200;
         for (int i = 0; i < 400; i++)
         {

@@ -1,4 +1,3 @@
-using System.Reflection;
 using Platform;
 using UnityEngine;
 using XInputDotNetPure;
@@ -11,7 +10,6 @@ using Hashtable = ExitGames.Client.Photon.Hashtable;
 // data, so each test wires the buttons it presses.
 public class HudTests : System.IDisposable
 {
-    const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
     readonly string m_levelName = TempLoadAsync.LevelName;
 
     public void Dispose()
@@ -60,7 +58,7 @@ public class HudTests : System.IDisposable
         Assert.True(Engine.RunUntilScene("TitleScreen", 300));
 
         Engine.Reset();
-        typeof(PlatformEnvironment).GetField("s_impl", Any).SetValue(null, WinSteamPlatform.Create());
+        Engine.NewPlatform();
         PlatformEnvironment.LoadSaveData(PlatformEnvironment.GetAppOwnerInput());
         Engine.Frames(10);
         Assert.Equal(0.9f, PlatformEnvironment.GetAppOwnerSaveData().GetPreferences().VolumeBGM, 3);
@@ -74,7 +72,7 @@ public class HudTests : System.IDisposable
     [InlineData(false, true)]
     public void ALostPadHoldsTheStageUnderItsPopupUntilDroppedOrBack(bool paused, bool reconnect)
     {
-        typeof(XInputController).GetField("OnControllerEvent", Any).SetValue(null, null);
+        Engine.Set(typeof(XInputController), "OnControllerEvent", null);
         GamePad.ResetAll();
         PlayerSlot[] slots = StageTests.Boot();
         Pad(true);
@@ -176,8 +174,8 @@ public class HudTests : System.IDisposable
     public void ASpecialInActionHoldsLevelObjectsAndTheCameraShakeUntilItEnds()
     {
         Engine.Reset();
-        typeof(CameraShake).GetField("_isDestroying", Any).SetValue(null, false);
-        typeof(CameraShake).GetField("_instance", Any).SetValue(null, null);
+        Engine.Set(typeof(CameraShake), "_isDestroying", false);
+        Engine.Set(typeof(CameraShake), "_instance", null);
         Transform cam = new GameObject("Camera").AddComponent<Camera>().transform;
         DynamicLevelObject owner = new GameObject("Object").AddComponent<DynamicLevelObject>();
         GameObject art = new GameObject("Art");

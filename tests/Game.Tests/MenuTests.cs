@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Reflection;
 using Platform;
 using UnityEngine;
 using Xunit;
@@ -24,26 +23,30 @@ public class MenuTests
             roster.charList.Add(c);
         }
         Object.DontDestroyOnLoad(roster.gameObject);
-        typeof(PlatformEnvironment).GetField("s_impl", BindingFlags.NonPublic | BindingFlags.Static)
-            .SetValue(null, WinSteamPlatform.Create());
+        Engine.NewPlatform();
         GUIState.IsAllInputBlocked = false;
     }
 
-    static GUIButtonDispatcher Btn(Component target, string method)
+    // The Splashes scene with its four logos (the third a text) as its scene file holds them, going on to the opening.
+    internal static SplashesSceneGUI Splashes()
     {
-        var go = new GameObject(method);
-        go.AddComponent<BoxCollider>();
-        var item = go.AddComponent<tk2dUIItem>();
-        item.sendMessageTarget = go; item.SendMessageOnClickMethodName = "OnBtnClick";
-        var b = go.AddComponent<GUIButtonDispatcher>();
-        b.target = target.gameObject; b.onClickMethod = method; b.selectorElement = new GameObject("sel");
-        return b;
+        EngineHost.LoadScene("Splashes");
+        var gui = Engine.Find<SplashesSceneGUI>();
+        gui.controller.nextScene = "Opening";
+        gui.splashes = new SplashesSceneGUI.Splash[4];
+        for (int i = 0; i < 4; i++)
+        {
+            var go = new GameObject("splash" + i);
+            if (i == 2) go.AddComponent<tk2dTextMesh>(); else go.AddComponent<tk2dSprite>();
+            gui.splashes[i] = new SplashesSceneGUI.Splash { splash = go };
+        }
+        return gui;
     }
 
     static List<GUIButtonDispatcher> Items(Component target, params string[] methods)
     {
         var list = new List<GUIButtonDispatcher>();
-        foreach (string m in methods) list.Add(Btn(target, m));
+        foreach (string m in methods) list.Add(Engine.Button(target, m));
         return list;
     }
 
@@ -70,12 +73,12 @@ public class MenuTests
         {
             var row = new GameObject("row" + i).AddComponent<GUIMenuItem>();
             row.selectorElement = new GameObject("sel");
-            if (i == 6) row.actionButton = Btn(mm, "OnControlsBtn");
+            if (i == 6) row.actionButton = Engine.Button(mm, "OnControlsBtn");
             opt.optionsItems.Add(row);
         }
         var controls = Engine.Find<ControlsGUI>();
-        controls.backBtn = Btn(gui, "OnControlsBackBtn");
-        controls.configureBtn = Btn(controls, "OnConfigureBtn");
+        controls.backBtn = Engine.Button(gui, "OnControlsBackBtn");
+        controls.configureBtn = Engine.Button(controls, "OnConfigureBtn");
         var kbd = Engine.Find<KeyboardConfigPage>();
         kbd.key = new tk2dTextMesh[10];
         for (int i = 0; i < 10; i++) kbd.key[i] = new GameObject("key" + i).AddComponent<tk2dTextMesh>();
@@ -91,21 +94,10 @@ public class MenuTests
     public void SplashesResetTheSessionAndPadsThenPlayTheLogosIntoTheNextScene()
     {
         Boot();
-        var players = new PlayerSlot[4];
-        for (int i = 0; i < 4; i++) players[i] = new PlayerSlot(i, true);
-        var session = GameSession.Create(players);
+        var session = GameSession.Create(Engine.Slots());
         Object.DontDestroyOnLoad(session.gameObject);
         PlatformEnvironment.GetConnectedControllerList()[0].AssociateWithPlayer(0);
-        EngineHost.LoadScene("Splashes");
-        var gui = Engine.Find<SplashesSceneGUI>();
-        gui.controller.nextScene = "Opening";
-        gui.splashes = new SplashesSceneGUI.Splash[4];
-        for (int i = 0; i < 4; i++)
-        {
-            var go = new GameObject("splash" + i);
-            if (i == 2) go.AddComponent<tk2dTextMesh>(); else go.AddComponent<tk2dSprite>();
-            gui.splashes[i] = new SplashesSceneGUI.Splash { splash = go };
-        }
+        Splashes();
         Engine.Frames(1);
         Assert.True(session == null);
         Assert.Equal(-1, PlatformEnvironment.GetConnectedControllerList()[0].PlayerID);

@@ -40,17 +40,13 @@ public class NetworkSyncTests : System.IDisposable
             CustomRoomPropertiesForLobby = new[] { "NumPlayers", "OnlineService", "Mode" } });
     }
 
-    static object Get(object target, string field) { return target.GetType().GetField(field, Any).GetValue(target); }
-
-    static void Set(object target, string field, object value) { target.GetType().GetField(field, Any).SetValue(target, value); }
-
     // The room list's line prefab (scene data): a RoomScrollLine with its labels.
     static void ScrollLinePrefab()
     {
         var line = new GameObject("RoomScrollLine").AddComponent<RoomScrollLine>();
         EngineHost.FillBlankSceneData(line);
         EngineHost.MakeAsset(line.gameObject);
-        Set(Engine.Find<RoomListGUI>(), "m_prefabScrollLine", line.gameObject);
+        Engine.Set(Engine.Find<RoomListGUI>(), "m_prefabScrollLine", line.gameObject);
     }
 
     [Fact]
@@ -59,8 +55,7 @@ public class NetworkSyncTests : System.IDisposable
         PhotonPlayer guest = RoomWithGuest("BARRIER");
         var net = NetworkEventManager.GetInstance();
         Assert.Equal(guest.ID, net.SlotReserved[1]);
-        var slots = new PlayerSlot[4];
-        for (int i = 0; i < 4; i++) slots[i] = new PlayerSlot(i, true);
+        var slots = Engine.Slots();
         var hero = new GameObject("hero").AddComponent<PlayableCharacter>();
         slots[0].JoinGame(hero, null);
         slots[1].JoinGame(hero, new Platform.NetworkDummyInput());
@@ -111,7 +106,7 @@ public class NetworkSyncTests : System.IDisposable
         // the search pane's name field (scene data): a text container whose input sends it OnTextChange
         var search = Engine.Find<SearchGUI>();
         var field = new GameObject("name");
-        field.transform.SetParent((Transform)Get(search, "m_pane"));
+        field.transform.SetParent(Engine.Get<Transform>(search, "m_pane"));
         var container = field.AddComponent<SettingTextContainer>();
         container.m_key = "name";
         container.m_selector = new GameObject("selector").AddComponent<tk2dSprite>();
@@ -125,7 +120,7 @@ public class NetworkSyncTests : System.IDisposable
         search.GetType().GetMethod("OnSearchConfirmBtn", Any).Invoke(search, null);
         Engine.Frames(150);
 
-        string[] listed = Object.FindObjectsOfType<RoomScrollLine>().Select(l => ((tk2dTextMesh)Get(l, "m_nameTxt")).text).ToArray();
+        string[] listed = Object.FindObjectsOfType<RoomScrollLine>().Select(l => Engine.Get<tk2dTextMesh>(l, "m_nameTxt").text).ToArray();
         Assert.Equal(new[] { "ALPHA" }, listed);
     }
 
@@ -137,9 +132,9 @@ public class NetworkSyncTests : System.IDisposable
         var info = Engine.Find<RoomInfoGUI>();
         var faces = new tk2dSpriteAnimator[4];
         for (int i = 0; i < 4; i++) faces[i] = new GameObject("face").AddComponent<tk2dSprite>().gameObject.AddComponent<tk2dSpriteAnimator>();
-        Set(info, "characterFaceArray", faces);
+        Engine.Set(info, "characterFaceArray", faces);
         Engine.Frames(60 * 8);
         Assert.Equal("QUICK", info.m_roomData.m_name);
-        Assert.Equal(LobbyGUI.ViewState.RoomInfoView, Get(LobbyGUI.Instance, "m_curViewState"));
+        Assert.Equal(LobbyGUI.ViewState.RoomInfoView, Engine.Get<LobbyGUI.ViewState>(LobbyGUI.Instance, "m_curViewState"));
     }
 }

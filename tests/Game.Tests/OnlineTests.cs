@@ -31,11 +31,9 @@ public class OnlineTests : System.IDisposable
         foreach (System.Type t in new[] { typeof(PhotonManager), typeof(NetworkEventManager) })
             foreach (FieldInfo f in t.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static))
                 if (typeof(System.Delegate).IsAssignableFrom(f.FieldType)) f.SetValue(null, null); // handlers of earlier runs
-        var roster = new GameObject("PlayableCharacters").AddComponent<PlayableCharacterList>();
-        roster.charList = new List<PlayableCharacter>();
-        Object.DontDestroyOnLoad(roster.gameObject);
+        Engine.Roster(0);
         EngineHost.FillBlankSceneData(new GameObject("AudioPlayerMenus").AddComponent<AudioPlayerMenus>()); // from the title
-        typeof(PlatformEnvironment).GetField("s_impl", Any).SetValue(null, WinSteamPlatform.Create());
+        Engine.NewPlatform();
         GameState.currentPlayMode = GameState.Game_Mode.CAMPAIGN;
         LobbyGUI.m_mode = mode;
         EngineHost.LoadScene("OnlineLobby");
@@ -81,7 +79,7 @@ public class OnlineTests : System.IDisposable
         Assert.Equal(3, listed.m_difficult);
 
         var password = Engine.Find<InsertPasswordGUI>();
-        var input = (TextInputController)typeof(InsertPasswordGUI).GetField("m_passwordInput", Any).GetValue(password);
+        var input = Engine.Get<TextInputController>(password, "m_passwordInput");
         GUIState.IsAllInputBlocked = false; // the list's scroll-line prefab is scene data, missing here: Start stops there
         LobbyGUI.Instance.EnterInInsertPassword(listed);
         input.textInput.Text = "abd";

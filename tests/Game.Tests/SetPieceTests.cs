@@ -9,27 +9,13 @@ public class SetPieceTests
 {
     private const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
 
-    private static void Set(object target, string field, object value)
-    {
-        System.Type t = target as System.Type ?? target.GetType();
-        while (t.GetField(field, Any) == null) t = t.BaseType;
-        t.GetField(field, Any).SetValue(target is System.Type ? null : target, value);
-    }
-
     // Level01 with P1 in game; the camera target gets the configurations, anchors and limits the scene holds.
     private static NormalPlayerController Stage(float heroX = 0)
     {
         PlayerSlot[] slots = StageTests.Boot();
         StageTests.Level01(slots);
-        Set(typeof(CameraShake), "_isDestroying", false);
-        CameraTargetController target = Object.FindObjectOfType<CameraTargetController>();
-        foreach (string n in new[] { "m_onePlayerConfiguration", "m_twoPlayerConfiguration", "m_threePlayerConfiguration", "m_fourPlayerConfiguration" })
-            Set(target, n, new CameraTargetConfiguration { ChangeDirectionSmoothSpeed = 1000 });
-        StageReferences refs = Camera.main.GetComponent<StageReferences>();
-        refs.anchor_lowerLeft.transform.localPosition = new Vector3(-200, 0, 0);
-        refs.anchor_upperRight.transform.localPosition = new Vector3(200, 0, 0);
-        CameraController cam = Camera.main.GetComponent<CameraController>();
-        typeof(CameraController).GetMethod("Awake", Any).Invoke(cam, null);
+        Engine.Set(typeof(CameraShake), "_isDestroying", false);
+        CameraController cam = StageTests.Cameras(out CameraTargetController target);
         cam.f_limitRight = 8000;
         target.SetLimits(0, 8000, false, true);
         NormalPlayerController hero = slots[0].PlayerController;
@@ -151,7 +137,7 @@ public class SetPieceTests
         lift.PoolingSystems = new[] { root.AddComponent<ScenarioLoop>() };
         lift.SidePoolingSystem = root.AddComponent<MovingObjectsController>();
         var layer = new MovingObjectsLayer { ObjectsInLayer = new List<GameObject> { new GameObject("Wall") }, LayerSpeed = 80, UseFixedLength = true, FixedLength = 10 };
-        Set(lift.SidePoolingSystem, "m_objectsToMove", new List<MovingObjectsLayer> { layer });
+        Engine.Set(lift.SidePoolingSystem, "m_objectsToMove", new List<MovingObjectsLayer> { layer });
         lift.BGLayerSpeed = new[] { 100f, 100f };
         lift.BGLayerDuration = new[] { 1f, 1f };
         lift.Cutscenes = new AC.Cutscene[2];
@@ -213,9 +199,9 @@ public class SetPieceTests
         receiver.SetActive(false);
         PlayerProximityTrigger trigger = new GameObject("Trigger").AddComponent<PlayerProximityTrigger>();
         trigger.transform.position = new Vector3(300, 0, 0);
-        Set(trigger, "m_allPlayersMustTrigger", true);
-        Set(trigger, "m_turnOnReceiver", true);
-        Set(trigger, "m_eventReceiver", receiver);
+        Engine.Set(trigger, "m_allPlayersMustTrigger", true);
+        Engine.Set(trigger, "m_turnOnReceiver", true);
+        Engine.Set(trigger, "m_eventReceiver", receiver);
         Engine.Frames(10);
         Assert.False(receiver.activeSelf);
 

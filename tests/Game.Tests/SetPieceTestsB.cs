@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -8,10 +7,7 @@ using Xunit;
 // with the session's fighter as a stage prefab would hold it (art clips made here).
 public class SetPieceTestsB
 {
-    const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
-    static void Set(object o, string f, object v) { o.GetType().GetField(f, Any).SetValue(o, v); }
-
-    static NormalPlayerController Stage()
+    internal static NormalPlayerController Stage()
     {
         PlayerSlot[] slots = StageTests.Boot();
         StageTests.Level01(slots);
@@ -122,8 +118,8 @@ public class SetPieceTestsB
         Transform start = new GameObject("Start").transform, end = new GameObject("End").transform;
         start.position = new Vector3(-300, -60, 0);
         end.position = new Vector3(300, -60, 0);
-        Set(traffic, "m_startLimit", start);
-        Set(traffic, "m_endLimit", end);
+        Engine.Set(traffic, "m_startLimit", start);
+        Engine.Set(traffic, "m_endLimit", end);
         go.SetActive(true);
         Engine.Frames(120);
         float life = hero.CurrentLife;
@@ -191,19 +187,19 @@ public class SetPieceTestsB
         GameObject go = new GameObject("Escort");
         go.SetActive(false);
         Escort escort = go.AddComponent<Escort>();
-        Set(escort, "m_escortFinalPosition", new GameObject("Stop").transform);
-        Set(escort, "m_cameraFinalPosition", new GameObject("CamStop").transform);
-        Set(escort, "m_escortStartSpeed", 600f);
-        Set(escort, "m_escortEndSpeed", 100f);
-        Set(escort, "m_cameraStartSpeed", 900f);
-        Set(escort, "m_cameraEndSpeed", 300f);
-        Set(escort, "m_waitTime", 0.1f);
-        Set(escort, "m_stoppedAnimation", "Stopped");
-        Set(escort, "m_cameraTarget", target);
+        Engine.Set(escort, "m_escortFinalPosition", new GameObject("Stop").transform);
+        Engine.Set(escort, "m_cameraFinalPosition", new GameObject("CamStop").transform);
+        Engine.Set(escort, "m_escortStartSpeed", 600f);
+        Engine.Set(escort, "m_escortEndSpeed", 100f);
+        Engine.Set(escort, "m_cameraStartSpeed", 900f);
+        Engine.Set(escort, "m_cameraEndSpeed", 300f);
+        Engine.Set(escort, "m_waitTime", 0.1f);
+        Engine.Set(escort, "m_stoppedAnimation", "Stopped");
+        Engine.Set(escort, "m_cameraTarget", target);
         EngineHost.FillBlankSceneData(escort);
-        Anim(((Component)escort.GetType().GetField("m_escortAnimation", Any).GetValue(escort)).gameObject, "Stopped");
-        GameObject car = (GameObject)escort.GetType().GetField("m_escort", Any).GetValue(escort);
-        GameObject door = (GameObject)escort.GetType().GetField("m_porta", Any).GetValue(escort);
+        Anim(Engine.Get<Component>(escort, "m_escortAnimation").gameObject, "Stopped");
+        GameObject car = Engine.Get<GameObject>(escort, "m_escort");
+        GameObject door = Engine.Get<GameObject>(escort, "m_porta");
         car.transform.position = new Vector3(-500, 0, 0);
         door.SetActive(false);
         go.SetActive(true);

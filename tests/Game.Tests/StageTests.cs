@@ -10,13 +10,6 @@ public class StageTests
 {
     private const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
 
-    private static void Set(object target, string field, object value)
-    {
-        System.Type t = target as System.Type ?? target.GetType();
-        while (t.GetField(field, Any) == null) t = t.BaseType;
-        t.GetField(field, Any).SetValue(target is System.Type ? null : target, value);
-    }
-
     // Roster prefab with two heroes, a fighter prefab, the platform made again so its save data sees the
     // roster, and a session with P1 in game, as CharSelectController.InitGameplay builds it.
     internal static PlayerSlot[] Boot()
@@ -25,28 +18,11 @@ public class StageTests
         GameState.isOnline = false;
         GameState.EnteredBonusStage = GameState.Level.None;
         GUIState.IsAllInputBlocked = GUIState.IsTransitioning = false;
-        GameObject roster = Resources.Load<GameObject>("PlayableCharacters/PlayableCharacters");
-        PlayableCharacterList list = roster.AddComponent<PlayableCharacterList>();
-        list.charList = new List<PlayableCharacter>();
-        for (int id = 1; id <= 2; id++)
-        {
-            PlayableCharacter pc = new GameObject("Hero" + id).AddComponent<PlayableCharacter>();
-            pc.transform.parent = roster.transform;
-            pc.characterID = id;
-            pc.resourcePath = "Players/StageHero";
-            list.charList.Add(pc);
-        }
-        EngineHost.MakeAsset(roster);
-        Set(typeof(PlatformEnvironment), "s_impl", Platform.WinSteamPlatform.Create());
-        GameObject fighter = Resources.Load<GameObject>("Players/StageHero");
-        if (fighter.GetComponent<NormalPlayerController>() == null)
-        {
-            fighter.AddComponent<NormalPlayerController>().input_playerInput = fighter.AddComponent<PlayerInput>();
-            fighter.AddComponent<NetworkPlayer>();
-        }
+        foreach (PlayableCharacter pc in Engine.Roster(2, true).charList) pc.resourcePath = "Players/StageHero";
+        Engine.NewPlatform();
+        Engine.FighterPrefab("Players/StageHero");
 
-        PlayerSlot[] slots = new PlayerSlot[4];
-        for (int i = 0; i < 4; i++) slots[i] = new PlayerSlot(i, true);
+        PlayerSlot[] slots = Engine.Slots();
         PlatformEnvironment.GetConnectedControllerList()[0].AssociateWithPlayer(0);
         slots[0].JoinGame(PlayableCharacterList.GetCharacter(1), PlatformEnvironment.GetPlayerInput(0));
         Object.DontDestroyOnLoad(GameSession.Create(slots).gameObject);
@@ -184,8 +160,8 @@ public class StageTests
         Wave first = MakeWave(1, spawn, enemy);
         Wave second = MakeWave(2, spawn, enemy);
         TriggerOnWave chain = new GameObject("Chain").AddComponent<TriggerOnWave>();
-        Set(chain, "m_wave", first);
-        Set(chain, "m_onWaveEndEventReceiver", second.gameObject);
+        Engine.Set(chain, "m_wave", first);
+        Engine.Set(chain, "m_onWaveEndEventReceiver", second.gameObject);
         Engine.Frames(2);
 
         first.StartWave();
@@ -218,26 +194,33 @@ public class StageTests
         if (bonus != null) Assert.Equal(bonus, TempLoadAsync.LevelName);
     }
 
+    // Level01's camera target with the configurations and the camera with the walk anchors the scene holds.
+    internal static CameraController Cameras(out CameraTargetController target)
+    {
+        target = Object.FindObjectOfType<CameraTargetController>();
+        foreach (string n in new[] { "m_onePlayerConfiguration", "m_twoPlayerConfiguration", "m_threePlayerConfiguration", "m_fourPlayerConfiguration" })
+            Engine.Set(target, n, new CameraTargetConfiguration { ChangeDirectionSmoothSpeed = 1000 });
+        StageReferences refs = Camera.main.GetComponent<StageReferences>();
+        refs.anchor_lowerLeft.transform.localPosition = new Vector3(-200, 0, 0);
+        refs.anchor_upperRight.transform.localPosition = new Vector3(200, 0, 0);
+        CameraController cam = Camera.main.GetComponent<CameraController>();
+        typeof(CameraController).GetMethod("Awake", Any).Invoke(cam, null);
+        return cam;
+    }
+
     // The camera target follows the fighter up to the limits an action list sets, and the camera eases after it.
     [Fact]
     public void TheCameraFollowsTheFighterButStaysWithinItsLimits()
     {
         PlayerSlot[] slots = Boot();
         Level01(slots);
-        CameraTargetController target = Object.FindObjectOfType<CameraTargetController>();
-        foreach (string n in new[] { "m_onePlayerConfiguration", "m_twoPlayerConfiguration", "m_threePlayerConfiguration", "m_fourPlayerConfiguration" })
-            Set(target, n, new CameraTargetConfiguration { ChangeDirectionSmoothSpeed = 1000 });
-        StageReferences refs = Camera.main.GetComponent<StageReferences>();
-        refs.anchor_lowerLeft.transform.localPosition = new Vector3(-200, 0, 0);
-        refs.anchor_upperRight.transform.localPosition = new Vector3(200, 0, 0);
-        CameraController cam = Camera.main.GetComponent<CameraController>();
-        typeof(CameraController).GetMethod("Awake", Any).Invoke(cam, null);
+        CameraController cam = Cameras(out CameraTargetController target);
 
         ActionSetCameraLimits limits = ScriptableObject.CreateInstance<ActionSetCameraLimits>();
-        Set(limits, "m_camera", cam);
-        Set(limits, "m_cameraTarget", target);
-        Set(limits, "m_leftLimits", 0f);
-        Set(limits, "m_rightLimits", 1000f);
+        Engine.Set(limits, "m_camera", cam);
+        Engine.Set(limits, "m_cameraTarget", target);
+        Engine.Set(limits, "m_leftLimits", 0f);
+        Engine.Set(limits, "m_rightLimits", 1000f);
         limits.Run();
 
         NormalPlayerController hero = slots[0].PlayerController;

@@ -1,6 +1,5 @@
 using System.IO;
 using System.Net;
-using System.Reflection;
 using System.Text;
 using System.Threading;
 using GalbeLor.Tools.Localization;
@@ -11,14 +10,13 @@ using Xunit;
 // save, then Splashes), the save task's error paths, and the string tables that LocalizationTool loads.
 public class StartPathTests
 {
-    private const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance;
     private static string SaveFile { get { return Application.dataPath + "/../SaveGame.dat"; } }
 
     // PlatformEnvironment builds its platform once per process; each boot gets a new one, as a new start of the game.
     private static void Boot(bool clearRunFolder)
     {
         Engine.Reset(clearRunFolder);
-        typeof(PlatformEnvironment).GetField("s_impl", Any).SetValue(null, Platform.WinSteamPlatform.Create());
+        Engine.NewPlatform();
         EngineHost.LoadScene("LaunchGameScene");
     }
 

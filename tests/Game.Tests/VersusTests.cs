@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -8,21 +6,12 @@ using Xunit;
 // The roster, fighter prefab and the HUD's data are built here as the prefabs and the scene would hold them.
 public class VersusTests : System.IDisposable
 {
-    private const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
-
     // Later tests start offline, in campaign mode.
     public void Dispose()
     {
         PhotonStandIn.Reset();
         GameState.isOnline = false;
         GameState.currentPlayMode = GameState.Game_Mode.CAMPAIGN;
-    }
-
-    private static void Set(object target, string field, object value)
-    {
-        System.Type t = target as System.Type ?? target.GetType();
-        while (t.GetField(field, Any) == null) t = t.BaseType;
-        t.GetField(field, Any).SetValue(target is System.Type ? null : target, value);
     }
 
     // Roster prefab with heroes 1 and 2 (their versus prefab), the platform made again, and a versus
@@ -34,29 +23,12 @@ public class VersusTests : System.IDisposable
         GameState.currentPlayMode = GameState.Game_Mode.VERSUS;
         GUIState.IsAllInputBlocked = GUIState.IsTransitioning = false;
         PhotonManager.PlayInOfflineMode();
-        GameObject roster = Resources.Load<GameObject>("PlayableCharacters/PlayableCharacters");
-        PlayableCharacterList list = roster.AddComponent<PlayableCharacterList>();
-        list.charList = new List<PlayableCharacter>();
-        for (int id = 1; id <= 2; id++)
-        {
-            PlayableCharacter pc = new GameObject("Hero" + id).AddComponent<PlayableCharacter>();
-            pc.transform.parent = roster.transform;
-            pc.characterID = id;
-            pc.resourcePath = pc.resourcePathVersus = "Players/VersusHero";
-            list.charList.Add(pc);
-        }
-        EngineHost.MakeAsset(roster);
-        Set(typeof(PlatformEnvironment), "s_impl", Platform.WinSteamPlatform.Create());
-        GameObject fighter = Resources.Load<GameObject>("Players/VersusHero");
-        if (fighter.GetComponent<NormalPlayerController>() == null)
-        {
-            fighter.AddComponent<NormalPlayerController>().input_playerInput = fighter.AddComponent<PlayerInput>();
-            fighter.AddComponent<NetworkPlayer>();
-            fighter.AddComponent<PhotonView>();
-        }
+        foreach (PlayableCharacter pc in Engine.Roster(2, true).charList) pc.resourcePath = pc.resourcePathVersus = "Players/VersusHero";
+        Engine.NewPlatform();
+        GameObject fighter = Engine.FighterPrefab("Players/VersusHero");
+        if (fighter.GetComponent<PhotonView>() == null) fighter.AddComponent<PhotonView>();
 
-        PlayerSlot[] slots = new PlayerSlot[4];
-        for (int i = 0; i < 4; i++) slots[i] = new PlayerSlot(i, true);
+        PlayerSlot[] slots = Engine.Slots();
         for (int i = 0; i < 2; i++)
         {
             PlatformEnvironment.GetConnectedControllerList()[i].AssociateWithPlayer(i);
@@ -69,7 +41,7 @@ public class VersusTests : System.IDisposable
     // A stage event: off-screen inside the stage anchors, it runs a one-step cut-scene when turned on.
     private static VisibleInFrustum Event(GameObject gui, AC.Action step, string field, object value)
     {
-        Set(step, field, value);
+        Engine.Set(step, field, value);
         AC.Cutscene cutscene = new GameObject("Cutscene").AddComponent<AC.Cutscene>();
         cutscene.actions.Add(step);
         VisibleInFrustum e = new GameObject("Event").AddComponent<VisibleInFrustum>();
@@ -184,8 +156,8 @@ public class VersusTests : System.IDisposable
         Assert.True(gui.IsGameOver);
         Assert.True(stage.isTimerPaused);
         Is("wins", 0);
-        object save = typeof(SaveData).GetField("m_saveData", Any).GetValue(PlatformEnvironment.GetSaveDataForPlayerInput(slots[0].AssignedInput));
-        Assert.Equal(1u << (int)GameAchievement.WonVSMatch - 32, (uint)save.GetType().GetField("achieves2").GetValue(save));
+        object save = Engine.Get<object>(PlatformEnvironment.GetSaveDataForPlayerInput(slots[0].AssignedInput), "m_saveData");
+        Assert.Equal(1u << (int)GameAchievement.WonVSMatch - 32, Engine.Get<uint>(save, "achieves2"));
     }
 
     // At time-out every fighter is still in; the panel names the one with the most life left, or a draw.
@@ -197,7 +169,7 @@ public class VersusTests : System.IDisposable
         PlayerSlot[] slots = Boot();
         InGameGUI_Versus gui = Stage();
         slots[1].PlayerController.CurrentLife = slots[0].PlayerController.CurrentLife + p2Extra;
-        Set(Object.FindObjectOfType<StageController>(), "<timeLeft>k__BackingField", 0.2f);
+        Engine.Set(Object.FindObjectOfType<StageController>(), "<timeLeft>k__BackingField", 0.2f);
         Engine.Frames(40);
         Assert.True(gui.IsGameOver);
         Assert.Equal(PlayerSlot.PlayableState.InGame, slots[0].SlotState);
