@@ -23,10 +23,6 @@ namespace AC
         /// <summary>A short pause a step can return from Run() to wait before it is run again.</summary>
         public float defaultPauseTime = 0.1f;
 
-        public Action()
-        {
-        }
-
         /// <summary>Does the step's work. Returns how many seconds (game time) to wait before the next Run() call
         /// while isRunning stays set. The base step does nothing and ends at once.</summary>
         public virtual float Run()

@@ -28,47 +28,12 @@ public class ActionListManager : MonoBehaviour
     /// <summary>True while any Cutscene's action list is running.</summary>
     public bool IsActionRunning
     {
-        get { return AC.Cutscene.AnyRunning(false); }
-    }
-
-    /// <summary>True while a list of type PauseGameplay is running.</summary>
-    public bool IsGameplayBlocked
-    {
-        get { return AC.Cutscene.AnyRunning(true); }
-    }
-
-    public bool IsListRunning(AC.Cutscene cutscene)
-    {
-        return cutscene != null && cutscene.IsRunning;
-    }
-
-    public void EndList(AC.Cutscene cutscene)
-    {
-        if (cutscene != null)
-        {
-            cutscene.Kill();
-        }
+        get { return AC.Cutscene.AnyRunning(); }
     }
 
     /// <summary>Stops every running action list at once.</summary>
     public void KillAllLists()
     {
         AC.Cutscene.KillAll();
-    }
-
-    private void Awake()
-    {
-        if (s_instance == null)
-        {
-            s_instance = this;
-        }
-    }
-
-    private void OnDestroy()
-    {
-        if (s_instance == this)
-        {
-            s_instance = null;
-        }
     }
 }

@@ -4,7 +4,7 @@
 // returned (scaled game time, WaitForSeconds; one frame when 0 or less) and calls Run() again. Then
 // End(actions) picks the next action (index; -1 ends; -2 waits for the cutscenes started during
 // that action to finish, then goes on with the next one). IsRunning is true from Interact() until
-// the list ends or is killed (Kill, ActionListManager.KillAllLists, or the GameObject deactivated).
+// the list ends or is killed (ActionListManager.KillAllLists, or the GameObject deactivated).
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -18,9 +18,6 @@ namespace AC
 
         /// <summary>Seconds (game time) between Interact() and the first step.</summary>
         public float triggerTime = 0f;
-
-        /// <summary>Whether the list blocks gameplay while it runs (see ActionListManager.IsGameplayBlocked).</summary>
-        public ActionListType actionListType = ActionListType.PauseGameplay;
 
         // Lists running now, for ActionListManager and for the -2 wait.
         private static readonly List<Cutscene> s_running = new List<Cutscene>();
@@ -77,12 +74,6 @@ namespace AC
             }
             int runId = ++m_runId;
             m_routine = StartCoroutine(RunList(startIndex, runId));
-        }
-
-        /// <summary>Stops the list where it is; the current step is left with isRunning cleared.</summary>
-        public void Kill()
-        {
-            StopRun();
         }
 
         private IEnumerator RunList(int startIndex, int runId)
@@ -271,8 +262,8 @@ namespace AC
 
         // ---- For ActionListManager ----
 
-        /// <summary>True if any list is running (gameplayOnly: any list of type PauseGameplay).</summary>
-        internal static bool AnyRunning(bool gameplayOnly)
+        /// <summary>True if any list is running.</summary>
+        internal static bool AnyRunning()
         {
             for (int i = s_running.Count - 1; i >= 0; i--)
             {
@@ -282,7 +273,7 @@ namespace AC
                     s_running.RemoveAt(i); // destroyed
                     continue;
                 }
-                if (c.m_isRunning && (!gameplayOnly || c.actionListType == ActionListType.PauseGameplay))
+                if (c.m_isRunning)
                 {
                     return true;
                 }

@@ -1,7 +1,7 @@
 // Stand-in for DS4InputManaged (the DualShock 4 pad wrapper): a device with four ports.
 // Nothing is connected unless a test puts a state on a port with DS4Pad.SetState; GetState then
-// returns it. SetVibration and SetLightBar record what was sent per port; tests read them back
-// with DS4Pad.GetVibration and DS4Pad.GetLightBar. GetLastResult reports on the stand-in itself.
+// returns it. SetVibration records the motor speeds per port; tests read them back with
+// DS4Pad.GetVibration. SetLightBar shows nothing; GetLastResult reports on the stand-in itself.
 namespace DS4InputManaged
 {
     /// <summary>Idle is 0, so a default (empty) state reads as idle.</summary>
@@ -153,21 +153,6 @@ namespace DS4InputManaged
         }
     }
 
-    /// <summary>The last light bar colour sent to a port (0..255 each).</summary>
-    public struct DS4LightBar
-    {
-        public readonly int R;
-        public readonly int G;
-        public readonly int B;
-
-        public DS4LightBar(int r, int g, int b)
-        {
-            R = r;
-            G = g;
-            B = b;
-        }
-    }
-
     public static class DS4Pad
     {
         /// <summary>The stages GetLastResult can report on.</summary>
@@ -178,58 +163,30 @@ namespace DS4InputManaged
             Read
         }
 
-        public const int PortCount = 4;
+        private const int PortCount = 4;
 
-        private static readonly object s_lock = new object();
         private static readonly DS4PadState[] s_states = new DS4PadState[PortCount];
         private static readonly DS4Vibration[] s_vibrations = new DS4Vibration[PortCount];
-        private static readonly DS4LightBar[] s_lightBars = new DS4LightBar[PortCount];
-        private static string s_lastRead = "no read yet";
 
         /// <summary>The state of a port as a test set it; disconnected otherwise (and for ports outside 0..3).</summary>
         public static DS4PadState GetState(int port)
         {
-            lock (s_lock)
-            {
-                if (port < 0 || port >= PortCount)
-                {
-                    s_lastRead = "port " + port + ": no such port";
-                    return new DS4PadState();
-                }
-                DS4PadState state = s_states[port];
-                s_lastRead = "port " + port + ": " + (state.IsConnected ? "connected" : "no pad");
-                return state;
-            }
-        }
-
-        /// <summary>A text about the stand-in's last call of that kind (there is no native library to link or initialise).</summary>
-        public static string GetLastResult(LastCall call)
-        {
-            switch (call)
-            {
-                case LastCall.Link:
-                    return "stand-in: no native library to link";
-                case LastCall.Init:
-                    return "stand-in: ready";
-                default:
-                    lock (s_lock)
-                    {
-                        return s_lastRead;
-                    }
-            }
-        }
-
-        /// <summary>Records the light bar colour (each channel clamped to 0..255) for the port.</summary>
-        public static void SetLightBar(int port, int r, int g, int b)
-        {
             if (port < 0 || port >= PortCount)
             {
-                return;
+                return new DS4PadState();
             }
-            lock (s_lock)
-            {
-                s_lightBars[port] = new DS4LightBar(ClampByte(r), ClampByte(g), ClampByte(b));
-            }
+            return s_states[port];
+        }
+
+        /// <summary>A text about the stand-in (there is no native library to link, initialise or read).</summary>
+        public static string GetLastResult(LastCall call)
+        {
+            return "stand-in: no native library";
+        }
+
+        /// <summary>No light bar to light.</summary>
+        public static void SetLightBar(int port, int r, int g, int b)
+        {
         }
 
         /// <summary>Records the motor speeds (clamped to 0..1) for the port.</summary>
@@ -239,12 +196,9 @@ namespace DS4InputManaged
             {
                 return;
             }
-            lock (s_lock)
-            {
-                s_vibrations[port] = new DS4Vibration(
-                    DS4PadThumbSticks.StickValue.Clamp(leftMotor, 0f, 1f),
-                    DS4PadThumbSticks.StickValue.Clamp(rightMotor, 0f, 1f));
-            }
+            s_vibrations[port] = new DS4Vibration(
+                DS4PadThumbSticks.StickValue.Clamp(leftMotor, 0f, 1f),
+                DS4PadThumbSticks.StickValue.Clamp(rightMotor, 0f, 1f));
         }
 
         // ---- For tests ----
@@ -252,66 +206,20 @@ namespace DS4InputManaged
         /// <summary>Puts a pad state on a port; GetState returns it from then on.</summary>
         public static void SetState(int port, DS4PadState state)
         {
-            if (port < 0 || port >= PortCount)
-            {
-                throw new System.ArgumentOutOfRangeException("port");
-            }
-            lock (s_lock)
-            {
-                s_states[port] = state;
-            }
-        }
-
-        /// <summary>Empties a port: the pad reads as disconnected again.</summary>
-        public static void Disconnect(int port)
-        {
-            SetState(port, new DS4PadState());
+            s_states[port] = state;
         }
 
         /// <summary>The last vibration set on the port (0, 0 if none).</summary>
         public static DS4Vibration GetVibration(int port)
         {
-            if (port < 0 || port >= PortCount)
-            {
-                return new DS4Vibration();
-            }
-            lock (s_lock)
-            {
-                return s_vibrations[port];
-            }
+            return s_vibrations[port];
         }
 
-        /// <summary>The last light bar colour set on the port (0, 0, 0 if none).</summary>
-        public static DS4LightBar GetLightBar(int port)
-        {
-            if (port < 0 || port >= PortCount)
-            {
-                return new DS4LightBar();
-            }
-            lock (s_lock)
-            {
-                return s_lightBars[port];
-            }
-        }
-
-        /// <summary>Disconnects every port and clears recorded vibrations and light bars.</summary>
+        /// <summary>Disconnects every port and clears the recorded vibrations.</summary>
         public static void ResetAll()
         {
-            lock (s_lock)
-            {
-                for (int i = 0; i < PortCount; i++)
-                {
-                    s_states[i] = new DS4PadState();
-                    s_vibrations[i] = new DS4Vibration();
-                    s_lightBars[i] = new DS4LightBar();
-                }
-                s_lastRead = "no read yet";
-            }
-        }
-
-        private static int ClampByte(int v)
-        {
-            return v < 0 ? 0 : (v > 255 ? 255 : v);
+            System.Array.Clear(s_states);
+            System.Array.Clear(s_vibrations);
         }
     }
 }

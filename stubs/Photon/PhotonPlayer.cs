@@ -1,9 +1,8 @@
 // Stand-in for Photon PUN's PhotonPlayer: a player in a room (this client's own player is
 // PhotonNetwork.player), with its actor ID, name and custom properties.
-using System;
 using ExitGames.Client.Photon;
 
-public class PhotonPlayer : IComparable<PhotonPlayer>, IComparable<int>, IEquatable<PhotonPlayer>, IEquatable<int>
+public class PhotonPlayer
 {
     private int actorID = -1;
     private string nameField = "";
@@ -11,9 +10,6 @@ public class PhotonPlayer : IComparable<PhotonPlayer>, IComparable<int>, IEquata
 
     /// <summary>True for the player of this client.</summary>
     public readonly bool isLocal;
-
-    /// <summary>Any object a game wants to tie to the player.</summary>
-    public object TagObject;
 
     public PhotonPlayer(bool isLocal, int actorID, string name)
     {
@@ -37,10 +33,6 @@ public class PhotonPlayer : IComparable<PhotonPlayer>, IComparable<int>, IEquata
         }
     }
 
-    public string NickName { get { return name; } set { name = value; } }
-
-    public string userId { get; internal set; }
-
     public bool isMasterClient
     {
         get
@@ -51,24 +43,10 @@ public class PhotonPlayer : IComparable<PhotonPlayer>, IComparable<int>, IEquata
         }
     }
 
-    public bool isInactive { get; internal set; }
-
     /// <summary>The live custom properties (string keys).</summary>
     public Hashtable customProperties
     {
         get { return customPropertiesField; }
-        internal set { customPropertiesField = value ?? new Hashtable(); }
-    }
-
-    /// <summary>The custom properties plus the name under key 255, as PUN reports them.</summary>
-    public Hashtable allProperties
-    {
-        get
-        {
-            Hashtable all = (Hashtable)customPropertiesField.Clone();
-            all[(byte)255] = name;
-            return all;
-        }
     }
 
     /// <summary>
@@ -89,33 +67,6 @@ public class PhotonPlayer : IComparable<PhotonPlayer>, IComparable<int>, IEquata
         return PunServer.FindPlayer(ID);
     }
 
-    public PhotonPlayer Get(int id) { return Find(id); }
-
-    public PhotonPlayer GetNext() { return GetNextFor(ID); }
-
-    public PhotonPlayer GetNextFor(PhotonPlayer currentPlayer)
-    {
-        return currentPlayer == null ? null : GetNextFor(currentPlayer.ID);
-    }
-
-    /// <summary>The player with the next higher actor ID in the room, wrapping to the lowest.</summary>
-    public PhotonPlayer GetNextFor(int currentPlayerId)
-    {
-        PhotonPlayer[] list = PhotonNetwork.playerList;
-        PhotonPlayer next = null, lowest = null;
-        foreach (PhotonPlayer p in list)
-        {
-            if (lowest == null || p.ID < lowest.ID) lowest = p;
-            if (p.ID > currentPlayerId && (next == null || p.ID < next.ID)) next = p;
-        }
-        return next ?? lowest;
-    }
-
-    public int CompareTo(PhotonPlayer other) { return other == null ? -1 : ID.CompareTo(other.ID); }
-    public int CompareTo(int other) { return ID.CompareTo(other); }
-    public bool Equals(PhotonPlayer other) { return other != null && other.ID == ID; }
-    public bool Equals(int other) { return ID == other; }
-
     /// <summary>Players are equal when their actor IDs are (as in PUN).</summary>
     public override bool Equals(object p)
     {
@@ -129,10 +80,5 @@ public class PhotonPlayer : IComparable<PhotonPlayer>, IComparable<int>, IEquata
     {
         if (string.IsNullOrEmpty(name)) return string.Format("#{0:00}{1}", ID, isMasterClient ? "(master)" : "");
         return string.Format("'{0}'{1}", name, isMasterClient ? "(master)" : "");
-    }
-
-    public string ToStringFull()
-    {
-        return string.Format("#{0:00} '{1}'{2} {3}", ID, name, isInactive ? " (inactive)" : "", customPropertiesField);
     }
 }

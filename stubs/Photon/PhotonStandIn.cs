@@ -30,9 +30,6 @@ public static class PhotonStandIn
     /// <summary>Server replies and events waiting for the next PUN frame (online mode).</summary>
     public static int PendingCount { get { return PunServer.PendingCount; } }
 
-    /// <summary>The rooms on the in-process server.</summary>
-    public static Room[] ServerRooms { get { return PunServer.serverRooms.ToArray(); } }
-
     /// <summary>A simulated player joins the current online room; OnPhotonPlayerConnected follows next frame.</summary>
     public static PhotonPlayer AddRemotePlayer(string name = null) { return PunServer.AddRemotePlayer(name); }
 

@@ -12,31 +12,11 @@ public class PhotonView : Photon.MonoBehaviour
     /// <summary>Actor ID of the owner; 0 for a scene object (then the master client acts as owner).</summary>
     public int ownerId;
 
-    public byte group;
-    public int prefix = -1;
-    public int instantiationId;
-    public object[] instantiationData;
-    public bool isRuntimeInstantiated;
-
     public ViewSynchronization synchronization;
     public OwnershipOption ownershipTransfer = OwnershipOption.Fixed;
-    public OnSerializeTransform onSerializeTransformOption = OnSerializeTransform.PositionAndRotation;
-    public OnSerializeRigidBody onSerializeRigidBodyOption = OnSerializeRigidBody.All;
 
     /// <summary>Components whose OnPhotonSerializeView is called when this view is synchronized.</summary>
     public List<Component> ObservedComponents = new List<Component>();
-
-    /// <summary>The first observed component (the older single-component form).</summary>
-    public Component observed
-    {
-        get { return ObservedComponents != null && ObservedComponents.Count > 0 ? ObservedComponents[0] : null; }
-        set
-        {
-            if (ObservedComponents == null) ObservedComponents = new List<Component>();
-            if (ObservedComponents.Count == 0) ObservedComponents.Add(value);
-            else ObservedComponents[0] = value;
-        }
-    }
 
     /// <summary>The network ID; setting it (re)registers the view under the new ID.</summary>
     public int viewID
@@ -53,11 +33,6 @@ public class PhotonView : Photon.MonoBehaviour
 
     internal void SetViewIdRaw(int id) { viewIdField = id; }
 
-    /// <summary>True for a view that belongs to the scene (not made by PhotonNetwork.Instantiate).</summary>
-    public bool isSceneView { get { return CreatorActorNr == 0; } }
-
-    public int CreatorActorNr { get { return viewIdField / PunServer.MaxViewIds; } }
-
     /// <summary>The owner: the player with ownerId; for a scene object the master client (offline: the local player).</summary>
     public PhotonPlayer owner
     {
@@ -67,8 +42,6 @@ public class PhotonView : Photon.MonoBehaviour
             return PhotonNetwork.masterClient;
         }
     }
-
-    public int OwnerActorNr { get { return ownerId; } }
 
     /// <summary>True when the owner is a player present in the room.</summary>
     public bool isOwnerActive
@@ -108,38 +81,7 @@ public class PhotonView : Photon.MonoBehaviour
 
     public void RPC(string methodName, PhotonTargets target, params object[] parameters)
     {
-        PunServer.RPC(this, methodName, target, null, parameters);
-    }
-
-    public void RPC(string methodName, PhotonPlayer targetPlayer, params object[] parameters)
-    {
-        if (targetPlayer == null)
-        {
-            Debug.LogError("PhotonView.RPC: the target player of \"" + methodName + "\" is null.");
-            return;
-        }
-        PunServer.RPC(this, methodName, PhotonTargets.All, targetPlayer, parameters);
-    }
-
-    public void RpcSecure(string methodName, PhotonTargets target, bool encrypt, params object[] parameters)
-    {
-        RPC(methodName, target, parameters);
-    }
-
-    public static PhotonView Get(Component component)
-    {
-        return component == null ? null : component.GetComponent<PhotonView>();
-    }
-
-    public static PhotonView Get(GameObject gameObj)
-    {
-        return gameObj == null ? null : gameObj.GetComponent<PhotonView>();
-    }
-
-    /// <summary>The live view with this ID, or null.</summary>
-    public static PhotonView Find(int viewID)
-    {
-        return PunServer.FindView(viewID);
+        PunServer.RPC(this, methodName, target, parameters);
     }
 
     /// <summary>A view without an ID (added at run time or in a scene) gets a fresh scene view ID.</summary>
@@ -155,6 +97,6 @@ public class PhotonView : Photon.MonoBehaviour
 
     public override string ToString()
     {
-        return string.Format("View ({3}){0} on {1} {2}", viewIdField, this != null ? gameObject.name : "GO==null", isSceneView ? "(scene)" : string.Empty, prefix);
+        return string.Format("View {0} on {1}", viewIdField, this != null ? gameObject.name : "GO==null");
     }
 }

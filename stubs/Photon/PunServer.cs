@@ -5,7 +5,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Reflection;
 using ExitGames.Client.Photon;
 using UnityEngine;
@@ -16,6 +15,7 @@ using Hashtable = ExitGames.Client.Photon.Hashtable;
 internal static class PunServer
 {
     internal const int MaxViewIds = PhotonNetwork.MAX_VIEW_IDS;
+    private const int SendRateOnSerialize = 10; // view updates per second, as PUN's default
 
     // ---- client state ----
     internal static bool offline;
@@ -41,7 +41,6 @@ internal static class PunServer
     private static bool suppressSceneIds;
     private static float lastSerializeTime = float.NegativeInfinity;
 
-    private static readonly Stopwatch clock = Stopwatch.StartNew();
     private static readonly object[] NoArgs = new object[0];
 
     #region reset and frames
@@ -68,17 +67,10 @@ internal static class PunServer
         roomListUpdatePending = false;
         loadingLevelAndPaused = false;
         lastSerializeTime = float.NegativeInfinity;
-        PhotonNetwork.autoJoinLobby = true;
-        PhotonNetwork.automaticallySyncScene = false;
-        PhotonNetwork.InstantiateInRoomOnly = true;
         PhotonNetwork.isMessageQueueRunning = true;
-        PhotonNetwork.sendRate = 20;
-        PhotonNetwork.sendRateOnSerialize = 10;
         PhotonNetwork.AuthValues = null;
         PhotonNetwork.Friends = null;
         PhotonNetwork.PhotonServerSettings = new ServerSettings();
-        PhotonNetwork.lobby = TypedLobby.Default;
-        PhotonNetwork.gameVersion = null;
         PhotonNetwork.autoCleanUpPlayerObjects = true;
     }
 
@@ -104,7 +96,7 @@ internal static class PunServer
         if (!offline && state == ClientState.Joined && currentRoom != null && currentRoom.players.Count > 1)
         {
             float now = Time.time;
-            float interval = 1f / Math.Max(1, PhotonNetwork.sendRateOnSerialize);
+            float interval = 1f / SendRateOnSerialize;
             if (now - lastSerializeTime >= interval || now < lastSerializeTime)
             {
                 lastSerializeTime = now;
@@ -139,12 +131,6 @@ internal static class PunServer
         {
             Debug.LogWarning("PUN stand-in: could not create the PhotonMono frame driver: " + e.Message);
         }
-    }
-
-    internal static double GetTime()
-    {
-        if (offline) return Time.time;
-        return clock.Elapsed.TotalSeconds;
     }
 
     #endregion
@@ -257,11 +243,6 @@ internal static class PunServer
         return false;
     }
 
-    internal static bool ReadyForOperations()
-    {
-        return state == ClientState.ConnectedToMaster || state == ClientState.JoinedLobby || state == ClientState.Joined;
-    }
-
     private static bool ReadyOnMaster()
     {
         return !offline && (state == ClientState.ConnectedToMaster || state == ClientState.JoinedLobby);
@@ -306,25 +287,18 @@ internal static class PunServer
             Callback("OnConnectedToMaster");
     }
 
-    internal static bool Connect(string gameVersion, CloudRegionCode region)
+    internal static bool Connect()
     {
         if (!offline && state != ClientState.Disconnected)
         {
             Debug.LogWarning("ConnectUsingSettings() failed. Can only connect while in state 'Disconnected'. Current state: " + state);
             return false;
         }
-        if (PhotonNetwork.PhotonServerSettings != null && PhotonNetwork.PhotonServerSettings.HostType == ServerSettings.HostingOption.OfflineMode)
-        {
-            SetOfflineMode(true);
-            return true;
-        }
         if (offline)
         {
             Debug.LogWarning("ConnectUsingSettings() disabled the offline mode. No longer offline.");
             SetOfflineMode(false);
         }
-        PhotonNetwork.gameVersion = gameVersion;
-        PhotonNetwork.CloudRegion = region;
         state = ClientState.ConnectingToMasterserver;
         Enqueue(delegate
         {
@@ -341,19 +315,10 @@ internal static class PunServer
         return true;
     }
 
-    /// <summary>On the master server: into the lobby (autoJoinLobby) or OnConnectedToMaster.</summary>
+    /// <summary>On the master server: into the lobby (PUN's autoJoinLobby).</summary>
     private static void ArrivedOnMaster()
     {
-        if (PhotonNetwork.autoJoinLobby)
-        {
-            EnterLobby();
-        }
-        else
-        {
-            state = ClientState.ConnectedToMaster;
-            inLobby = false;
-            Callback("OnConnectedToMaster");
-        }
+        EnterLobby();
     }
 
     private static void EnterLobby()
@@ -388,31 +353,6 @@ internal static class PunServer
         Enqueue(delegate { Callback("OnDisconnectedFromPhoton"); });
     }
 
-    internal static bool JoinLobby(TypedLobby typedLobby)
-    {
-        if (offline || !(state == ClientState.ConnectedToMaster || state == ClientState.JoinedLobby))
-            return false;
-        if (typedLobby != null) PhotonNetwork.lobby = typedLobby;
-        Enqueue(delegate
-        {
-            if (state == ClientState.ConnectedToMaster || state == ClientState.JoinedLobby) EnterLobby();
-        });
-        return true;
-    }
-
-    internal static bool LeaveLobby()
-    {
-        if (offline || !inLobby || state != ClientState.JoinedLobby) return false;
-        Enqueue(delegate
-        {
-            if (!inLobby || state != ClientState.JoinedLobby) return;
-            inLobby = false;
-            state = ClientState.ConnectedToMaster;
-            Callback("OnLeftLobby");
-        });
-        return true;
-    }
-
     #endregion
 
     #region rooms
@@ -432,8 +372,6 @@ internal static class PunServer
             if (r.visible) list.Add(r.ToListing());
         return list.ToArray();
     }
-
-    internal static int CountRooms() { return offline ? 0 : serverRooms.Count; }
 
     internal static int CountPlayersInRooms()
     {
@@ -460,8 +398,7 @@ internal static class PunServer
         return new object[] { (short)code, message };
     }
 
-    /// <summary>CreateRoom (joinIfExists false) or JoinOrCreateRoom (true).</summary>
-    internal static bool CreateRoom(string roomName, RoomOptions options, bool joinIfExists)
+    internal static bool CreateRoom(string roomName, RoomOptions options)
     {
         if (offline)
         {
@@ -478,11 +415,6 @@ internal static class PunServer
             Debug.LogError("CreateRoom failed. Client is not on Master Server or not yet ready to call operations. Wait for callback: OnJoinedLobby or OnConnectedToMaster.");
             return false;
         }
-        if (joinIfExists && string.IsNullOrEmpty(roomName))
-        {
-            Debug.LogError("JoinOrCreateRoom failed. A roomname is required. If you don't know one, how will you join?");
-            return false;
-        }
         ClientState before = state;
         bool wasInLobby = inLobby;
         Room room = new Room(roomName, options, false);
@@ -494,11 +426,6 @@ internal static class PunServer
             Room existing = FindServerRoom(name);
             if (existing != null)
             {
-                if (joinIfExists)
-                {
-                    TryJoin(existing, before, wasInLobby);
-                    return;
-                }
                 state = before;
                 inLobby = wasInLobby;
                 Callback("OnPhotonCreateRoomFailed", (object)CodeAndMsg(ErrorCode.GameIdAlreadyExists, "A game with the specified id already exist."));
@@ -560,46 +487,6 @@ internal static class PunServer
         JoinServerRoom(room, false);
     }
 
-    internal static bool JoinRandomRoom(Hashtable expectedProperties, byte expectedMaxPlayers)
-    {
-        if (offline)
-        {
-            if (currentRoom != null)
-            {
-                Debug.LogError("JoinRandomRoom failed. In offline mode you still have to leave a room to enter another.");
-                return false;
-            }
-            EnterOfflineRoom("offline room", null, true);
-            return true;
-        }
-        if (!ReadyOnMaster())
-        {
-            Debug.LogError("JoinRandomRoom failed. Client is not on Master Server or not yet ready to call operations. Wait for callback: OnJoinedLobby or OnConnectedToMaster.");
-            return false;
-        }
-        ClientState before = state;
-        bool wasInLobby = inLobby;
-        Hashtable expected = Room.StripToStringKeys(expectedProperties, false);
-        state = ClientState.Joining;
-        Enqueue(delegate
-        {
-            if (state != ClientState.Joining) return;
-            foreach (Room r in serverRooms)
-            {
-                if (!r.open || !r.visible) continue;
-                if (r.maxPlayers > 0 && r.players.Count >= r.maxPlayers) continue;
-                if (expectedMaxPlayers > 0 && r.maxPlayers != expectedMaxPlayers) continue;
-                if (!Matches(r.ToListing().customProperties, expected)) continue;
-                JoinServerRoom(r, false);
-                return;
-            }
-            state = before;
-            inLobby = wasInLobby;
-            Callback("OnPhotonRandomJoinFailed", (object)CodeAndMsg(ErrorCode.NoRandomMatchFound, "No match found"));
-        });
-        return true;
-    }
-
     private static void JoinServerRoom(Room room, bool created)
     {
         int actor = room.nextActorNr++;
@@ -654,10 +541,7 @@ internal static class PunServer
             state = ClientState.ConnectedToMaster;
             Callback("OnLeftRoom");
             // Back on the master server.
-            if (PhotonNetwork.autoJoinLobby)
-                Enqueue(delegate { if (state == ClientState.ConnectedToMaster) EnterLobby(); });
-            else
-                Enqueue(delegate { if (state == ClientState.ConnectedToMaster) Callback("OnConnectedToMaster"); });
+            Enqueue(delegate { if (state == ClientState.ConnectedToMaster) EnterLobby(); });
         });
         return true;
     }
@@ -885,9 +769,9 @@ internal static class PunServer
         }
     }
 
-    internal static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, byte group, object[] data, bool sceneObject)
+    internal static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation)
     {
-        if (!IsConnected() || (PhotonNetwork.InstantiateInRoomOnly && PhotonNetwork.room == null))
+        if (!IsConnected() || PhotonNetwork.room == null)
         {
             Debug.LogError("Failed to Instantiate prefab: " + prefabName + ". Client should be in a room. Current connectionStateDetailed: " + PhotonNetwork.connectionStateDetailed);
             return null;
@@ -898,7 +782,7 @@ internal static class PunServer
             Debug.LogError("Failed to Instantiate prefab: " + prefabName + ". Verify the Prefab is in a Resources folder (and not in a subfolder)");
             return null;
         }
-        int ownerId = sceneObject ? 0 : localPlayer.ID;
+        int ownerId = localPlayer.ID;
         if (ownerId < 0) ownerId = 0;
 
         // The prefab's views carry the new IDs while it is cloned, so the clone's Awake sees them.
@@ -937,20 +821,15 @@ internal static class PunServer
             finally { suppressSceneIds = false; }
         }
         while (ids.Count < goViews.Length) ids.Add(AllocateFreshId(ownerId, ids));
-        int instantiationId = ids[0];
         for (int i = 0; i < goViews.Length; i++)
         {
             PhotonView v = goViews[i];
             v.ownerId = ownerId;
-            v.group = group;
-            v.instantiationId = instantiationId;
-            v.instantiationData = data;
-            v.isRuntimeInstantiated = true;
             v.viewID = ids[i];
         }
         instantiated.Add(go);
 
-        PhotonMessageInfo info = new PhotonMessageInfo(localPlayer, PhotonNetwork.ServerTimestamp, goViews[0]);
+        PhotonMessageInfo info = new PhotonMessageInfo(localPlayer, goViews[0]);
         foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
             InvokeByName(mb, "OnPhotonInstantiate", new object[] { info });
         return go;
@@ -986,7 +865,7 @@ internal static class PunServer
 
     private static readonly Dictionary<Type, List<MethodInfo>> rpcMethodCache = new Dictionary<Type, List<MethodInfo>>();
 
-    internal static void RPC(PhotonView view, string methodName, PhotonTargets target, PhotonPlayer targetPlayer, object[] parameters)
+    internal static void RPC(PhotonView view, string methodName, PhotonTargets target, object[] parameters)
     {
         if (view == null)
         {
@@ -1003,10 +882,7 @@ internal static class PunServer
 
         if (offline)
         {
-            bool runHere = targetPlayer != null
-                ? (targetPlayer.isLocal || targetPlayer.ID == localPlayer.ID)
-                : (target != PhotonTargets.Others && target != PhotonTargets.OthersBuffered);
-            if (runHere) ExecuteRpc(view, methodName, args, localPlayer);
+            if (target != PhotonTargets.Others && target != PhotonTargets.OthersBuffered) ExecuteRpc(view, methodName, args, localPlayer);
             return;
         }
 
@@ -1017,28 +893,20 @@ internal static class PunServer
         }
 
         bool local = false, viaServer = false, goesOut = true;
-        if (targetPlayer != null)
+        switch (target)
         {
-            local = targetPlayer.isLocal || targetPlayer.ID == localPlayer.ID;
-            goesOut = !local;
-        }
-        else
-        {
-            switch (target)
-            {
-                case PhotonTargets.All:
-                case PhotonTargets.AllBuffered:
-                    local = true;
-                    break;
-                case PhotonTargets.MasterClient:
-                    local = PhotonNetwork.isMasterClient;
-                    goesOut = !local;
-                    break;
-                case PhotonTargets.AllViaServer:
-                case PhotonTargets.AllBufferedViaServer:
-                    viaServer = true;
-                    break;
-            }
+            case PhotonTargets.All:
+            case PhotonTargets.AllBuffered:
+                local = true;
+                break;
+            case PhotonTargets.MasterClient:
+                local = PhotonNetwork.isMasterClient;
+                goesOut = !local;
+                break;
+            case PhotonTargets.AllViaServer:
+            case PhotonTargets.AllBufferedViaServer:
+                viaServer = true;
+                break;
         }
 
         object[] echoed = null;
@@ -1075,7 +943,7 @@ internal static class PunServer
     internal static void ExecuteRpc(PhotonView view, string methodName, object[] args, PhotonPlayer sender)
     {
         if (view == null) return;
-        PhotonMessageInfo info = new PhotonMessageInfo(sender, PhotonNetwork.ServerTimestamp, view);
+        PhotonMessageInfo info = new PhotonMessageInfo(sender, view);
         int receivers = 0, mismatches = 0;
         foreach (MonoBehaviour mb in view.gameObject.GetComponents<MonoBehaviour>())
         {
@@ -1160,7 +1028,7 @@ internal static class PunServer
     internal static byte[] SerializeView(PhotonView view)
     {
         PhotonStream stream = new PhotonStream(true, null);
-        PhotonMessageInfo info = new PhotonMessageInfo(localPlayer, PhotonNetwork.ServerTimestamp, view);
+        PhotonMessageInfo info = new PhotonMessageInfo(localPlayer, view);
         CallObserved(view, stream, info);
         return Protocol.Serialize(stream.ToArray());
     }
@@ -1170,7 +1038,7 @@ internal static class PunServer
     {
         object[] values = (object[])Protocol.Deserialize(data);
         PhotonStream stream = new PhotonStream(false, values);
-        PhotonMessageInfo info = new PhotonMessageInfo(view.owner, PhotonNetwork.ServerTimestamp, view);
+        PhotonMessageInfo info = new PhotonMessageInfo(view.owner, view);
         CallObserved(view, stream, info);
     }
 
@@ -1192,14 +1060,8 @@ internal static class PunServer
 
     #region scenes
 
-    internal static void LoadLevel(string levelName, int levelNumber)
+    internal static void LoadLevel(string levelName)
     {
-        if (PhotonNetwork.automaticallySyncScene && !offline && PhotonNetwork.isMasterClient && PhotonNetwork.room != null)
-        {
-            Hashtable sceneProp = new Hashtable();
-            sceneProp["curScn"] = levelName != null ? (object)levelName : levelNumber;
-            PhotonNetwork.room.SetCustomProperties(sceneProp);
-        }
         if (!offline)
         {
             PhotonNetwork.isMessageQueueRunning = false;
@@ -1207,8 +1069,7 @@ internal static class PunServer
             loadLevelFrame = Time.frameCount;
             EnsureHandler();
         }
-        if (levelName != null) UnityEngine.SceneManagement.SceneManager.LoadScene(levelName);
-        else UnityEngine.SceneManagement.SceneManager.LoadScene(levelNumber);
+        UnityEngine.SceneManagement.SceneManager.LoadScene(levelName);
     }
 
     #endregion

@@ -27,16 +27,12 @@ public class RoomInfo
         customPropertiesField = lobbyProperties ?? new Hashtable();
     }
 
-    /// <summary>True when the lobby reported this room as gone.</summary>
-    public bool removedFromList { get; internal set; }
-
     public string name { get { return nameField; } }
     public bool open { get { return openField; } }
     public bool visible { get { return visibleField; } }
     public byte maxPlayers { get { return maxPlayersField; } }
     public virtual int playerCount { get { return playerCountField; } }
     public Hashtable customProperties { get { return customPropertiesField; } }
-    public bool isLocalClientInside { get { return ReferenceEquals(PhotonNetwork.room, this); } }
 
     public override string ToString()
     {
@@ -92,24 +88,9 @@ public class Room : RoomInfo
         }
     }
 
-    /// <summary>0 means no limit.</summary>
-    public new int maxPlayers
-    {
-        get { return maxPlayersField; }
-        set { maxPlayersField = (byte)value; PunServer.RoomListChanged(); }
-    }
-
     public override int playerCount { get { return players.Count; } }
 
     public bool autoCleanUp { get { return autoCleanUpField; } }
-
-    public int masterClientId { get { return masterClientIdField; } }
-
-    public string[] propertiesListedInLobby
-    {
-        get { return propertiesListedInLobbyField; }
-        private set { propertiesListedInLobbyField = value ?? new string[0]; }
-    }
 
     /// <summary>
     /// Merges propertiesToSet (string keys only; a null value removes the key) into the room's
@@ -120,12 +101,6 @@ public class Room : RoomInfo
     {
         if (propertiesToSet == null) return;
         PunServer.SetRoomProperties(this, propertiesToSet, expectedValues);
-    }
-
-    public void SetPropertiesListedInLobby(string[] propsListedInLobby)
-    {
-        propertiesListedInLobby = propsListedInLobby == null ? new string[0] : (string[])propsListedInLobby.Clone();
-        PunServer.RoomListChanged();
     }
 
     internal Hashtable LiveProperties { get { return customPropertiesField; } }
@@ -166,44 +141,17 @@ public class RoomOptions
     public bool CleanupCacheOnLeave { get { return cleanupCacheOnLeaveField; } set { cleanupCacheOnLeaveField = value; } }
     public Hashtable CustomRoomProperties;
     public string[] CustomRoomPropertiesForLobby = new string[0];
-    public string[] Plugins;
-    public bool PublishUserId;
 
     // The older lower-case names of the same settings.
     public bool isVisible { get { return isVisibleField; } set { isVisibleField = value; } }
     public bool isOpen { get { return isOpenField; } set { isOpenField = value; } }
     public byte maxPlayers { get { return MaxPlayers; } set { MaxPlayers = value; } }
-    public bool cleanupCacheOnLeave { get { return cleanupCacheOnLeaveField; } set { cleanupCacheOnLeaveField = value; } }
-    public Hashtable customRoomProperties { get { return CustomRoomProperties; } set { CustomRoomProperties = value; } }
-    public string[] customRoomPropertiesForLobby { get { return CustomRoomPropertiesForLobby; } set { CustomRoomPropertiesForLobby = value; } }
 }
 
-/// <summary>Stand-in for PUN's TypedLobby: a lobby by name and type; Default is the unnamed lobby.</summary>
+/// <summary>Stand-in for PUN's TypedLobby; Default is the unnamed lobby (the only one here).</summary>
 public class TypedLobby
 {
-    public string Name;
-    public LobbyType Type;
-
     public static readonly TypedLobby Default = new TypedLobby();
-
-    public TypedLobby()
-    {
-        Name = string.Empty;
-        Type = LobbyType.Default;
-    }
-
-    public TypedLobby(string name, LobbyType type)
-    {
-        Name = name;
-        Type = type;
-    }
-
-    public bool IsDefault { get { return Type == LobbyType.Default && string.IsNullOrEmpty(Name); } }
-
-    public override string ToString()
-    {
-        return string.Format("lobby '{0}'[{1}]", Name, Type);
-    }
 }
 
 /// <summary>Stand-in for PUN's FriendInfo: a result of PhotonNetwork.FindFriends.</summary>
@@ -212,12 +160,6 @@ public class FriendInfo
     public string Name { get; internal set; }
     public bool IsOnline { get; internal set; }
     public string Room { get; internal set; }
-    public bool IsInRoom { get { return IsOnline && !string.IsNullOrEmpty(Room); } }
-
-    public override string ToString()
-    {
-        return string.Format("{0}\t is: {1}", Name, !IsOnline ? "offline" : IsInRoom ? "playing" : "on master");
-    }
 }
 
 /// <summary>Stand-in for PUN's AuthenticationValues: what PhotonNetwork.AuthValues sends on connect.</summary>
@@ -227,13 +169,6 @@ public class AuthenticationValues
 
     public CustomAuthenticationType AuthType { get { return authType; } set { authType = value; } }
     public string AuthGetParameters { get; set; }
-    public object AuthPostData { get; private set; }
-    public string Token { get; set; }
-    public string UserId { get; set; }
-
-    public AuthenticationValues() { }
-
-    public AuthenticationValues(string userId) { UserId = userId; }
 
     /// <summary>Appends key=value (both URL-escaped) to AuthGetParameters.</summary>
     public virtual void AddAuthParameter(string key, string value)
@@ -242,34 +177,12 @@ public class AuthenticationValues
         AuthGetParameters = string.Format("{0}{1}{2}={3}", AuthGetParameters, ampersand,
             System.Uri.EscapeDataString(key ?? ""), System.Uri.EscapeDataString(value ?? ""));
     }
-
-    public virtual void SetAuthPostData(string stringData) { AuthPostData = string.IsNullOrEmpty(stringData) ? null : stringData; }
-    public virtual void SetAuthPostData(byte[] byteData) { AuthPostData = byteData; }
-
-    public override string ToString()
-    {
-        return string.Format("AuthenticationValues UserId: {0}, GetParameters: {1} Token available: {2}", UserId, AuthGetParameters, Token != null);
-    }
 }
 
 /// <summary>Stand-in for PUN's ServerSettings (PhotonNetwork.PhotonServerSettings).</summary>
 public class ServerSettings
 {
-    public enum HostingOption { NotSet = 0, PhotonCloud = 1, SelfHosted = 2, OfflineMode = 3, BestRegion = 4 }
-
-    public HostingOption HostType = HostingOption.PhotonCloud;
-    public string AppID = "";
-    public string ServerAddress = "";
-    public int ServerPort = 5055;
     public CloudRegionCode PreferredRegion = CloudRegionCode.eu;
-    public bool JoinLobby;
-    public bool EnableLobbyStatistics;
-    public PhotonLogLevel PunLogging = PhotonLogLevel.ErrorsOnly;
-
-    public override string ToString()
-    {
-        return "ServerSettings: " + HostType + " " + ServerAddress + " region " + PreferredRegion;
-    }
 }
 
 /// <summary>Stand-in for PUN's SceneManagerHelper: the active scene's name.</summary>
@@ -278,10 +191,5 @@ public class SceneManagerHelper
     public static string ActiveSceneName
     {
         get { return UnityEngine.SceneManagement.SceneManager.GetActiveScene().name; }
-    }
-
-    public static int ActiveSceneBuildIndex
-    {
-        get { return UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex; }
     }
 }

@@ -16,7 +16,7 @@ namespace UnityEngine
     {
         private static readonly Dictionary<Type, FieldInfo[]> s_allFields = new Dictionary<Type, FieldInfo[]>();
 
-        internal static Object Clone(Object original, bool place, Vector3 position, Quaternion rotation, Transform parent)
+        internal static Object Clone(Object original, bool place, Vector3 position, Quaternion rotation)
         {
             if (Object.IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject srcGo = original as GameObject;
@@ -45,17 +45,12 @@ namespace UnityEngine
                 root.m_name = srcGo.m_name + "(Clone)";
                 foreach (KeyValuePair<Component, Component> p in pairs) CopyFields(p.Key, p.Value, map);
                 Transform rt = root.m_transform;
-                if (parent != null && !parent.m_destroyed)
-                {
-                    rt.m_parent = parent;
-                    parent.m_children.Add(rt);
-                }
                 if (place)
                 {
                     rt.position = position;
                     rt.rotation = rotation;
                 }
-                else if (parent == null)
+                else
                 {
                     rt.m_localPosition = worldPos;
                     rt.m_localRotation = worldRot;
@@ -79,7 +74,6 @@ namespace UnityEngine
             GameObject go = new GameObject(src.m_name);
             go.tag = src.tag;
             go.layer = src.layer;
-            go.isStatic = src.isStatic;
             go.m_activeSelf = src.m_activeSelf;
             map[src] = go;
             map[src.m_transform] = go.m_transform;

@@ -1,4 +1,4 @@
-// Stand-in for Unity's audio types, state only (no sound is made): AudioSource, AudioClip, AudioListener.
+// Stand-in for Unity's audio types, state only (no sound is made): AudioSource and AudioClip.
 // A clip's length is 0 unless it was made with AudioClip.Create; a playing source that does not loop stops once
 // its clip's length has passed in real time (a clip of length 0 reports isPlaying only in the frame Play was called).
 using System;
@@ -8,7 +8,6 @@ namespace UnityEngine
     public sealed class AudioClip : Object
     {
         private int m_samples;
-        private int m_channels = 1;
         private int m_frequency = 44100;
 
         private AudioClip() { }
@@ -18,7 +17,6 @@ namespace UnityEngine
             AudioClip c = new AudioClip();
             c.name = name;
             c.m_samples = Math.Max(0, lengthSamples);
-            c.m_channels = Math.Max(1, channels);
             c.m_frequency = Math.Max(1, frequency);
             return c;
         }
@@ -26,13 +24,6 @@ namespace UnityEngine
         internal static AudioClip CreateBlank(string name) { return Create(name, 0, 1, 44100, false); }
 
         public float length { get { return (float)m_samples / m_frequency; } }
-        public int samples { get { return m_samples; } }
-        public int channels { get { return m_channels; } }
-        public int frequency { get { return m_frequency; } }
-        public bool LoadAudioData() { return true; }
-        public bool UnloadAudioData() { return true; }
-        public bool GetData(float[] data, int offsetSamples) { if (data != null) Array.Clear(data, 0, data.Length); return true; }
-        public bool SetData(float[] data, int offsetSamples) { return true; }
     }
 
     public sealed class AudioSource : Behaviour
@@ -48,18 +39,8 @@ namespace UnityEngine
         private float m_volume = 1f;
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
         public float panStereo { get { return m_pan; } set { m_pan = Mathf.Clamp(value, -1f, 1f); } }
         private float m_pan;
-        public bool playOnAwake { get; set; } = true;
-        public float spatialBlend { get; set; }
-        public int priority { get; set; } = 128;
-        public bool bypassEffects { get; set; }
-        public bool ignoreListenerPause { get; set; }
-        public bool ignoreListenerVolume { get; set; }
-        public float minDistance { get; set; } = 1f;
-        public float maxDistance { get; set; } = 500f;
-        public float dopplerLevel { get; set; } = 1f;
 
         private float Elapsed
         {
@@ -102,16 +83,6 @@ namespace UnityEngine
                 if (len <= 0f) return 0f;
                 return loop ? t % len : Math.Min(t, len);
             }
-            set
-            {
-                if (m_playing) m_startRealtime = (m_paused ? m_pausedAt : Time.realtimeSinceStartup) - value / Math.Max(Math.Abs(pitch), 0.0001f);
-            }
-        }
-
-        public int timeSamples
-        {
-            get { return clip == null ? 0 : (int)(time * clip.frequency); }
-            set { if (clip != null) time = (float)value / clip.frequency; }
         }
 
         public void Play()
@@ -121,10 +92,6 @@ namespace UnityEngine
             m_startRealtime = Time.realtimeSinceStartup;
             m_startFrame = Time.frameCount;
         }
-
-        public void Play(ulong delay) { Play(); }
-        public void PlayDelayed(float delay) { Play(); }
-        public void PlayScheduled(double time) { Play(); }
 
         public void PlayOneShot(AudioClip clip) { }
         public void PlayOneShot(AudioClip clip, float volumeScale) { }
@@ -153,16 +120,5 @@ namespace UnityEngine
                 m_startFrame = Time.frameCount;
             }
         }
-
-        public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { }
-        public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume) { }
-    }
-
-    public sealed class AudioListener : Behaviour
-    {
-        private static float s_volume = 1f;
-
-        public static float volume { get { return s_volume; } set { s_volume = Mathf.Clamp01(value); } }
-        public static bool pause { get; set; }
     }
 }

@@ -1,6 +1,5 @@
 // Stand-in for Unity's coroutine scheduler and its yield instructions (YieldInstruction, WaitForSeconds,
-// WaitForSecondsRealtime, WaitForEndOfFrame, WaitForFixedUpdate, WaitUntil, WaitWhile, CustomYieldInstruction,
-// Coroutine, AsyncOperation), and of MonoBehaviour.Invoke/InvokeRepeating.
+// WaitForEndOfFrame, Coroutine, AsyncOperation), and of MonoBehaviour.Invoke/InvokeRepeating.
 // A coroutine runs to its first yield when started; then, once a frame after Update: `null` or any other value
 // waits one frame, WaitForSeconds waits scaled time, WaitForEndOfFrame resumes after LateUpdate, a Coroutine or a
 // bare IEnumerator (started as a nested coroutine) waits until that one ends, an AsyncOperation until it is done.
@@ -21,55 +20,12 @@ namespace UnityEngine
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
 
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
-
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current { get { return null; } }
-        public bool MoveNext() { return keepWaiting; }
-        public virtual void Reset() { }
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        private readonly Func<bool> m_predicate;
-        public WaitUntil(Func<bool> predicate) { m_predicate = predicate; }
-        public override bool keepWaiting { get { return !m_predicate(); } }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> m_predicate;
-        public WaitWhile(Func<bool> predicate) { m_predicate = predicate; }
-        public override bool keepWaiting { get { return m_predicate(); } }
-    }
-
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        private readonly float m_until;
-        public WaitForSecondsRealtime(float time) { m_until = Time.realtimeSinceStartup + time; }
-        public override bool keepWaiting { get { return Time.realtimeSinceStartup < m_until; } }
-    }
-
     /// <summary>An operation that finishes later (scene loads, resource loads); yield it to wait until isDone.</summary>
     public class AsyncOperation : YieldInstruction
     {
-        private bool m_isDone;
-        private float m_progress;
+        public bool isDone { get; internal set; }
 
-        public bool isDone { get { return m_isDone; } internal set { m_isDone = value; if (value) m_progress = 1f; } }
-        public float progress { get { return m_progress; } internal set { m_progress = value; } }
-        public int priority { get; set; }
-        public bool allowSceneActivation { get; set; } = true;
-        public event Action<AsyncOperation> completed;
-
-        internal void Complete()
-        {
-            isDone = true;
-            Action<AsyncOperation> h = completed;
-            if (h != null) h(this);
-        }
+        internal void Complete() { isDone = true; }
     }
 
     public sealed class Coroutine : YieldInstruction
@@ -79,7 +35,7 @@ namespace UnityEngine
         internal string m_methodName;
         internal bool m_done;
 
-        internal const int WaitFrame = 0, WaitSeconds = 1, WaitEndOfFrame = 2, WaitChild = 3, WaitAsync = 4, WaitCustom = 5;
+        internal const int WaitFrame = 0, WaitSeconds = 1, WaitEndOfFrame = 2, WaitChild = 3, WaitAsync = 4;
         internal int m_waitKind;
         internal int m_waitFrame;
         internal float m_waitUntil;
@@ -151,14 +107,6 @@ namespace UnityEngine
             Coroutine child = y as Coroutine;
             if (child == null)
             {
-                CustomYieldInstruction cy = y as CustomYieldInstruction;
-                if (cy != null)
-                {
-                    c.m_waitKind = Coroutine.WaitCustom;
-                    c.m_waitObject = cy;
-                    if (!cy.keepWaiting) c.m_waitFrame = Time.frameCount - 1;
-                    return;
-                }
                 IEnumerator nested = y as IEnumerator;
                 if (nested != null) child = Start(owner, nested, null);
             }
@@ -196,13 +144,6 @@ namespace UnityEngine
                         case Coroutine.WaitEndOfFrame: resume = endOfFrame && frame > c.m_waitFrame; break;
                         case Coroutine.WaitChild: resume = !endOfFrame && ((Coroutine)c.m_waitObject).m_done && frame > c.m_waitFrame; break;
                         case Coroutine.WaitAsync: resume = !endOfFrame && ((AsyncOperation)c.m_waitObject).isDone && frame > c.m_waitFrame; break;
-                        case Coroutine.WaitCustom:
-                            if (!endOfFrame && frame > c.m_waitFrame)
-                            {
-                                try { resume = !((CustomYieldInstruction)c.m_waitObject).keepWaiting; }
-                                catch (Exception e) { Debug.LogException(e); resume = true; }
-                            }
-                            break;
                     }
                     if (resume) Step(c);
                 }
@@ -237,8 +178,6 @@ namespace UnityEngine
             for (int i = 0; i < s_running.Count; i++)
                 if (ReferenceEquals(s_running[i].m_owner, owner)) s_running[i].m_done = true;
         }
-
-        internal static int Count { get { int n = 0; foreach (Coroutine c in s_running) if (!c.m_done) n++; return n; } }
 
         internal static void Clear() { s_running.Clear(); s_inEndOfFrame = false; }
     }
@@ -285,7 +224,7 @@ namespace UnityEngine
                 if (Time.time < e.time) continue;
                 if (e.repeat > 0f) e.time += e.repeat; else e.cancelled = true;
                 object r;
-                if (!Messages.TryCall(e.owner, e.method, null, false, out r, false))
+                if (!Messages.TryCall(e.owner, e.method, null, false, out r))
                 {
                     Debug.LogError("Trying to Invoke method: " + e.owner.GetType().Name + "." + e.method + " couldn't be called.");
                     e.cancelled = true;

@@ -14,28 +14,12 @@ namespace UnityEngine
         private static readonly HashSet<KeyCode> s_nextFrameKeys = new HashSet<KeyCode>();
         private static float s_fixedAccumulator;
 
-        /// <summary>Where the engine's own lines go (scene loads, ...). Console by default.</summary>
-        public static Action<string> Output = Console.WriteLine;
-
         /// <summary>Raised by Reset after the engine state is cleared, so other stand-ins can clear theirs.</summary>
         public static event Action Resetting;
 
-        internal static void WriteLine(string line)
-        {
-            Action<string> o = Output;
-            if (o != null) o(line);
-        }
+        internal static void WriteLine(string line) { Console.WriteLine(line); }
 
         // ---- scene list ----
-
-        /// <summary>Adds a scene to the build's list (its index is its position in the list); each resident class
-        /// becomes a GameObject of its own holding that component.</summary>
-        public static int RegisterScene(string name, params Type[] residents)
-        {
-            List<Type[]> objects = new List<Type[]>();
-            if (residents != null) foreach (Type t in residents) objects.Add(new[] { t });
-            return RegisterSceneObjects(name, objects.ToArray());
-        }
 
         /// <summary>Adds a scene whose resident GameObjects each hold several components: one array of component
         /// classes per GameObject (named after its first class; a group holding Camera is the scene's main camera).</summary>
@@ -47,17 +31,6 @@ namespace UnityEngine
             return Scenes.s_list.Count - 1;
         }
 
-        public static void ClearScenes() { Scenes.s_list.Clear(); }
-
-        public static IList<string> SceneNames
-        {
-            get
-            {
-                List<string> names = new List<string>();
-                foreach (Scenes.Entry e in Scenes.s_list) names.Add(e.name);
-                return names;
-            }
-        }
 
         /// <summary>Loads a scene of the list right now, as the player loads its first scene (so without
         /// OnLevelWasLoaded, which Unity does not send for the first scene). False if the name is not in the list.</summary>
@@ -173,8 +146,6 @@ namespace UnityEngine
         /// <summary>True once Application.Quit has gone through (not cancelled).</summary>
         public static bool QuitRequested { get { return s_quitRequested; } }
 
-        public static int FrameCount { get { return Time.frameCount; } }
-
         public static string ActiveSceneName { get { return Application.loadedLevelName; } }
 
         /// <summary>Fills a component's empty serialized references as a scene load does, then activates the new objects.</summary>
@@ -184,26 +155,24 @@ namespace UnityEngine
         public static void MakeAsset(GameObject go)
         {
             if (Object.IsNull(go)) return;
-            List<GameObject> list = new List<GameObject>();
-            MarkAsset(go.transform, list);
+            MarkAsset(go.transform);
         }
 
-        private static void MarkAsset(Transform t, List<GameObject> list)
+        private static void MarkAsset(Transform t)
         {
             t.m_gameObject.m_isAsset = true;
-            foreach (Transform c in t.m_children) MarkAsset(c, list);
+            foreach (Transform c in t.m_children) MarkAsset(c);
         }
 
         /// <summary>Destroys every object and clears all engine state (time, input, coroutines, quit flag, loads).
-        /// The scene list stays unless clearScenes is true.</summary>
-        public static void Reset(bool clearScenes = false)
+        /// The scene list stays.</summary>
+        public static void Reset()
         {
             EngineCore.DestroyEverything();
             Coroutines.Clear();
             Invokes.Clear();
             Physics.Clear();
             Scenes.ResetState();
-            if (clearScenes) Scenes.s_list.Clear();
             Time.ResetAll();
             s_heldKeys.Clear();
             s_nextFrameKeys.Clear();

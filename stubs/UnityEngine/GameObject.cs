@@ -25,17 +25,11 @@ namespace UnityEngine
             EngineCore.RegisterGameObject(this);
         }
 
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            if (components != null) foreach (Type t in components) AddComponent(t);
-        }
-
         public Transform transform { get { return m_transform; } }
         public GameObject gameObject { get { return this; } }
 
         public string tag { get { return m_tag; } set { m_tag = value ?? "Untagged"; } }
         public int layer { get; set; }
-        public bool isStatic { get; set; }
 
         public bool CompareTag(string tag) { return m_tag == tag; }
 
@@ -55,9 +49,6 @@ namespace UnityEngine
                 return true;
             }
         }
-
-        [Obsolete("use activeSelf / SetActive")]
-        public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
 
         public void SetActive(bool value)
         {
@@ -87,29 +78,10 @@ namespace UnityEngine
             return null;
         }
 
-        public Component GetComponent(string type)
-        {
-            foreach (Component c in m_components) if (c.GetType().Name == type || c.GetType().FullName == type) return c;
-            return null;
-        }
-
         public T[] GetComponents<T>()
         {
             List<T> list = new List<T>();
             foreach (Component c in m_components) if (c is T t) list.Add(t);
-            return list.ToArray();
-        }
-
-        public void GetComponents<T>(List<T> results)
-        {
-            results.Clear();
-            foreach (Component c in m_components) if (c is T t) results.Add(t);
-        }
-
-        public Component[] GetComponents(Type type)
-        {
-            List<Component> list = new List<Component>();
-            foreach (Component c in m_components) if (type.IsInstanceOfType(c)) list.Add(c);
             return list.ToArray();
         }
 
@@ -120,8 +92,6 @@ namespace UnityEngine
             Component c = GetComponentInChildren(typeof(T), includeInactive);
             return c == null ? default(T) : (T)(object)c;
         }
-
-        public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
 
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
@@ -141,21 +111,6 @@ namespace UnityEngine
             return result;
         }
 
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
-        {
-            results.Clear();
-            results.AddRange(GetComponentsInChildren<T>(includeInactive));
-        }
-
-        public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
-
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive)
-        {
-            List<Component> list = new List<Component>();
-            EngineCore.CollectInChildren(this, type, includeInactive, list, false);
-            return list.ToArray();
-        }
-
         public T GetComponentInParent<T>()
         {
             Component c = GetComponentInParent(typeof(T));
@@ -173,18 +128,6 @@ namespace UnityEngine
             return null;
         }
 
-        public T[] GetComponentsInParent<T>() { return GetComponentsInParent<T>(false); }
-
-        public T[] GetComponentsInParent<T>(bool includeInactive)
-        {
-            List<T> list = new List<T>();
-            for (Transform t = m_transform; t != null; t = t.m_parent)
-            {
-                if (!includeInactive && !t.m_gameObject.activeInHierarchy) continue;
-                foreach (Component c in t.m_gameObject.m_components) if (c is T x) list.Add(x);
-            }
-            return list.ToArray();
-        }
 
         // ---- messages ----
 
@@ -225,15 +168,6 @@ namespace UnityEngine
             }
             foreach (GameObject go in EngineCore.LiveObjects())
                 if (go.m_name == name && go.activeInHierarchy) return go;
-            return null;
-        }
-
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            foreach (GameObject go in EngineCore.LiveObjects())
-                if (go.m_tag == tag && go.activeInHierarchy) return go;
             return null;
         }
 

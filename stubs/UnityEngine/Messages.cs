@@ -107,7 +107,7 @@ namespace UnityEngine
         }
 
         /// <summary>Calls a method by name on one object. False when no fitting method exists.</summary>
-        internal static bool TryCall(Object target, string name, object arg, bool hasArg, out object result, bool unused)
+        internal static bool TryCall(Object target, string name, object arg, bool hasArg, out object result)
         {
             result = null;
             if (Object.IsNull(target) || name == null) return false;
@@ -121,13 +121,13 @@ namespace UnityEngine
         /// <summary>Calls an engine message (Awake, Start, OnTriggerEnter, ...) if the object's class has it.</summary>
         internal static bool TryCallMessage(Object target, string name, object arg, bool hasArg, out object result)
         {
-            return TryCall(target, name, arg, hasArg, out result, false);
+            return TryCall(target, name, arg, hasArg, out result);
         }
 
         internal static object CallMessage(Object target, string name)
         {
             object r;
-            TryCall(target, name, null, false, out r, false);
+            TryCall(target, name, null, false, out r);
             return r;
         }
 
@@ -144,7 +144,7 @@ namespace UnityEngine
                 MonoBehaviour mb = c as MonoBehaviour;
                 if (ReferenceEquals(mb, null) || mb.m_destroyed) continue;
                 object r;
-                if (TryCall(mb, name, arg, hasArg, out r, false)) count++;
+                if (TryCall(mb, name, arg, hasArg, out r)) count++;
             }
             return count;
         }
@@ -183,7 +183,5 @@ namespace UnityEngine
             foreach (GameObject g in all) count += SendTo(g, name, arg, hasArg);
             NoReceiver(go, name, options, count);
         }
-
-        internal static void ClearCache() { }
     }
 }

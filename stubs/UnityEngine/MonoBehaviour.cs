@@ -1,4 +1,4 @@
-// Stand-in for Unity's MonoBehaviour (coroutines, Invoke/InvokeRepeating/CancelInvoke/IsInvoking, print) and
+// Stand-in for Unity's MonoBehaviour (coroutines, Invoke/InvokeRepeating/CancelInvoke/IsInvoking) and
 // ScriptableObject (CreateInstance). The engine calls their message methods (Awake, Start, Update, ...) by name;
 // see EngineCore.cs and Messages.cs.
 using System;
@@ -13,8 +13,6 @@ namespace UnityEngine
         internal bool m_started;
         internal bool m_onEnableSent;
 
-        public bool useGUILayout { get; set; } = true;
-
         // ---- coroutines ----
 
         public Coroutine StartCoroutine(IEnumerator routine)
@@ -23,12 +21,10 @@ namespace UnityEngine
             return Coroutines.Start(this, routine, null);
         }
 
-        public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-
-        public Coroutine StartCoroutine(string methodName, object value)
+        public Coroutine StartCoroutine(string methodName)
         {
             object result;
-            if (!Messages.TryCall(this, methodName, value, value != null, out result, true))
+            if (!Messages.TryCall(this, methodName, null, false, out result))
             {
                 Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
                 return null;
@@ -37,9 +33,6 @@ namespace UnityEngine
             if (e == null) return null;
             return Coroutines.Start(this, e, methodName);
         }
-
-        [Obsolete("use StartCoroutine")]
-        public Coroutine StartCoroutine_Auto(IEnumerator routine) { return StartCoroutine(routine); }
 
         public void StopCoroutine(Coroutine routine) { Coroutines.Stop(this, routine); }
         public void StopCoroutine(IEnumerator routine) { Coroutines.Stop(this, routine); }
@@ -54,23 +47,11 @@ namespace UnityEngine
         public void CancelInvoke(string methodName) { Invokes.Cancel(this, methodName); }
         public bool IsInvoking() { return Invokes.IsInvoking(this, null); }
         public bool IsInvoking(string methodName) { return Invokes.IsInvoking(this, methodName); }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class ScriptableObject : Object
     {
         public ScriptableObject() { }
-
-        public static ScriptableObject CreateInstance(string className)
-        {
-            foreach (System.Reflection.Assembly a in AppDomain.CurrentDomain.GetAssemblies())
-            {
-                Type t = a.GetType(className, false);
-                if (t != null && typeof(ScriptableObject).IsAssignableFrom(t)) return CreateInstance(t);
-            }
-            return null;
-        }
 
         public static ScriptableObject CreateInstance(Type type)
         {

@@ -72,15 +72,6 @@ namespace UnityEngine
         }
 
         public static void DestroyObject(Object obj) { Destroy(obj, 0f); }
-        public static void DestroyObject(Object obj, float t) { Destroy(obj, t); }
-
-        public static void DestroyImmediate(Object obj) { DestroyImmediate(obj, false); }
-
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
-        {
-            if (IsNull(obj)) return;
-            EngineCore.DestroyNow(obj);
-        }
 
         public static void DontDestroyOnLoad(Object target)
         {
@@ -98,43 +89,19 @@ namespace UnityEngine
 
         public static Object Instantiate(Object original)
         {
-            return Cloner.Clone(original, false, Vector3.zero, Quaternion.identity, null);
+            return Cloner.Clone(original, false, Vector3.zero, Quaternion.identity);
         }
 
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
         {
-            return Cloner.Clone(original, true, position, rotation, null);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-        {
-            return Cloner.Clone(original, true, position, rotation, parent);
-        }
-
-        public static Object Instantiate(Object original, Transform parent)
-        {
-            return Cloner.Clone(original, false, Vector3.zero, Quaternion.identity, parent);
+            return Cloner.Clone(original, true, position, rotation);
         }
 
         public static T Instantiate<T>(T original) where T : Object
         {
-            return (T)Cloner.Clone(original, false, Vector3.zero, Quaternion.identity, null);
+            return (T)Cloner.Clone(original, false, Vector3.zero, Quaternion.identity);
         }
 
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            return (T)Cloner.Clone(original, true, position, rotation, null);
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            return (T)Cloner.Clone(original, true, position, rotation, parent);
-        }
-
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
-        {
-            return (T)Cloner.Clone(original, false, Vector3.zero, Quaternion.identity, parent);
-        }
 
         // ---- find ----
 
@@ -171,8 +138,6 @@ namespace UnityEngine
     /// <summary>Stand-in for Unity's UnityException (thrown by engine calls used wrongly).</summary>
     public class UnityException : System.Exception
     {
-        public UnityException() { }
         public UnityException(string message) : base(message) { }
-        public UnityException(string message, System.Exception inner) : base(message, inner) { }
     }
 }

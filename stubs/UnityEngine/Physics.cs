@@ -1,7 +1,7 @@
 // Stand-in for Unity's 3D physics as the game uses it: Collider (enabled, isTrigger, bounds), BoxCollider (center,
 // size; world bounds from the transform), trigger events and Physics.Raycast against the same boxes.
-// Each frame, enabled colliders on active objects that start, keep or stop overlapping, at least one of them a
-// trigger, send OnTriggerEnter / OnTriggerStay / OnTriggerExit(Collider other) to the MonoBehaviours of both
+// Each frame, enabled colliders on active objects that start or stop overlapping, at least one of them a
+// trigger, send OnTriggerEnter / OnTriggerExit(Collider other) to the MonoBehaviours of both
 // objects. A pair whose collider is disabled, deactivated or destroyed is dropped without OnTriggerExit (as Unity
 // does). No rigidbodies, forces or layer matrix.
 using System;
@@ -15,10 +15,6 @@ namespace UnityEngine
 
         public bool enabled { get { return m_enabled; } set { m_enabled = value; } }
         public bool isTrigger { get; set; }
-        public Rigidbody attachedRigidbody { get { return ReferenceEquals(m_gameObject, null) ? null : m_gameObject.GetComponentInParent<Rigidbody>(); } }
-        public Material material { get; set; }
-        public Material sharedMaterial { get; set; }
-        public float contactOffset { get; set; } = 0.01f;
 
         /// <summary>The world-space box the collider covers.</summary>
         public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
@@ -27,25 +23,12 @@ namespace UnityEngine
         {
             get { return m_enabled && !m_destroyed && !ReferenceEquals(m_gameObject, null) && !m_gameObject.m_isAsset && m_gameObject.activeInHierarchy; }
         }
-
-        public Vector3 ClosestPointOnBounds(Vector3 position) { return bounds.ClosestPoint(position); }
-
-        public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
-        {
-            hitInfo = new RaycastHit();
-            float d;
-            Vector3 n;
-            if (!Physics.RayBox(ray.origin, ray.direction, bounds, maxDistance, out d, out n)) return false;
-            hitInfo = new RaycastHit(this, ray.origin + ray.direction * d, n, d);
-            return true;
-        }
     }
 
     public class BoxCollider : Collider
     {
         public Vector3 center { get; set; } = Vector3.zero;
         public Vector3 size { get; set; } = Vector3.one;
-        public Vector3 extents { get { return size * 0.5f; } set { size = value * 2f; } }
 
         public override Bounds bounds
         {
@@ -86,47 +69,26 @@ namespace UnityEngine
         }
 
         public Collider collider { get { return m_Collider; } }
-        public Vector3 point { get { return m_Point; } set { m_Point = value; } }
-        public Vector3 normal { get { return m_Normal; } set { m_Normal = value; } }
-        public float distance { get { return m_Distance; } set { m_Distance = value; } }
-        public Transform transform { get { return m_Collider == null ? null : m_Collider.transform; } }
-        public Rigidbody rigidbody { get { return m_Collider == null ? null : m_Collider.attachedRigidbody; } }
+        public Vector3 point { get { return m_Point; } }
+        public Vector3 normal { get { return m_Normal; } }
+        public float distance { get { return m_Distance; } }
     }
 
     public static class Physics
     {
-        public const int IgnoreRaycastLayer = 4;
-        public const int DefaultRaycastLayers = -5;
-        public const int AllLayers = -1;
-
-        public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
-        public static bool queriesHitTriggers { get; set; } = true;
-
         // ---- raycasts ----
 
-        public static bool Raycast(Ray ray) { RaycastHit h; return Raycast(ray.origin, ray.direction, out h, float.PositiveInfinity, DefaultRaycastLayers); }
-        public static bool Raycast(Ray ray, float maxDistance) { RaycastHit h; return Raycast(ray.origin, ray.direction, out h, maxDistance, DefaultRaycastLayers); }
-        public static bool Raycast(Ray ray, float maxDistance, int layerMask) { RaycastHit h; return Raycast(ray.origin, ray.direction, out h, maxDistance, layerMask); }
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray.origin, ray.direction, out hitInfo, float.PositiveInfinity, DefaultRaycastLayers); }
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { return Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, DefaultRaycastLayers); }
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask) { return Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask); }
-        public static bool Raycast(Vector3 origin, Vector3 direction) { RaycastHit h; return Raycast(origin, direction, out h, float.PositiveInfinity, DefaultRaycastLayers); }
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance) { RaycastHit h; return Raycast(origin, direction, out h, maxDistance, DefaultRaycastLayers); }
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask) { RaycastHit h; return Raycast(origin, direction, out h, maxDistance, layerMask); }
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo) { return Raycast(origin, direction, out hitInfo, float.PositiveInfinity, DefaultRaycastLayers); }
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance) { return Raycast(origin, direction, out hitInfo, maxDistance, DefaultRaycastLayers); }
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {
+            Vector3 origin = ray.origin;
             hitInfo = new RaycastHit();
-            Vector3 dir = direction.normalized;
+            Vector3 dir = ray.direction.normalized;
             if (dir == Vector3.zero) return false;
             bool any = false;
             float best = float.PositiveInfinity;
             foreach (Collider c in EngineCore.s_colliders.ToArray())
             {
                 if (!c.IsLive) continue;
-                if (c.isTrigger && !queriesHitTriggers) continue;
                 if ((layerMask & (1 << (c.m_gameObject.layer & 31))) == 0) continue;
                 float d;
                 Vector3 n;
@@ -136,20 +98,6 @@ namespace UnityEngine
                 hitInfo = new RaycastHit(c, origin + dir * d, n, d);
             }
             return any;
-        }
-
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-        {
-            List<RaycastHit> hits = new List<RaycastHit>();
-            Vector3 dir = ray.direction.normalized;
-            foreach (Collider c in EngineCore.s_colliders.ToArray())
-            {
-                if (!c.IsLive || (layerMask & (1 << (c.m_gameObject.layer & 31))) == 0) continue;
-                float d;
-                Vector3 n;
-                if (RayBox(ray.origin, dir, c.bounds, maxDistance, out d, out n)) hits.Add(new RaycastHit(c, ray.origin + dir * d, n, d));
-            }
-            return hits.ToArray();
         }
 
         /// <summary>Slab test of a ray against an axis-aligned box.</summary>
@@ -202,7 +150,7 @@ namespace UnityEngine
             return ((long)(uint)x << 32) | (uint)y;
         }
 
-        /// <summary>Finds the trigger overlaps of this frame and sends enter/stay/exit (called once a frame).</summary>
+        /// <summary>Finds the trigger overlaps of this frame and sends enter/exit (called once a frame).</summary>
         internal static void RunTriggers()
         {
             List<Collider> live = new List<Collider>();
@@ -249,8 +197,8 @@ namespace UnityEngine
             foreach (KeyValuePair<long, Pair> kv in now)
             {
                 Pair p = kv.Value;
-                if (!p.a.IsLive || !p.b.IsLive) continue;
-                Send(p.a, p.b, old.ContainsKey(kv.Key) ? "OnTriggerStay" : "OnTriggerEnter");
+                if (old.ContainsKey(kv.Key) || !p.a.IsLive || !p.b.IsLive) continue;
+                Send(p.a, p.b, "OnTriggerEnter");
             }
         }
 

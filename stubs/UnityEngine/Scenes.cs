@@ -19,17 +19,9 @@ namespace UnityEngine
 
         public static int loadedLevel { get { return Scenes.s_activeIndex; } }
         public static string loadedLevelName { get { return Scenes.NameOf(Scenes.s_activeIndex) ?? ""; } }
-        public static bool isLoadingLevel { get { return Scenes.HasPending; } }
-        public static int levelCount { get { return Scenes.s_list.Count; } }
 
         public static void LoadLevel(string name) { Scenes.Request(name, false); }
-        public static void LoadLevel(int index) { Scenes.Request(index, false); }
-        public static AsyncOperation LoadLevelAsync(string name) { return Scenes.Request(name, false); }
-        public static AsyncOperation LoadLevelAsync(int index) { return Scenes.Request(index, false); }
-        public static void LoadLevelAdditive(string name) { Scenes.Request(name, true); }
-        public static void LoadLevelAdditive(int index) { Scenes.Request(index, true); }
         public static AsyncOperation LoadLevelAdditiveAsync(string name) { return Scenes.Request(name, true); }
-        public static AsyncOperation LoadLevelAdditiveAsync(int index) { return Scenes.Request(index, true); }
 
         /// <summary>Sends OnApplicationQuit to every script; unless one of them calls CancelQuit, the host stops.</summary>
         public static void Quit()
@@ -71,8 +63,6 @@ namespace UnityEngine
         internal static readonly List<int> s_loaded = new List<int>();
         private static readonly List<Pending> s_pending = new List<Pending>();
 
-        internal static bool HasPending { get { return s_pending.Count > 0; } }
-
         internal static string NameOf(int index) { return index >= 0 && index < s_list.Count ? s_list[index].name : null; }
 
         internal static int IndexOf(string name)
@@ -101,7 +91,6 @@ namespace UnityEngine
             }
             if (!additive) s_pending.RemoveAll(p => !p.additive);
             Pending pd = new Pending { index = index, additive = additive, op = new AsyncOperation() };
-            pd.op.progress = 0.9f;
             s_pending.Add(pd);
             return pd.op;
         }
@@ -117,8 +106,6 @@ namespace UnityEngine
                 p.op.Complete();
             }
         }
-
-        internal static void ClearPending() { s_pending.Clear(); }
 
         internal static void LoadNow(int index, bool additive, bool sendLevelWasLoaded = true)
         {
@@ -219,12 +206,6 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode
-    {
-        Single = 0,
-        Additive = 1
-    }
-
     public struct Scene
     {
         private readonly int m_Index;
@@ -238,22 +219,11 @@ namespace UnityEngine.SceneManagement
 
         public string name { get { return m_Valid ? Scenes.NameOf(m_Index) : null; } }
         public int buildIndex { get { return m_Valid ? m_Index : -1; } }
-        public string path { get { return m_Valid ? "Assets/" + name + ".unity" : null; } }
-        public bool isLoaded { get { return m_Valid && Scenes.s_loaded.Contains(m_Index); } }
-        public int handle { get { return m_Valid ? m_Index + 1 : 0; } }
-        public bool IsValid() { return m_Valid; }
-
-        public static bool operator ==(Scene a, Scene b) { return a.buildIndex == b.buildIndex; }
-        public static bool operator !=(Scene a, Scene b) { return !(a == b); }
-        public override bool Equals(object other) { return other is Scene && (Scene)other == this; }
-        public override int GetHashCode() { return buildIndex; }
-        public override string ToString() { return name ?? "(invalid scene)"; }
     }
 
     public static class SceneManager
     {
         public static int sceneCount { get { return Math.Max(1, Scenes.s_loaded.Count); } }
-        public static int sceneCountInBuildSettings { get { return Scenes.s_list.Count; } }
 
         public static Scene GetActiveScene() { return new Scene(Scenes.s_activeIndex); }
 
@@ -267,17 +237,7 @@ namespace UnityEngine.SceneManagement
             return new Scene(Scenes.s_loaded[index]);
         }
 
-        public static Scene GetSceneByName(string name) { return new Scene(Scenes.s_loaded.Contains(Scenes.IndexOf(name)) ? Scenes.IndexOf(name) : -1); }
-        public static Scene GetSceneByBuildIndex(int buildIndex) { return new Scene(Scenes.s_loaded.Contains(buildIndex) ? buildIndex : -1); }
-
-        public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
-        public static void LoadScene(string sceneName, LoadSceneMode mode) { Scenes.Request(sceneName, mode == LoadSceneMode.Additive); }
-        public static void LoadScene(int sceneBuildIndex) { LoadScene(sceneBuildIndex, LoadSceneMode.Single); }
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) { Scenes.Request(sceneBuildIndex, mode == LoadSceneMode.Additive); }
-
-        public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) { return Scenes.Request(sceneName, mode == LoadSceneMode.Additive); }
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) { return LoadSceneAsync(sceneBuildIndex, LoadSceneMode.Single); }
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode) { return Scenes.Request(sceneBuildIndex, mode == LoadSceneMode.Additive); }
+        public static void LoadScene(string sceneName) { Scenes.Request(sceneName, false); }
+        public static void LoadScene(int sceneBuildIndex) { Scenes.Request(sceneBuildIndex, false); }
     }
 }

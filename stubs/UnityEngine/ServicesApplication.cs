@@ -37,31 +37,17 @@ namespace UnityEngine
 
         public static string dataPath { get { return EnsureFolder(Path.Combine(RunFolder, "Data")); } }
         public static string persistentDataPath { get { return EnsureFolder(Path.Combine(RunFolder, "persistent")); } }
-        public static string temporaryCachePath { get { return EnsureFolder(Path.Combine(RunFolder, "cache")); } }
-        public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets").Replace('\\', '/'); } }
 
         public static RuntimePlatform platform { get { return RuntimePlatform.WindowsPlayer; } }
         public static bool isEditor { get { return false; } }
         public static bool isMobilePlatform { get { return false; } }
-        public static bool isConsolePlatform { get { return false; } }
-        public static bool isPlaying { get { return true; } }
-        public static bool isFocused { get { return true; } }
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
-        public static bool runInBackground { get; set; }
         public static int targetFrameRate { get { return s_targetFrameRate; } set { s_targetFrameRate = value; } }
-        public static string version { get { return "1.0"; } }
-        public static string unityVersion { get { return "5.6.0f3"; } }
-        public static string productName { get { return "Game"; } }
-        public static string companyName { get { return "DefaultCompany"; } }
-        public static string identifier { get { return "com.DefaultCompany.Game"; } }
-        public static int backgroundLoadingPriority { get; set; }
 
         /// <summary>Set by CancelQuit (Unity ignores it in the player; the host may look at it).</summary>
         internal static bool QuitCancelled { get { return s_quitCancelled; } set { s_quitCancelled = value; } }
 
         public static void CancelQuit() { s_quitCancelled = true; }
-
-        public static void OpenURL(string url) { }
     }
 }

@@ -95,7 +95,6 @@ namespace UnityEngine
             }
         }
 
-        public static void SetInt(string key, int value) { Set(key, value); }
         public static void SetFloat(string key, float value) { Set(key, value); }
         public static void SetString(string key, string value) { Set(key, value ?? string.Empty); }
 
@@ -107,14 +106,6 @@ namespace UnityEngine
         public static string GetString(string key) { return GetString(key, string.Empty); }
 
         public static bool HasKey(string key) { return Get(key) != null; }
-
-        public static void DeleteKey(string key)
-        {
-            lock (s_lock)
-            {
-                if (key != null && Values.Remove(key)) Write();
-            }
-        }
 
         public static void DeleteAll()
         {

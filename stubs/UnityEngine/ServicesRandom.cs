@@ -100,9 +100,5 @@ namespace UnityEngine
             get { return Quaternion.Euler(Range(0f, 360f), Range(0f, 360f), Range(0f, 360f)); }
         }
 
-        public static Color ColorHSV()
-        {
-            return new Color(value, value, value, 1f);
-        }
     }
 }

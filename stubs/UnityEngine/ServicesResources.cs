@@ -232,9 +232,6 @@ namespace UnityEngine
 
         public static AsyncOperation UnloadUnusedAssets() { return new ResourceRequest(null); }
 
-        public static void UnloadAsset(Object assetToUnload) { }
-
-        public static T GetBuiltinResource<T>(string path) where T : Object { return Load<T>(path); }
     }
 
     /// <summary>Loading is immediate: the request is done when made.</summary>

@@ -14,9 +14,7 @@ namespace UnityEngine
 
         public static int width { get { return s_width; } }
         public static int height { get { return s_height; } }
-        public static float dpi { get { return 96f; } }
         public static bool fullScreen { get { return s_fullScreen; } set { s_fullScreen = value; } }
-        public static int sleepTimeout { get; set; }
 
         public static Resolution currentResolution
         {
@@ -55,7 +53,6 @@ namespace UnityEngine
     public static class Cursor
     {
         public static bool visible { get; set; } = true;
-        public static CursorLockMode lockState { get; set; }
     }
 
     public class GUIUtility
@@ -74,11 +71,7 @@ namespace UnityEngine
         private static int s_level = 0;
 
         public static int vSyncCount { get; set; } = 1;
-        public static int antiAliasing { get; set; }
         public static string[] names { get { return new string[] { "Default" }; } }
-        public static int GetQualityLevel() { return s_level; }
-        public static void SetQualityLevel(int index) { s_level = index; }
-        public static void SetQualityLevel(int index, bool applyExpensiveChanges) { s_level = index; }
     }
 
     public static class SystemInfo
@@ -105,12 +98,6 @@ namespace UnityEngine
         }
 
         public static string deviceName { get { return Environment.MachineName; } }
-        public static string deviceModel { get { return "PC"; } }
-        public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
-        public static int systemMemorySize { get { return 8192; } }
-        public static int processorCount { get { return Environment.ProcessorCount; } }
-        public static string graphicsDeviceName { get { return "Null Device"; } }
-        public static int graphicsMemorySize { get { return 0; } }
     }
 
     public class Gizmos
@@ -124,7 +111,5 @@ namespace UnityEngine
         public static void DrawWireCube(Vector3 center, Vector3 size) { }
         public static void DrawSphere(Vector3 center, float radius) { }
         public static void DrawWireSphere(Vector3 center, float radius) { }
-        public static void DrawIcon(Vector3 center, string name) { }
-        public static void DrawIcon(Vector3 center, string name, bool allowScaling) { }
     }
 }

@@ -11,21 +11,15 @@ namespace UnityEngine
         private static readonly Stopwatch s_clock = Stopwatch.StartNew();
         private static float s_timeScale = 1f;
 
-        private static double s_time, s_unscaledTime, s_sinceLoad;
+        private static double s_time, s_sinceLoad;
 
         public static float time { get { return (float)s_time; } }
         public static float deltaTime { get; private set; } = FrameSeconds;
-        public static float unscaledTime { get { return (float)s_unscaledTime; } }
         public static float unscaledDeltaTime { get; private set; } = FrameSeconds;
         public static float timeSinceLevelLoad { get { return (float)s_sinceLoad; } }
-        public static float smoothDeltaTime { get { return deltaTime; } }
-        public static float fixedTime { get { return time; } }
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float maximumDeltaTime { get; set; } = 0.3333333f;
         public static int frameCount { get; private set; }
-        public static int renderedFrameCount { get { return frameCount; } }
         public static float realtimeSinceStartup { get { return (float)s_clock.Elapsed.TotalSeconds; } }
-        public static int captureFramerate { get; set; }
 
         public static float timeScale
         {
@@ -38,7 +32,6 @@ namespace UnityEngine
         {
             frameCount++;
             unscaledDeltaTime = FrameSeconds;
-            s_unscaledTime += 1.0 / 60.0;
             deltaTime = FrameSeconds * s_timeScale;
             s_time += (1.0 / 60.0) * s_timeScale;
             s_sinceLoad += (1.0 / 60.0) * s_timeScale;
@@ -50,14 +43,11 @@ namespace UnityEngine
         {
             s_time = 0.0;
             deltaTime = FrameSeconds;
-            s_unscaledTime = 0.0;
             unscaledDeltaTime = FrameSeconds;
             s_sinceLoad = 0.0;
             frameCount = 0;
             s_timeScale = 1f;
             fixedDeltaTime = 0.02f;
-            maximumDeltaTime = 0.3333333f;
-            captureFramerate = 0;
             s_clock.Restart();
         }
     }

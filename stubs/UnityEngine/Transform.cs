@@ -93,32 +93,6 @@ namespace UnityEngine
 
         public Transform FindChild(string name) { return Find(name); }
 
-        public bool IsChildOf(Transform p)
-        {
-            for (Transform t = this; t != null; t = t.m_parent) if (ReferenceEquals(t, p)) return true;
-            return false;
-        }
-
-        public void DetachChildren()
-        {
-            foreach (Transform c in new List<Transform>(m_children)) c.SetParent(null, true);
-        }
-
-        public int GetSiblingIndex() { return m_parent == null ? 0 : m_parent.m_children.IndexOf(this); }
-
-        public void SetSiblingIndex(int index)
-        {
-            if (m_parent == null) return;
-            List<Transform> list = m_parent.m_children;
-            list.Remove(this);
-            if (index < 0) index = 0;
-            if (index > list.Count) index = list.Count;
-            list.Insert(index, this);
-        }
-
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
-        public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-
         // ---- local values ----
 
         public Vector3 localPosition { get { return m_localPosition; } set { m_localPosition = value; } }
@@ -166,21 +140,6 @@ namespace UnityEngine
             get { return m_parent == null ? m_localScale : Vector3.Scale(m_parent.lossyScale, m_localScale); }
         }
 
-        public Vector3 right { get { return rotation * Vector3.right; } set { rotation = FromTo(Vector3.right, value); } }
-        public Vector3 up { get { return rotation * Vector3.up; } set { rotation = FromTo(Vector3.up, value); } }
-        public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = FromTo(Vector3.forward, value); } }
-
-        private static Quaternion FromTo(Vector3 from, Vector3 to)
-        {
-            Vector3 t = to.normalized;
-            Vector3 axis = Vector3.Cross(from, t);
-            float dot = Vector3.Dot(from, t);
-            if (axis.sqrMagnitude < 1e-12f)
-                return dot > 0f ? Quaternion.identity : Quaternion.AngleAxis(180f, Mathf.Abs(from.x) < 0.9f ? Vector3.right : Vector3.up);
-            float angle = Mathf.Acos(Mathf.Clamp(dot, -1f, 1f)) * Mathf.Rad2Deg;
-            return Quaternion.AngleAxis(angle, axis.normalized);
-        }
-
         // ---- conversions ----
 
         private Vector3 LocalToParent(Vector3 p)
@@ -203,20 +162,13 @@ namespace UnityEngine
             return m_parent == null ? r : m_parent.TransformPoint(r);
         }
 
-        public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
-
         public Vector3 InverseTransformPoint(Vector3 p)
         {
             Vector3 q = m_parent == null ? p : m_parent.InverseTransformPoint(p);
             return ParentToLocal(q);
         }
 
-        public Vector3 InverseTransformPoint(float x, float y, float z) { return InverseTransformPoint(new Vector3(x, y, z)); }
-
         public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-        public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-        public Vector3 TransformVector(Vector3 v) { return TransformPoint(v) - TransformPoint(Vector3.zero); }
-        public Vector3 InverseTransformVector(Vector3 v) { return InverseTransformPoint(v) - InverseTransformPoint(Vector3.zero); }
 
         // ---- movement ----
 
@@ -228,35 +180,6 @@ namespace UnityEngine
             else position = position + TransformDirection(translation);
         }
 
-        public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z), Space.Self); }
-        public void Translate(float x, float y, float z, Space relativeTo) { Translate(new Vector3(x, y, z), relativeTo); }
-        public void Translate(Vector3 translation, Transform relativeTo)
-        {
-            if (relativeTo == null) Translate(translation, Space.World);
-            else position = position + relativeTo.TransformDirection(translation);
-        }
-
-        public void Rotate(Vector3 eulerAngles) { Rotate(eulerAngles, Space.Self); }
-
-        public void Rotate(Vector3 eulerAngles, Space relativeTo)
-        {
-            Quaternion q = Quaternion.Euler(eulerAngles);
-            if (relativeTo == Space.Self) m_localRotation = m_localRotation * q;
-            else rotation = q * rotation;
-        }
-
-        public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z), Space.Self); }
-        public void Rotate(float x, float y, float z, Space relativeTo) { Rotate(new Vector3(x, y, z), relativeTo); }
-        public void Rotate(Vector3 axis, float angle) { Rotate(axis, angle, Space.Self); }
-
-        public void Rotate(Vector3 axis, float angle, Space relativeTo)
-        {
-            Quaternion q = Quaternion.AngleAxis(angle, axis);
-            if (relativeTo == Space.Self) m_localRotation = m_localRotation * q;
-            else rotation = q * rotation;
-        }
-
-        public void LookAt(Vector3 worldPosition) { forward = worldPosition - position; }
-        public void LookAt(Transform target) { if (target != null) LookAt(target.position); }
+        public void Rotate(Vector3 eulerAngles) { m_localRotation = m_localRotation * Quaternion.Euler(eulerAngles); }
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for Unity's small value types and enums: RuntimePlatform, SystemLanguage, NetworkReachability, Space,
-// FilterMode, TextureWrapMode, TextureFormat, CursorLockMode, FullScreenMode, Resolution and LayerMask.
+// Resolution and LayerMask.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -97,44 +97,6 @@ namespace UnityEngine
         Self = 1
     }
 
-    public enum FilterMode
-    {
-        Point = 0,
-        Bilinear = 1,
-        Trilinear = 2
-    }
-
-    public enum TextureWrapMode
-    {
-        Repeat = 0,
-        Clamp = 1
-    }
-
-    public enum TextureFormat
-    {
-        Alpha8 = 1,
-        ARGB4444 = 2,
-        RGB24 = 3,
-        RGBA32 = 4,
-        ARGB32 = 5,
-        RGB565 = 7
-    }
-
-    public enum CursorLockMode
-    {
-        None = 0,
-        Locked = 1,
-        Confined = 2
-    }
-
-    public enum FullScreenMode
-    {
-        ExclusiveFullScreen = 0,
-        FullScreenWindow = 1,
-        MaximizedWindow = 2,
-        Windowed = 3
-    }
-
     public struct Resolution
     {
         private int m_Width;
@@ -179,25 +141,5 @@ namespace UnityEngine
             }
         }
 
-        public static string LayerToName(int layer)
-        {
-            lock (s_layers)
-            {
-                foreach (KeyValuePair<string, int> kv in s_layers) if (kv.Value == layer) return kv.Key;
-            }
-            return string.Empty;
-        }
-
-        public static int GetMask(params string[] layerNames)
-        {
-            int mask = 0;
-            if (layerNames == null) return 0;
-            foreach (string n in layerNames)
-            {
-                int l = NameToLayer(n);
-                if (l != -1) mask |= 1 << l;
-            }
-            return mask;
-        }
     }
 }

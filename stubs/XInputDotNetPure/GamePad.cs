@@ -1,6 +1,6 @@
 // Stand-in for XInputDotNetPure (the XInput gamepad wrapper): a device with four pad slots.
 // Nothing is connected unless a test puts a state in a slot with GamePad.SetState; GetState then
-// returns that state (with the dead zone applied when one is passed). SetVibration records the
+// returns that state. SetVibration records the
 // motor speeds per slot; tests read them back with GamePad.GetVibration.
 namespace XInputDotNetPure
 {
@@ -17,18 +17,6 @@ namespace XInputDotNetPure
         Two,
         Three,
         Four
-    }
-
-    /// <summary>
-    /// How GetState(index, deadZone) filters the sticks. IndependentAxes zeroes each axis inside the
-    /// dead zone; Circular zeroes the stick when its length is inside the dead zone; None leaves the
-    /// values as they are. Outside the dead zone the rest of the range is rescaled to 0..1.
-    /// </summary>
-    public enum GamePadDeadZone
-    {
-        Circular,
-        IndependentAxes,
-        None
     }
 
     public struct GamePadButtons
@@ -138,7 +126,6 @@ namespace XInputDotNetPure
     public struct GamePadState
     {
         private readonly bool m_isConnected;
-        private readonly uint m_packetNumber;
         private readonly GamePadButtons m_buttons;
         private readonly GamePadDPad m_dPad;
         private readonly GamePadThumbSticks m_thumbSticks;
@@ -146,15 +133,8 @@ namespace XInputDotNetPure
 
         public GamePadState(bool isConnected, GamePadButtons buttons, GamePadDPad dPad,
             GamePadThumbSticks thumbSticks, GamePadTriggers triggers)
-            : this(isConnected, 0u, buttons, dPad, thumbSticks, triggers)
-        {
-        }
-
-        public GamePadState(bool isConnected, uint packetNumber, GamePadButtons buttons, GamePadDPad dPad,
-            GamePadThumbSticks thumbSticks, GamePadTriggers triggers)
         {
             m_isConnected = isConnected;
-            m_packetNumber = packetNumber;
             m_buttons = buttons;
             m_dPad = dPad;
             m_thumbSticks = thumbSticks;
@@ -162,7 +142,6 @@ namespace XInputDotNetPure
         }
 
         public bool IsConnected { get { return m_isConnected; } }
-        public uint PacketNumber { get { return m_packetNumber; } }
         public GamePadButtons Buttons { get { return m_buttons; } }
         public GamePadDPad DPad { get { return m_dPad; } }
         public GamePadThumbSticks ThumbSticks { get { return m_thumbSticks; } }
@@ -184,17 +163,12 @@ namespace XInputDotNetPure
 
     public static class GamePad
     {
-        public const int SlotCount = 4;
+        private const int SlotCount = 4;
 
-        // XInput's usual stick dead zones (7849 and 8689 of 32767).
-        public const float LeftStickDeadZone = 7849f / 32767f;
-        public const float RightStickDeadZone = 8689f / 32767f;
-
-        private static readonly object s_lock = new object();
         private static readonly GamePadState[] s_states = new GamePadState[SlotCount];
         private static readonly GamePadVibration[] s_vibrations = new GamePadVibration[SlotCount];
 
-        /// <summary>The state of a slot exactly as set (no dead zone). Disconnected unless a test set one.</summary>
+        /// <summary>The state of a slot as set. Disconnected unless a test set one.</summary>
         public static GamePadState GetState(PlayerIndex playerIndex)
         {
             int slot = (int)playerIndex;
@@ -202,24 +176,7 @@ namespace XInputDotNetPure
             {
                 return new GamePadState();
             }
-            lock (s_lock)
-            {
-                return s_states[slot];
-            }
-        }
-
-        /// <summary>The state of a slot with the given dead zone applied to both sticks.</summary>
-        public static GamePadState GetState(PlayerIndex playerIndex, GamePadDeadZone deadZone)
-        {
-            GamePadState raw = GetState(playerIndex);
-            if (deadZone == GamePadDeadZone.None)
-            {
-                return raw;
-            }
-            GamePadThumbSticks sticks = new GamePadThumbSticks(
-                ApplyDeadZone(raw.ThumbSticks.Left, LeftStickDeadZone, deadZone),
-                ApplyDeadZone(raw.ThumbSticks.Right, RightStickDeadZone, deadZone));
-            return new GamePadState(raw.IsConnected, raw.PacketNumber, raw.Buttons, raw.DPad, sticks, raw.Triggers);
+            return s_states[slot];
         }
 
         /// <summary>Records the motor speeds (clamped to 0..1) for the slot.</summary>
@@ -230,12 +187,9 @@ namespace XInputDotNetPure
             {
                 return;
             }
-            lock (s_lock)
-            {
-                s_vibrations[slot] = new GamePadVibration(
-                    GamePadThumbSticks.StickValue.Clamp(leftMotor, 0f, 1f),
-                    GamePadThumbSticks.StickValue.Clamp(rightMotor, 0f, 1f));
-            }
+            s_vibrations[slot] = new GamePadVibration(
+                GamePadThumbSticks.StickValue.Clamp(leftMotor, 0f, 1f),
+                GamePadThumbSticks.StickValue.Clamp(rightMotor, 0f, 1f));
         }
 
         // ---- For tests ----
@@ -243,78 +197,20 @@ namespace XInputDotNetPure
         /// <summary>Puts a pad state in a slot; GetState returns it from then on.</summary>
         public static void SetState(PlayerIndex playerIndex, GamePadState state)
         {
-            int slot = (int)playerIndex;
-            if (slot < 0 || slot >= SlotCount)
-            {
-                throw new System.ArgumentOutOfRangeException("playerIndex");
-            }
-            lock (s_lock)
-            {
-                s_states[slot] = state;
-            }
-        }
-
-        /// <summary>Empties a slot: the pad reads as disconnected again.</summary>
-        public static void Disconnect(PlayerIndex playerIndex)
-        {
-            SetState(playerIndex, new GamePadState());
+            s_states[(int)playerIndex] = state;
         }
 
         /// <summary>The last vibration set on the slot (0, 0 if none).</summary>
         public static GamePadVibration GetVibration(PlayerIndex playerIndex)
         {
-            int slot = (int)playerIndex;
-            if (slot < 0 || slot >= SlotCount)
-            {
-                return new GamePadVibration();
-            }
-            lock (s_lock)
-            {
-                return s_vibrations[slot];
-            }
+            return s_vibrations[(int)playerIndex];
         }
 
         /// <summary>Disconnects every slot and clears the recorded vibrations.</summary>
         public static void ResetAll()
         {
-            lock (s_lock)
-            {
-                for (int i = 0; i < SlotCount; i++)
-                {
-                    s_states[i] = new GamePadState();
-                    s_vibrations[i] = new GamePadVibration();
-                }
-            }
-        }
-
-        private static GamePadThumbSticks.StickValue ApplyDeadZone(GamePadThumbSticks.StickValue stick,
-            float zone, GamePadDeadZone mode)
-        {
-            if (mode == GamePadDeadZone.IndependentAxes)
-            {
-                return new GamePadThumbSticks.StickValue(Rescale(stick.X, zone), Rescale(stick.Y, zone));
-            }
-
-            // Circular
-            float length = (float)System.Math.Sqrt(stick.X * stick.X + stick.Y * stick.Y);
-            if (length <= zone)
-            {
-                return new GamePadThumbSticks.StickValue(0f, 0f);
-            }
-            float scaled = System.Math.Min(1f, (length - zone) / (1f - zone));
-            float factor = scaled / length;
-            return new GamePadThumbSticks.StickValue(stick.X * factor, stick.Y * factor);
-        }
-
-        private static float Rescale(float value, float zone)
-        {
-            float magnitude = System.Math.Abs(value);
-            if (magnitude <= zone)
-            {
-                return 0f;
-            }
-            float scaled = System.Math.Min(1f, (magnitude - zone) / (1f - zone));
-            return value < 0f ? -scaled : scaled;
+            System.Array.Clear(s_states);
+            System.Array.Clear(s_vibrations);
         }
     }
 }

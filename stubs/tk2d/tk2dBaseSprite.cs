@@ -1,8 +1,7 @@
 // Stand-in for 2D Toolkit's sprite components: tk2dBaseSprite (a sprite from a sprite collection:
-// collection + spriteId, color, scale, sorting order, flips, current definition and bounds) and its
+// collection + spriteId, color, scale, sorting order, current definition) and its
 // kinds tk2dSprite, tk2dSlicedSprite, tk2dTiledSprite (dimensions) and tk2dClippedSprite (ClipRect).
 // Nothing is drawn: the state is kept for the game and for the sprite animator.
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -23,32 +22,19 @@ public class tk2dBaseSprite : MonoBehaviour
 	[SerializeField]
 	protected int renderLayer;
 
-	/// <summary>Fired after the sprite (collection or id) has changed.</summary>
-	public event Action<tk2dBaseSprite> SpriteChanged;
-
 	private tk2dSpriteDefinition blankDefinition;
 	private HashSet<string> reportedMissing;
 
 	public tk2dSpriteCollectionData Collection
 	{
 		get { return collection; }
-		set
-		{
-			collection = value;
-			OnSpriteChanged();
-		}
+		set { collection = value; }
 	}
 
 	public int spriteId
 	{
 		get { return _spriteId; }
-		set
-		{
-			if (value == _spriteId)
-				return;
-			_spriteId = value;
-			OnSpriteChanged();
-		}
+		set { _spriteId = value; }
 	}
 
 	public Color color
@@ -67,26 +53,6 @@ public class tk2dBaseSprite : MonoBehaviour
 	{
 		get { return renderLayer; }
 		set { renderLayer = value; }
-	}
-
-	public bool FlipX
-	{
-		get { return _scale.x < 0f; }
-		set
-		{
-			float x = Mathf.Abs(_scale.x);
-			_scale = new Vector3(value ? -x : x, _scale.y, _scale.z);
-		}
-	}
-
-	public bool FlipY
-	{
-		get { return _scale.y < 0f; }
-		set
-		{
-			float y = Mathf.Abs(_scale.y);
-			_scale = new Vector3(_scale.x, value ? -y : y, _scale.z);
-		}
 	}
 
 	/// <summary>
@@ -110,11 +76,6 @@ public class tk2dBaseSprite : MonoBehaviour
 		return CurrentSprite;
 	}
 
-	public void SetSprite(int newSpriteId)
-	{
-		spriteId = newSpriteId;
-	}
-
 	/// <summary>Selects the sprite of that name in the current collection; an unknown name is reported once and changes nothing.</summary>
 	public bool SetSprite(string spriteName)
 	{
@@ -123,14 +84,11 @@ public class tk2dBaseSprite : MonoBehaviour
 
 	public void SetSprite(tk2dSpriteCollectionData newCollection, int newSpriteId)
 	{
-		bool changed = newCollection != collection || newSpriteId != _spriteId;
 		collection = newCollection;
 		_spriteId = newSpriteId;
-		if (changed)
-			OnSpriteChanged();
 	}
 
-	public bool SetSprite(tk2dSpriteCollectionData newCollection, string spriteName)
+	private bool SetSprite(tk2dSpriteCollectionData newCollection, string spriteName)
 	{
 		int id = newCollection == null ? -1 : newCollection.GetSpriteIdByName(spriteName);
 		if (id < 0)
@@ -144,68 +102,16 @@ public class tk2dBaseSprite : MonoBehaviour
 		SetSprite(newCollection, id);
 		return true;
 	}
-
-	/// <summary>Local bounds of the current sprite with the sprite's scale.</summary>
-	public Bounds GetBounds()
-	{
-		tk2dSpriteDefinition def = CurrentSprite;
-		Vector3 c = def.boundsCenter;
-		Vector3 s = def.untrimmedBoundsSize;
-		return new Bounds(new Vector3(c.x * _scale.x, c.y * _scale.y, c.z * _scale.z),
-			new Vector3(Mathf.Abs(s.x * _scale.x), Mathf.Abs(s.y * _scale.y), Mathf.Abs(s.z * _scale.z)));
-	}
-
-	public Bounds GetUntrimmedBounds()
-	{
-		return GetBounds();
-	}
-
-	/// <summary>Rebuilding the mesh: nothing to draw here.</summary>
-	public virtual void Build()
-	{
-	}
-
-	public void ForceBuild()
-	{
-		Build();
-	}
-
-	protected void OnSpriteChanged()
-	{
-		Build();
-		if (SpriteChanged != null)
-			SpriteChanged(this);
-	}
 }
 
 public class tk2dSprite : tk2dBaseSprite
 {
-	/// <summary>Adds a tk2dSprite showing the given sprite to a game object.</summary>
-	public static tk2dSprite AddComponent(GameObject go, tk2dSpriteCollectionData spriteCollection, int spriteId)
-	{
-		tk2dSprite sprite = go.AddComponent<tk2dSprite>();
-		sprite.SetSprite(spriteCollection, spriteId);
-		return sprite;
-	}
-
-	public static tk2dSprite AddComponent(GameObject go, tk2dSpriteCollectionData spriteCollection, string spriteName)
-	{
-		tk2dSprite sprite = go.AddComponent<tk2dSprite>();
-		sprite.SetSprite(spriteCollection, spriteName);
-		return sprite;
-	}
 }
 
 public class tk2dSlicedSprite : tk2dBaseSprite
 {
 	[SerializeField]
 	private Vector2 _dimensions = new Vector2(50f, 50f);
-
-	public float borderLeft = 0.2f;
-	public float borderRight = 0.2f;
-	public float borderTop = 0.2f;
-	public float borderBottom = 0.2f;
-	public bool BorderOnly;
 
 	/// <summary>Size of the sliced sprite in pixels.</summary>
 	public Vector2 dimensions
@@ -235,18 +141,6 @@ public class tk2dClippedSprite : tk2dBaseSprite
 
 	[SerializeField]
 	private Vector2 _clipTopRight = new Vector2(1f, 1f);
-
-	public Vector2 clipBottomLeft
-	{
-		get { return _clipBottomLeft; }
-		set { _clipBottomLeft = value; }
-	}
-
-	public Vector2 clipTopRight
-	{
-		get { return _clipTopRight; }
-		set { _clipTopRight = value; }
-	}
 
 	/// <summary>Visible part of the sprite in 0..1 units (x, y, width, height).</summary>
 	public Rect ClipRect

@@ -36,14 +36,6 @@ public class tk2dSpriteAnimationFrame
 		eventInt = source.eventInt;
 		eventFloat = source.eventFloat;
 	}
-
-	public void ClearTrigger()
-	{
-		triggerEvent = false;
-		eventInfo = "";
-		eventInt = 0;
-		eventFloat = 0f;
-	}
 }
 
 [Serializable]
@@ -126,9 +118,6 @@ public class tk2dSpriteAnimationClip
 
 	/// <summary>A clip with no name and no frames (a blank slot of a library).</summary>
 	public bool Empty => string.IsNullOrEmpty(name) || frames == null || frames.Length == 0;
-
-	/// <summary>True for the modes that keep running (Loop, LoopSection, PingPong, RandomLoop).</summary>
-	public bool IsLooping => wrapMode == WrapMode.Loop || wrapMode == WrapMode.LoopSection || wrapMode == WrapMode.PingPong || wrapMode == WrapMode.RandomLoop;
 }
 
 public class tk2dSpriteAnimation : MonoBehaviour
@@ -158,18 +147,5 @@ public class tk2dSpriteAnimation : MonoBehaviour
 			if (clips[i] != null && clips[i].name == name)
 				return i;
 		return -1;
-	}
-
-	public tk2dSpriteAnimationClip FirstValidClip
-	{
-		get
-		{
-			if (clips == null)
-				return null;
-			foreach (tk2dSpriteAnimationClip c in clips)
-				if (c != null && !c.Empty)
-					return c;
-			return null;
-		}
 	}
 }

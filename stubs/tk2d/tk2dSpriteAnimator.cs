@@ -64,13 +64,7 @@ public class tk2dSpriteAnimator : MonoBehaviour
 		set { library = value; }
 	}
 
-	public int DefaultClipId
-	{
-		get { return defaultClipId; }
-		set { defaultClipId = value; }
-	}
-
-	/// <summary>The library's clip at DefaultClipId, or null.</summary>
+	/// <summary>The library's clip at defaultClipId, or null.</summary>
 	public tk2dSpriteAnimationClip DefaultClip
 	{
 		get { return library != null ? library.GetClipById(defaultClipId) : null; }
@@ -156,16 +150,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
 		{
 			if (currentClip != null)
 				clipFps = value > 0f ? value : currentClip.fps;
-		}
-	}
-
-	/// <summary>Time into the current clip in seconds.</summary>
-	public float ClipTimeSeconds
-	{
-		get
-		{
-			float fps = clipFps > 0f ? clipFps : (currentClip != null ? currentClip.fps : 0f);
-			return fps > 0f ? clipTime / fps : 0f;
 		}
 	}
 
@@ -310,14 +294,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
 	{
 		playVersion++;
 		state &= ~State.Playing;
-	}
-
-	/// <summary>Stops and shows the first frame of the current clip.</summary>
-	public void StopAndResetFrame()
-	{
-		Stop();
-		if (currentClip != null)
-			SetFrame(0, false);
 	}
 
 	public void Pause()

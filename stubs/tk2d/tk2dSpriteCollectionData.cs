@@ -5,10 +5,6 @@ using UnityEngine;
 public class tk2dSpriteCollectionData : MonoBehaviour
 {
 	public tk2dSpriteDefinition[] spriteDefinitions = new tk2dSpriteDefinition[0];
-	public string spriteCollectionName = "";
-
-	/// <summary>Itself (tk2d collections may point at a loaded instance; here there is only one).</summary>
-	public tk2dSpriteCollectionData inst => this;
 
 	public int Count => spriteDefinitions == null ? 0 : spriteDefinitions.Length;
 
@@ -37,18 +33,5 @@ public class tk2dSpriteCollectionData : MonoBehaviour
 	public bool IsValidSpriteId(int id)
 	{
 		return spriteDefinitions != null && id >= 0 && id < spriteDefinitions.Length && spriteDefinitions[id] != null;
-	}
-
-	public tk2dSpriteDefinition FirstValidDefinition
-	{
-		get
-		{
-			if (spriteDefinitions == null)
-				return null;
-			foreach (tk2dSpriteDefinition d in spriteDefinitions)
-				if (d != null)
-					return d;
-			return null;
-		}
 	}
 }

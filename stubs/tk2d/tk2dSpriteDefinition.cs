@@ -43,8 +43,6 @@ public class tk2dSpriteColliderDefinition
 			return size;
 		}
 	}
-
-	public float Radius => type == Type.Circle ? radius : 0f;
 }
 
 [Serializable]
@@ -53,9 +51,6 @@ public class tk2dSpriteDefinition
 	public string name = "";
 	public int materialId;
 	public tk2dSpriteColliderDefinition[] customColliders = new tk2dSpriteColliderDefinition[0];
-	/// <summary>Size of the sprite's quad in local units (used for bounds).</summary>
-	public Vector3 untrimmedBoundsSize = Vector3.zero;
-	public Vector3 boundsCenter = Vector3.zero;
 
 	public tk2dSpriteDefinition()
 	{
@@ -64,18 +59,5 @@ public class tk2dSpriteDefinition
 	public tk2dSpriteDefinition(string name)
 	{
 		this.name = name;
-	}
-
-	public bool Valid => !string.IsNullOrEmpty(name);
-
-	/// <summary>The first custom collider with the given name, or null.</summary>
-	public tk2dSpriteColliderDefinition GetCustomCollider(string colliderName)
-	{
-		if (customColliders == null)
-			return null;
-		foreach (tk2dSpriteColliderDefinition c in customColliders)
-			if (c != null && c.name == colliderName)
-				return c;
-		return null;
 	}
 }

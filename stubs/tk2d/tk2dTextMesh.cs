@@ -1,6 +1,5 @@
-// Stand-in for 2D Toolkit's tk2dTextMesh: a text label (text, color, scale, maxChars, anchor)
-// whose changes take effect on Commit. Nothing is drawn; a bounds estimate is given from the
-// number of lines and characters.
+// Stand-in for 2D Toolkit's tk2dTextMesh: a text label (text, color, scale, anchor); Commit rebuilds
+// the mesh. Nothing is drawn; a bounds estimate is given from the number of lines and characters.
 using UnityEngine;
 
 public enum tk2dTextMeshAnchor
@@ -21,16 +20,11 @@ public class tk2dTextMesh : MonoBehaviour
 	[SerializeField]
 	private Vector3 _scale = new Vector3(1f, 1f, 1f);
 
-	[SerializeField]
-	private int _maxChars = 16;
-
 	/// <summary>Width and height of one character, in local units (for the bounds estimate).</summary>
 	public float characterWidth = 10f;
 	public float lineHeight = 16f;
 
 	public tk2dTextMeshAnchor anchor = tk2dTextMeshAnchor.LowerLeft;
-
-	private string committedText = "";
 
 	public string text
 	{
@@ -50,25 +44,9 @@ public class tk2dTextMesh : MonoBehaviour
 		set { _scale = value; }
 	}
 
-	public int maxChars
-	{
-		get { return _maxChars; }
-		set { _maxChars = value; }
-	}
-
-	/// <summary>The text as last committed (cut at maxChars when maxChars is above zero).</summary>
-	public string CommittedText => committedText;
-
-	/// <summary>Applies the pending changes (the text becomes what a rebuilt mesh would show).</summary>
+	/// <summary>Rebuilds the mesh: nothing to draw here.</summary>
 	public void Commit()
 	{
-		string t = _text ?? "";
-		committedText = (_maxChars > 0 && t.Length > _maxChars) ? t.Substring(0, _maxChars) : t;
-	}
-
-	public void ForceBuild()
-	{
-		Commit();
 	}
 
 	/// <summary>Estimated local bounds of a string: longest line × characterWidth by lines × lineHeight, scaled, placed by the anchor.</summary>

@@ -1,6 +1,5 @@
-// Stand-in for 2D Toolkit's tk2dUIItem: a pressable UI button. Down/Up/Click/Release are raised as
-// C# events (plain and with the item) and, when sendMessageTarget and the method names are set, as
-// messages to that object. There is no touch or mouse here: SimulateClick (or Press/Release from a
+// Stand-in for 2D Toolkit's tk2dUIItem: a pressable UI button. Down/Up/Click are raised as C# events
+// and, when sendMessageTarget and the method name are set, a click as a message to that object. There is no touch or mouse here: SimulateClick (or Press/Release from a
 // test) drives it. Also tk2dUITouch, the touch the item was last pressed with.
 using System;
 using UnityEngine;
@@ -10,35 +9,23 @@ public struct tk2dUITouch
 {
 	public int fingerId;
 	public Vector2 position;
-	public Vector2 deltaPosition;
-	public float deltaTime;
 
 	public tk2dUITouch(int fingerId, Vector2 position)
 	{
 		this.fingerId = fingerId;
 		this.position = position;
-		deltaPosition = Vector2.zero;
-		deltaTime = 0f;
 	}
 }
 
 public class tk2dUIItem : MonoBehaviour
 {
-	/// <summary>Object that gets the Send*MethodName messages (nothing is sent while null).</summary>
+	/// <summary>Object that gets the SendMessageOnClickMethodName message (nothing is sent while null).</summary>
 	public GameObject sendMessageTarget;
-	public string SendMessageOnDownMethodName = "";
-	public string SendMessageOnUpMethodName = "";
 	public string SendMessageOnClickMethodName = "";
-	public string SendMessageOnReleaseMethodName = "";
 
 	public event Action OnDown;
 	public event Action OnUp;
 	public event Action OnClick;
-	public event Action OnRelease;
-	public event Action<tk2dUIItem> OnDownUIItem;
-	public event Action<tk2dUIItem> OnUpUIItem;
-	public event Action<tk2dUIItem> OnClickUIItem;
-	public event Action<tk2dUIItem> OnReleaseUIItem;
 
 	private bool isPressed;
 	private tk2dUITouch touch;
@@ -68,12 +55,9 @@ public class tk2dUIItem : MonoBehaviour
 		isPressed = true;
 		if (OnDown != null)
 			OnDown();
-		if (OnDownUIItem != null)
-			OnDownUIItem(this);
-		Send(SendMessageOnDownMethodName);
 	}
 
-	/// <summary>Lets go: OnUp, then OnClick when the release is a click (still over the item), then OnRelease.</summary>
+	/// <summary>Lets go: OnUp, then OnClick when the release is a click (still over the item).</summary>
 	public void Release(bool click)
 	{
 		if (!isPressed)
@@ -81,22 +65,12 @@ public class tk2dUIItem : MonoBehaviour
 		isPressed = false;
 		if (OnUp != null)
 			OnUp();
-		if (OnUpUIItem != null)
-			OnUpUIItem(this);
-		Send(SendMessageOnUpMethodName);
 		if (click)
 		{
 			if (OnClick != null)
 				OnClick();
-			if (OnClickUIItem != null)
-				OnClickUIItem(this);
 			Send(SendMessageOnClickMethodName);
 		}
-		if (OnRelease != null)
-			OnRelease();
-		if (OnReleaseUIItem != null)
-			OnReleaseUIItem(this);
-		Send(SendMessageOnReleaseMethodName);
 	}
 
 	private void Send(string methodName)

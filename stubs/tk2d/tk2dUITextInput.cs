@@ -1,8 +1,6 @@
 // Stand-in for 2D Toolkit's tk2dUITextInput: a one-line text field (Text, focus, the label showing the
 // text and the label shown while it is empty). A click of its selection button (its own tk2dUIItem
-// when none is set) focuses it. There is no keyboard here: a test or the host sets Text (or calls
-// TypeCharacters/Backspace while focused).
-using System;
+// when none is set) focuses it. There is no keyboard here: a test or the host sets Text.
 using UnityEngine;
 
 public class tk2dUITextInput : MonoBehaviour
@@ -19,14 +17,6 @@ public class tk2dUITextInput : MonoBehaviour
 	public string emptyDisplayText = "";
 
 	public int maxCharacterLength = 30;
-
-	/// <summary>Shown in place of each character when set (password fields).</summary>
-	public string passwordChar = "";
-	public bool isPasswordField;
-
-	public event Action<tk2dUITextInput> OnTextChange;
-	public event Action<tk2dUITextInput> OnFocus;
-	public event Action<tk2dUITextInput> OnLoseFocus;
 
 	[SerializeField]
 	private string text = "";
@@ -46,8 +36,6 @@ public class tk2dUITextInput : MonoBehaviour
 				return;
 			text = v;
 			RefreshLabels();
-			if (OnTextChange != null)
-				OnTextChange(this);
 		}
 	}
 
@@ -96,48 +84,12 @@ public class tk2dUITextInput : MonoBehaviour
 		return go.AddComponent<tk2dTextMesh>();
 	}
 
-	public void SetFocus()
-	{
-		SetFocus(true);
-	}
-
 	public void SetFocus(bool focus)
 	{
 		if (focus == isFocus)
 			return;
 		isFocus = focus;
 		RefreshLabels();
-		if (focus)
-		{
-			if (OnFocus != null)
-				OnFocus(this);
-		}
-		else if (OnLoseFocus != null)
-			OnLoseFocus(this);
-	}
-
-	/// <summary>Typing while focused: appends the characters ('\b' erases one).</summary>
-	public void TypeCharacters(string characters)
-	{
-		if (!isFocus || string.IsNullOrEmpty(characters))
-			return;
-		string t = text;
-		foreach (char c in characters)
-		{
-			if (c == '\b')
-			{
-				if (t.Length > 0)
-					t = t.Substring(0, t.Length - 1);
-			}
-			else if (c != '\n' && c != '\r')
-				t += c;
-		}
-		Text = t;
-	}
-
-	public void Backspace()
-	{
-		TypeCharacters("\b");
 	}
 
 	private void RefreshLabels()
@@ -145,10 +97,7 @@ public class tk2dUITextInput : MonoBehaviour
 		bool empty = string.IsNullOrEmpty(text);
 		if (inputLabel != null)
 		{
-			string shown = text;
-			if (isPasswordField && !string.IsNullOrEmpty(passwordChar))
-				shown = new string(passwordChar[0], text.Length);
-			inputLabel.text = shown;
+			inputLabel.text = text;
 			inputLabel.Commit();
 		}
 		if (emptyDisplayLabel != null)

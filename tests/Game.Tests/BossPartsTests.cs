@@ -168,7 +168,8 @@ public class BossPartsTests
         var complex = ScriptableObject.CreateInstance<ActionComplexEvent>();
         Engine.Set(complex, "m_complexEventScript", start);
         complex.Run();
-        for (int i = 0; i < 200000 && complex.isRunning; i++) { Engine.Frames(1); complex.Run(); }
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        while (complex.isRunning && clock.ElapsedMilliseconds < 10000) { Engine.Frames(1); complex.Run(); }
         Assert.False(complex.isRunning);
         Assert.True(boss.gameObject.activeSelf);
         Assert.True(start.FrontGlassWall.activeSelf);

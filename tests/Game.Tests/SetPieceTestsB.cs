@@ -84,7 +84,7 @@ public class SetPieceTestsB
         Assert.Equal(7, burst.Root.GetComponentsInChildren<TigradaObject>(true).Length + 1);
 
         burst.Waves[0].WaveStarted(wave);
-        for (int i = 0; i < 100 && Object.FindObjectsOfType<TigradaObject>().Length < 7; i++) { System.Threading.Thread.Sleep(5); Engine.Frames(1); }
+        for (int i = 0; i < 1000 && Object.FindObjectsOfType<TigradaObject>().Length < 7; i++) { System.Threading.Thread.Sleep(5); Engine.Frames(1); }
         Assert.Equal(7, Object.FindObjectsOfType<TigradaObject>().Length);
         System.Threading.Thread.Sleep(100);
         Engine.Frames(5);

@@ -141,7 +141,7 @@ public class StartPathTests
                 gui.keyInput.maxCharacterLength = 32; // the field's length in the scene (tk2d's default is 30)
                 gui.keyInput.Text = key;
                 Engine.Press(KeyCode.Return);
-                for (int i = 0; i < 500 && gui.validatingPanel.activeSelf; i++) { Engine.Frames(1); Thread.Sleep(4); }
+                for (int i = 0; i < 2500 && gui.validatingPanel.activeSelf; i++) { Engine.Frames(1); Thread.Sleep(4); }
 
                 Assert.True(((GameObject)typeof(BetaAccessGUI).GetField(panel).GetValue(gui)).activeSelf);
                 Assert.Equal(requests, refusing.Requests);

@@ -30,14 +30,6 @@ namespace ExitGames.Client.Photon
             return new DictionaryEntryEnumerator(((IDictionary)this).GetEnumerator());
         }
 
-        public object Clone()
-        {
-            Hashtable copy = new Hashtable(Count);
-            foreach (KeyValuePair<object, object> pair in (Dictionary<object, object>)this)
-                copy.Add(pair.Key, pair.Value);
-            return copy;
-        }
-
         public override string ToString()
         {
             StringBuilder sb = new StringBuilder("{");
@@ -62,8 +54,6 @@ namespace ExitGames.Client.Photon
 
         public DictionaryEntry Current { get { return (DictionaryEntry)inner.Current; } }
         object IEnumerator.Current { get { return inner.Current; } }
-        public object Key { get { return inner.Key; } }
-        public object Value { get { return inner.Value; } }
         public bool MoveNext() { return inner.MoveNext(); }
         public void Reset() { inner.Reset(); }
         public void Dispose() { }

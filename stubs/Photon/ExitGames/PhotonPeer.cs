@@ -6,8 +6,6 @@ using System.Collections.Generic;
 
 namespace ExitGames.Client.Photon
 {
-    public delegate byte[] SerializeMethod(object customObject);
-    public delegate object DeserializeMethod(byte[] serializedCustomObject);
     public delegate short SerializeStreamMethod(StreamBuffer outStream, object customObject);
     public delegate object DeserializeStreamMethod(StreamBuffer inStream, short length);
 
@@ -16,15 +14,8 @@ namespace ExitGames.Client.Photon
     {
         public readonly byte Code;
         public readonly Type Type;
-        public readonly SerializeMethod SerializeFunction;
-        public readonly DeserializeMethod DeserializeFunction;
         public readonly SerializeStreamMethod SerializeStreamFunction;
         public readonly DeserializeStreamMethod DeserializeStreamFunction;
-
-        public CustomType(Type type, byte code, SerializeMethod serializeFunction, DeserializeMethod deserializeFunction)
-        {
-            Type = type; Code = code; SerializeFunction = serializeFunction; DeserializeFunction = deserializeFunction;
-        }
 
         public CustomType(Type type, byte code, SerializeStreamMethod serializeFunction, DeserializeStreamMethod deserializeFunction)
         {
@@ -36,20 +27,10 @@ namespace ExitGames.Client.Photon
     {
         internal static readonly Dictionary<Type, CustomType> TypeDict = new Dictionary<Type, CustomType>();
         internal static readonly Dictionary<byte, CustomType> CodeDict = new Dictionary<byte, CustomType>();
-        private static readonly object registryLock = new object();
         private static bool builtInsRegistered;
 
-        /// <summary>
-        /// Registers a type with byte[] based methods. False when the type or the code is taken
-        /// already (the first registration stays).
-        /// </summary>
-        public static bool RegisterType(Type customType, byte code, SerializeMethod serializeMethod, DeserializeMethod constructor)
-        {
-            if (customType == null || serializeMethod == null || constructor == null) return false;
-            return Add(new CustomType(customType, code, serializeMethod, constructor));
-        }
-
-        /// <summary>Registers a type with StreamBuffer based methods. False when type or code is taken.</summary>
+        /// <summary>Registers a type with StreamBuffer based methods. False when the type or the code is
+        /// taken already (the first registration stays).</summary>
         public static bool RegisterType(Type customType, byte code, SerializeStreamMethod serializeMethod, DeserializeStreamMethod constructor)
         {
             if (customType == null || serializeMethod == null || constructor == null) return false;
@@ -59,13 +40,10 @@ namespace ExitGames.Client.Photon
         private static bool Add(CustomType entry)
         {
             EnsureBuiltIns();
-            lock (registryLock)
-            {
-                if (TypeDict.ContainsKey(entry.Type) || CodeDict.ContainsKey(entry.Code)) return false;
-                TypeDict.Add(entry.Type, entry);
-                CodeDict.Add(entry.Code, entry);
-                return true;
-            }
+            if (TypeDict.ContainsKey(entry.Type) || CodeDict.ContainsKey(entry.Code)) return false;
+            TypeDict.Add(entry.Type, entry);
+            CodeDict.Add(entry.Code, entry);
+            return true;
         }
 
         /// <summary>The entry for a type or a code, or null. Registers PUN's own types on first use.</summary>
@@ -73,14 +51,14 @@ namespace ExitGames.Client.Photon
         {
             EnsureBuiltIns();
             CustomType entry;
-            lock (registryLock) { return TypeDict.TryGetValue(type, out entry) ? entry : null; }
+            return TypeDict.TryGetValue(type, out entry) ? entry : null;
         }
 
         internal static CustomType Find(byte code)
         {
             EnsureBuiltIns();
             CustomType entry;
-            lock (registryLock) { return CodeDict.TryGetValue(code, out entry) ? entry : null; }
+            return CodeDict.TryGetValue(code, out entry) ? entry : null;
         }
 
         private static void EnsureBuiltIns()

@@ -413,17 +413,9 @@ namespace ExitGames.Client.Photon
 
         private static void WriteCustomBody(StreamBuffer stream, CustomType custom, object value)
         {
-            byte[] body;
-            if (custom.SerializeStreamFunction != null)
-            {
-                StreamBuffer tmp = new StreamBuffer(64);
-                custom.SerializeStreamFunction(tmp, value);
-                body = tmp.ToArray();
-            }
-            else
-            {
-                body = custom.SerializeFunction(value) ?? new byte[0];
-            }
+            StreamBuffer tmp = new StreamBuffer(64);
+            custom.SerializeStreamFunction(tmp, value);
+            byte[] body = tmp.ToArray();
             if (body.Length > short.MaxValue) throw new NotSupportedException("Custom type data longer than 32767 bytes.");
             WriteShort(stream, (short)body.Length);
             stream.Write(body, 0, body.Length);
@@ -433,9 +425,7 @@ namespace ExitGames.Client.Photon
         {
             short length = ReadShort(stream);
             byte[] body = ReadBytes(stream, length);
-            if (custom.DeserializeStreamFunction != null)
-                return custom.DeserializeStreamFunction(new StreamBuffer(body), length);
-            return custom.DeserializeFunction(body);
+            return custom.DeserializeStreamFunction(new StreamBuffer(body), length);
         }
 
         private static void WriteShort(StreamBuffer stream, short value)

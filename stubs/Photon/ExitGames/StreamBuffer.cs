@@ -10,7 +10,7 @@ namespace ExitGames.Client.Photon
         private int pos;
         private int len;
 
-        public StreamBuffer(int size = 0)
+        public StreamBuffer(int size)
         {
             buf = new byte[Math.Max(size, 0)];
         }
@@ -22,59 +22,12 @@ namespace ExitGames.Client.Photon
             len = buf.Length;
         }
 
-        public bool CanRead { get { return true; } }
-        public bool CanSeek { get { return true; } }
-        public bool CanWrite { get { return true; } }
-        public int Length { get { return len; } }
-        public int Capacity { get { return buf.Length; } }
-        /// <summary>Bytes left from Position to Length.</summary>
-        public int Available { get { return Math.Max(0, len - pos); } }
-
-        public int Position
-        {
-            get { return pos; }
-            set
-            {
-                if (value < 0) throw new ArgumentOutOfRangeException("value");
-                pos = value;
-                if (pos > len) { EnsureCapacity(pos); len = pos; }
-            }
-        }
-
-        public byte[] GetBuffer() { return buf; }
-
         public byte[] ToArray()
         {
             byte[] result = new byte[len];
             Buffer.BlockCopy(buf, 0, result, 0, len);
             return result;
         }
-
-        public byte[] ToArrayFromPos()
-        {
-            int count = Available;
-            byte[] result = new byte[count];
-            if (count > 0) Buffer.BlockCopy(buf, pos, result, 0, count);
-            return result;
-        }
-
-        public void SetLength(long value)
-        {
-            if (value < 0) throw new ArgumentOutOfRangeException("value");
-            EnsureCapacity((int)value);
-            len = (int)value;
-            if (pos > len) pos = len;
-        }
-
-        public long Seek(long offset, System.IO.SeekOrigin origin)
-        {
-            long target = origin == System.IO.SeekOrigin.Begin ? offset
-                : origin == System.IO.SeekOrigin.Current ? pos + offset : len + offset;
-            Position = (int)target;
-            return pos;
-        }
-
-        public void Flush() { }
 
         public void Write(byte[] buffer, int offset, int count)
         {
@@ -98,7 +51,7 @@ namespace ExitGames.Client.Photon
         {
             if (buffer == null) throw new ArgumentNullException("buffer");
             if (offset < 0 || count < 0 || offset + count > buffer.Length) throw new ArgumentOutOfRangeException("count");
-            int n = Math.Min(count, Available);
+            int n = Math.Min(count, Math.Max(0, len - pos));
             if (n > 0) Buffer.BlockCopy(buf, pos, buffer, offset, n);
             pos += n;
             return n;
