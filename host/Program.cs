@@ -32,14 +32,15 @@ public static class Program
         Add("Opening", "OpeningController", "PlayAudioEvent_Intro", "AudioPlayerMenus", "ActionListManager");
         Add("TitleScreen", "TitleSceneController", "TitleSceneGUI", "TitleSceneCheckSaveDataGUI", "MainMenuGUI", "OptionsGUI",
             "ControlsGUI", "KeyboardConfigPage", "GenericJoystickConfigPage", "XInputConfigPage", "DualShockConfigPage",
-            "RefreshLocalizedStrings", "AudioPlayerMenus");
-        Add("CharacterSelect", "CharSelectController", "CharSelectGUI", "NetworkCharSelectOnRoom", "PlayerSelectionAudioList");
+            "RefreshLocalizedStrings", "AudioPlayerMenus", "PhotonManager");
+        Add("CharacterSelect", "CharSelectController", "CharSelectGUI", "NetworkCharSelectOnRoom", "PlayerSelectionAudioList",
+            "AudioPlayerMenus");
         Add("SaveGameScene", "SaveScreenController", "SaveScreenGUI");
         Add("LoadingAsync", "TempLoadAsync");
         Add("Loading", "LoadingLevel");
-        Add("LevelSelectScreen", "LevelSelectController", "LevelSelectGUI");
+        Add("LevelSelectScreen", "LevelSelectController", "LevelSelectGUI", "AudioPlayerMenus");
         Add("LevelTransitionScreen", "LevelTransitionController", "LevelTransitionGUI");
-        Add("ComboShopScene", "ComboShopController", "ComboShopGUI", "NetworkComboShop");
+        Add("ComboShopScene", "ComboShopController", "ComboShopGUI", "NetworkComboShop", "AudioPlayerMenus");
         Add("OnlineLobby", "LobbyGUI", "LobbyController", "CreateRoomGUI", "RoomListGUI", "RoomInfoGUI", "InsertPasswordGUI",
             "SearchGUI", "PopupGUI", "NetworkEventManager+PhotonManager");
         Add("Gallery", "GalleryController", "GalleryGUI", "GalleryGridContainer", "GalleryOverlayGUI", "AudioPlayerMenus");

@@ -178,6 +178,19 @@ namespace UnityEngine
             s_pendingDestroy.Add(new KeyValuePair<Object, float>(obj, delay <= 0f ? float.NegativeInfinity : Time.time + delay));
         }
 
+        /// <summary>Whether a Destroy due by this frame's end takes the behaviour (itself, its object or a parent).</summary>
+        internal static bool DestroyDue(MonoBehaviour mb)
+        {
+            foreach (KeyValuePair<Object, float> p in s_pendingDestroy)
+            {
+                if (p.Value > Time.time) continue;
+                if (ReferenceEquals(p.Key, mb)) return true;
+                for (Transform t = mb.m_gameObject.m_transform; t != null; t = t.m_parent)
+                    if (ReferenceEquals(p.Key, t.m_gameObject)) return true;
+            }
+            return false;
+        }
+
         /// <summary>Destroys what is due (called at the end of each frame).</summary>
         internal static void ProcessDestroys()
         {

@@ -89,12 +89,12 @@ namespace UnityEngine
             catch (Exception e) { Debug.LogException(e); }
         }
 
-        // Start, once, before the first Update
+        // Start, once, before the first Update; none for a behaviour destroyed before its first frame
         private static void StartPass(MonoBehaviour[] all)
         {
             foreach (MonoBehaviour mb in all)
             {
-                if (mb.m_started || !mb.m_awoken || !mb.isActiveAndEnabled) continue;
+                if (mb.m_started || !mb.m_awoken || !mb.isActiveAndEnabled || EngineCore.DestroyDue(mb)) continue;
                 mb.m_started = true;
                 object r = Messages.CallMessage(mb, "Start");
                 IEnumerator routine = r as IEnumerator;

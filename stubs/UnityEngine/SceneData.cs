@@ -2,7 +2,9 @@
 // serialized field (public or [SerializeField], not [NonSerialized], not static) of a component whose type is
 // GameObject or a Component type and that is null gets the scene's resident of that type if there is one, else a
 // new blank GameObject named after the field (a child of the component's object) holding a new component of that
-// type, itself filled the same way down to a few levels. Null arrays and List<T> fields become empty. Everything
+// type, itself filled the same way down to a few levels. Null arrays and List<T> fields become empty, and a null
+// field of a [Serializable] plain class gets a new instance (filled the same way), as Unity's serializer does. The
+// types the game makes at run time (fighters, the session) are never made blank: such a field stays null. Everything
 // else keeps its initial value.
 using System;
 using System.Collections;
@@ -45,6 +47,36 @@ namespace UnityEngine
 
         internal static bool IsList(Type t) { return t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>); }
 
+        // the game's classes that only its code makes (PlayerController and its subclasses, GameSession)
+        private static bool MadeAtRunTime(Type t)
+        {
+            for (; t != null; t = t.BaseType) if (t.Name == "PlayerController" || t.Name == "GameSession") return true;
+            return false;
+        }
+
+        private static bool IsSerializablePlain(Type t)
+        {
+            return t.IsClass && !t.IsAbstract && !t.IsGenericType && t != typeof(string) && t.IsDefined(typeof(SerializableAttribute), false)
+                && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null;
+        }
+
+        // a null array or list becomes empty, a null [Serializable] class field a new instance filled the same way
+        private static bool FillPlainField(object o, FieldInfo f, int depth)
+        {
+            Type ft = f.FieldType;
+            object made;
+            if (ft.IsArray) made = Array.CreateInstance(ft.GetElementType(), 0);
+            else if (IsList(ft)) made = Activator.CreateInstance(ft);
+            else if (IsSerializablePlain(ft) && depth < 8)
+            {
+                made = Activator.CreateInstance(ft);
+                foreach (FieldInfo g in SerializedFields(ft)) if (g.GetValue(made) == null) FillPlainField(made, g, depth + 1);
+            }
+            else return false;
+            f.SetValue(o, made);
+            return true;
+        }
+
         internal static void Fill(Component c, int depth, List<Component> sceneComponents)
         {
             if (Object.IsNull(c) || depth >= MaxDepth + 1) return;
@@ -56,23 +88,14 @@ namespace UnityEngine
                 if (v != null) continue;
                 try
                 {
-                    if (ft.IsArray)
-                    {
-                        f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
-                        continue;
-                    }
-                    if (IsList(ft))
-                    {
-                        f.SetValue(c, Activator.CreateInstance(ft));
-                        continue;
-                    }
+                    if (FillPlainField(c, f, 0)) continue;
                     if (ft == typeof(GameObject))
                     {
                         f.SetValue(c, NewBlank(f.Name, c));
                         continue;
                     }
                     if (!typeof(Component).IsAssignableFrom(ft)) continue;
-                    if (ft == typeof(Component) || ft == typeof(Behaviour) || ft == typeof(MonoBehaviour)) continue;
+                    if (ft == typeof(Component) || ft == typeof(Behaviour) || ft == typeof(MonoBehaviour) || MadeAtRunTime(ft)) continue;
                     if (ft != typeof(Transform) && sceneComponents != null)
                     {
                         Component found = null;
@@ -87,7 +110,7 @@ namespace UnityEngine
                     }
                     if (depth >= MaxDepth) continue;
                     Type concrete = EngineCore.ConcreteFor(ft);
-                    if (concrete == null) continue;
+                    if (concrete == null || MadeAtRunTime(concrete)) continue;
                     GameObject go = NewBlank(f.Name, c);
                     Component made = go.GetComponent(concrete) ?? EngineCore.AddComponent(go, concrete, false);
                     if (made == null) continue;

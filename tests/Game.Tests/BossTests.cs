@@ -236,7 +236,10 @@ public class BossTests
         art.spr_base.SetSprite(coll, 0);
         var drop = art.animator_sprAnimatorBase.Library.GetClipByName("str_drop").frames[1];
         drop.triggerEvent = true; drop.eventInfo = "DropEvandrinho";
-        var evan = boss.controller_evandrinho;
+        var evanGo = new GameObject("evandrinho"); // Espirro's prefab holds him
+        evanGo.transform.parent = boss.transform;
+        var evan = boss.controller_evandrinho = evanGo.AddComponent<EvandrinhoController>();
+        EngineHost.FillBlankSceneData(evan);
         evan.f_gravity = 300; evan.f_ySpeed = 50;
         boss.gameObject.SetActive(true);
         var cut = EndEvent(boss);

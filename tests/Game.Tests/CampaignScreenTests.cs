@@ -140,6 +140,16 @@ public class CampaignScreenTests
         Assert.True(string.IsNullOrEmpty(LoadingLevel.nextLevel));
     }
 
+    // The stage select scene's stage grid, its markers and labels.
+    internal static LevelSelectGUI StageSelect()
+    {
+        var gui = Engine.Find<LevelSelectGUI>();
+        gui.availableStageList = Stages();
+        gui.selectedStageList = Objects("sel");
+        gui.stageLabelList = Many<tk2dTextMesh>("label");
+        return gui;
+    }
+
     [Theory]
     [InlineData(GameState.Game_Mode.CAMPAIGN, "Level01")]
     [InlineData(GameState.Game_Mode.VERSUS, "Versus_Level01")]
@@ -148,10 +158,7 @@ public class CampaignScreenTests
         Boot();
         GameState.currentPlayMode = mode;
         EngineHost.LoadScene("LevelSelectScreen");
-        var gui = Engine.Find<LevelSelectGUI>();
-        gui.availableStageList = Stages();
-        gui.selectedStageList = Objects("sel");
-        gui.stageLabelList = Many<tk2dTextMesh>("label");
+        var gui = StageSelect();
         Engine.Frames(40);
 
         Keys(KeyCode.D);
@@ -195,6 +202,24 @@ public class CampaignScreenTests
         PlayerSlot player = Session(3000)[0];
         SaveScreenController.NextLevel = "LevelTransitionScreen";
         EngineHost.LoadScene("ComboShopScene");
+        var gui = Shop();
+        Engine.Frames(360);
+
+        Keys(KeyCode.O, KeyCode.O);
+        Assert.Equal(1000, player.TotalScore);
+        Assert.Equal(1, PlatformEnvironment.GetAppOwnerSaveData().GetCharacterUpgrades(2).ComboPunch);
+        Keys(KeyCode.O);
+        Assert.Equal(ShopSlot.ViewState.UpgradeMenu, gui.shopSlot[0].CurrentViewState);
+        Assert.Equal(1000, player.TotalScore);
+
+        Keys(KeyCode.U);
+        Assert.True(Engine.RunUntilScene("SaveGameScene", 600));
+        Assert.Equal(1000, PlatformEnvironment.GetAppOwnerSaveData().AmountXP);
+    }
+
+    // The shop scene's four columns, each with its upgrade and confirm buttons.
+    static ComboShopGUI Shop()
+    {
         var gui = Engine.Find<ComboShopGUI>();
         gui.shopSlot = Many<ShopSlot>("column", 4);
         foreach (ShopSlot s in gui.shopSlot)
@@ -208,17 +233,33 @@ public class CampaignScreenTests
             s.confirmMenuItems = new List<GUIButtonDispatcher> { Engine.Button(s, "OnConfirmBuyBtn"), Engine.Button(s, "OnCancelBuyBtn") };
             EngineHost.FillBlankSceneData(s);
         }
+        return gui;
+    }
+
+    // A stage clear opens the shop with the fighter of the offline room the title made, the menu music
+    // player gone with the stage; the shop's way back to stage select fades that screen in and opens its input.
+    [Fact]
+    public void AfterAStageClearTheShopOpensAndItsStageSelectRouteTakesInput()
+    {
+        PlayerSlot[] slots = StageTests.Boot();
+        Engine.FighterPrefab("Players/StageHero").GetComponent<NormalPlayerController>().i_characterID = 1;
+        new GameObject("PhotonManager").AddComponent<PhotonManager>();
+        PhotonManager.PlayInOfflineMode();
+        StageTests.Level01(slots);
+        Object.FindObjectOfType<StageClearEvent>().StartCoroutine("Run");
+        Assert.True(Engine.RunUntilScene("ComboShopScene", 900));
+        Shop();
         Engine.Frames(360);
+        Assert.NotNull(Engine.Find<NormalPlayerController>());
+        Assert.False(GUIState.IsAllInputBlocked);
 
-        Keys(KeyCode.O, KeyCode.O);
-        Assert.Equal(1000, player.TotalScore);
-        Assert.Equal(1, PlatformEnvironment.GetAppOwnerSaveData().GetCharacterUpgrades(2).ComboPunch);
-        Keys(KeyCode.O);
-        Assert.Equal(ShopSlot.ViewState.UpgradeMenu, gui.shopSlot[0].CurrentViewState);
-        Assert.Equal(1000, player.TotalScore);
-
+        SaveScreenController.NextLevel = "LevelSelectScreen";
         Keys(KeyCode.U);
-        Assert.True(Engine.RunUntilScene("SaveGameScene", 600));
-        Assert.Equal(1000, PlatformEnvironment.GetAppOwnerSaveData().AmountXP);
+        Assert.True(Engine.RunUntilScene("LevelSelectScreen", 600));
+        StageSelect();
+        Engine.Frames(60);
+        Assert.False(GUIState.IsAllInputBlocked);
+        Keys(KeyCode.U);
+        Assert.True(Engine.RunUntilScene("TitleScreen", 120));
     }
 }

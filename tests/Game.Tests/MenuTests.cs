@@ -141,6 +141,7 @@ public class MenuTests
         Keys(KeyCode.Return);
         Keys(keys);
         Assert.True(Engine.RunUntilScene(scene, 120), string.Join("\n", Engine.Log));
+        if (scene == "CharacterSelect") Assert.True(PhotonNetwork.offlineMode && PhotonNetwork.inRoom); // local play runs in an offline room
     }
 
     // With continue data Campaign > Local offers Continue, and New Game first asks to overwrite it.

@@ -94,6 +94,7 @@ public class SetPieceTests
         Engine.Frames(300);
         ParqueEndEvent end = new GameObject("ParqueEnd").AddComponent<ParqueEndEvent>();
         end.mainCam = Camera.main;
+        end.bossController = BossTests.Build<HardIzzyController, HardIzzyAnimation>(out _); // the stage holds the boss
         EngineHost.FillBlankSceneData(end);
         end.bossController.gameObject.SetActive(false);
         end.zoomCam.gameObject.SetActive(false);

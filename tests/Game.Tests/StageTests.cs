@@ -30,13 +30,12 @@ public class StageTests
     }
 
     // Level01 from the host's list. Blank scene data leaves the HUD without its reference points (so it
-    // spawns nobody and sees no player alive) and gives DialogBox a blank session of its own; the HUD is
-    // built again here as the scene would hold it: four slots, the HUD prefabs, the loading text in a panel.
+    // spawns nobody and sees no player alive); the HUD is built again here as the scene would hold it: four
+    // slots, the HUD prefabs, the loading text in a panel.
     internal static InGameGUI Level01(PlayerSlot[] slots)
     {
         EngineHost.LoadScene("Level01");
         Object.Destroy(Camera.main.GetComponentInChildren<InGameGUI>(true).gameObject);
-        Object.Destroy(Object.FindObjectOfType<DialogBox>().gameSession.gameObject);
         Engine.Frames(1);
         GameObject go = new GameObject("InGameGUI");
         go.SetActive(false);
@@ -142,9 +141,11 @@ public class StageTests
     }
 
     [Fact]
-    public void AWaveSpawnsUpToItsCapAndTheNextWaveStartsWhenItsEnemiesAreDown()
+    public void AWaveSpawnsUpToItsCapAtItsSpawnPointAndTheNextWaveStartsWhenItsEnemiesAreDown()
     {
         Boot();
+        new GameObject("PhotonManager").AddComponent<PhotonManager>(); // the title's: local play runs in an offline room
+        PhotonManager.PlayInOfflineMode();
         GameObject stageGo = new GameObject("StageController");
         stageGo.AddComponent<PhotonView>();
         StageController stage = stageGo.AddComponent<StageController>();
@@ -157,6 +158,7 @@ public class StageTests
         enemy.resourcePath = "Enemies/StageEnemy";
 
         GameObject spawn = new GameObject("Spawn");
+        spawn.transform.position = new Vector3(300, -20, 0);
         Wave first = MakeWave(1, spawn, enemy);
         Wave second = MakeWave(2, spawn, enemy);
         TriggerOnWave chain = new GameObject("Chain").AddComponent<TriggerOnWave>();
@@ -168,6 +170,7 @@ public class StageTests
         Engine.Frames(30);
         Assert.Same(first, stage.GetCurrentWave());
         Assert.Equal(2, stage.GetEnemyList().Count);
+        Assert.All(stage.GetEnemyList(), e => Assert.Equal(new Vector2(300, -20), (Vector2)e.transform.position));
 
         foreach (PlayerController e in stage.GetEnemyList().ToArray()) Object.Destroy(e.gameObject);
         Engine.Frames(5);
@@ -327,5 +330,9 @@ public class StageTests
         ScriptableObject.CreateInstance<ActionLoadLevelSelectionScreen>().Run();
         Assert.True(Engine.RunUntilScene(scene, 5));
         Assert.Equal(next, data.InStage);
+        if (scene != "LevelSelectScreen") return;
+        CampaignScreenTests.StageSelect(); // with its own menu music player, it fades in and opens its input
+        Engine.Frames(60);
+        Assert.False(GUIState.IsAllInputBlocked);
     }
 }
