@@ -138,6 +138,7 @@ public class GalleryGridContainer : MonoBehaviour
         }
 
         var oldItem = m_galleryGrid[XIdx, YIdx];
+        int startXIdx = XIdx, startYIdx = YIdx;
         GalleryItem newItem = null;
         while (newItem == null)
         {
@@ -179,6 +180,8 @@ public class GalleryGridContainer : MonoBehaviour
             // every further step would land on the same empty cell.
             if (oldXIdx == XIdx && oldYIdx == YIdx)
             {
+                XIdx = startXIdx;
+                YIdx = startYIdx;
                 return;
             }
 

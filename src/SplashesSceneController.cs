@@ -16,6 +16,7 @@ public class SplashesSceneController : MonoBehaviour
 
     private void Awake()
     {
+        GUIState.IsAllInputBlocked = false;
         if (_firstInit)
         {
             // Detecta todos os controles conectados

@@ -481,10 +481,6 @@ public class StageController : Photon.MonoBehaviour
       }
     }
 
-    // This assignment replaces whatever the loop chose, so every caller receives (-100, -100) no
-    // matter where the spawn points are.
-    target = new Vector2(-100, -100);
-
     return target;
   }
 

@@ -197,8 +197,9 @@ public class CutsceneTests
         if (goTo3D) Assert.True(Engine.RunUntilScene("Splashes", 1200));
     }
 
-    [Fact]
-    public void GalleryOpensAnItemClosesItAndExitsThroughThePopup()
+    // The Gallery scene with one page of three pictures in two columns (a short last row), its overlay
+    // closed and the exit popup's confirm button wired, as the scene file holds them.
+    static GalleryGUI Gallery()
     {
         Boot();
         EngineHost.LoadScene("Gallery");
@@ -225,7 +226,13 @@ public class CutsceneTests
         var uiItem = confirm.GetComponent<tk2dUIItem>();
         uiItem.sendMessageTarget = confirm.gameObject;
         uiItem.SendMessageOnClickMethodName = "OnBtnClick";
+        return gui;
+    }
 
+    [Fact]
+    public void GalleryOpensAnItemClosesItAndExitsThroughThePopup()
+    {
+        var gui = Gallery();
         Engine.Frames(40);
         Engine.Press(KeyCode.RightArrow);
         Engine.Press(KeyCode.Return);
@@ -242,5 +249,20 @@ public class CutsceneTests
         Assert.True(gui.exitPopupPanel.activeSelf);
         Engine.Press(KeyCode.Return);
         Assert.True(Engine.RunUntilScene("TitleScreen", 120));
+    }
+
+    // Down from the end of the first row finds only the short last row's empty cell: the cursor stays on
+    // its picture, which Return then opens.
+    [Fact]
+    public void GalleryCursorStaysOnItsItemWhenDownMeetsAnEmptyCell()
+    {
+        var gui = Gallery();
+        Engine.Frames(40);
+        Engine.Press(KeyCode.RightArrow);
+        Engine.Press(KeyCode.DownArrow);
+        Engine.Press(KeyCode.Return);
+        Engine.Frames(40);
+        Assert.True(gui.galleryOverlayGUI.ImageIsOpened);
+        Assert.Equal("Art 1", Engine.Get<tk2dTextMesh>(gui, "m_itemNameLabel").text);
     }
 }

@@ -27,10 +27,11 @@ public class MenuTests
         GUIState.IsAllInputBlocked = false;
     }
 
-    // The Splashes scene with its four logos (the third a text) as its scene file holds them, going on to the opening.
-    internal static SplashesSceneGUI Splashes()
+    // The Splashes scene with its four logos (the third a text) as its scene file holds them, going on to the opening;
+    // load false fills a Splashes scene already loaded.
+    internal static SplashesSceneGUI Splashes(bool load = true)
     {
-        EngineHost.LoadScene("Splashes");
+        if (load) EngineHost.LoadScene("Splashes");
         var gui = Engine.Find<SplashesSceneGUI>();
         gui.controller.nextScene = "Opening";
         gui.splashes = new SplashesSceneGUI.Splash[4];
@@ -102,6 +103,20 @@ public class MenuTests
         Assert.True(session == null);
         Assert.Equal(-1, PlatformEnvironment.GetConnectedControllerList()[0].PlayerID);
         Assert.True(Engine.RunUntilScene("Opening", 600));
+    }
+
+    // After a first full run, the splashes reached again from the idle title are skipped, one press a logo.
+    [Fact]
+    public void ASecondVisitOfTheSplashesFromTheIdleTitleIsSkippedByAPress()
+    {
+        Boot();
+        Splashes();
+        Assert.True(Engine.RunUntilScene("Opening", 600));
+        Title(false);
+        Assert.True(Engine.RunUntilScene("Splashes", 60 * 18));
+        foreach (var splash in Splashes(false).splashes) splash.timeVisible = 600;
+        for (int i = 0; i < 10 && EngineHost.ActiveSceneName == "Splashes"; i++) Keys(KeyCode.Return);
+        Assert.True(Engine.RunUntilScene("Opening", 120));
     }
 
     [Fact]

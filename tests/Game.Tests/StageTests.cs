@@ -328,4 +328,20 @@ public class StageTests
         Assert.True(Engine.RunUntilScene(scene, 5));
         Assert.Equal(next, data.InStage);
     }
+
+    // A fighter brought in mid-stage is set down at the spawn point nearest to the camera.
+    [Fact]
+    public void ANewFighterStandsAtTheSpawnPointNearestTheCamera()
+    {
+        PlayerSlot[] slots = Boot();
+        Level01(slots);
+        StageController stage = Object.FindObjectOfType<StageController>();
+        Vector2 cam = Camera.main.transform.position;
+        foreach (float dx in new[] { 300f, 40f, -200f })
+            stage.spawnPoints.Add(new GameObject("Spawn") { transform = { position = cam + new Vector2(dx, 10) } });
+        NormalPlayerController hero = null;
+        stage.InstantiatePlayer(PlayableCharacterList.GetCharacter(2), slots[1], "Players/StageHero", c => hero = c);
+        Engine.Frames(5);
+        Assert.Equal(cam + new Vector2(40, 10), hero.GetGroundReference());
+    }
 }
