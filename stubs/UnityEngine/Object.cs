@@ -1,5 +1,5 @@
 // Stand-in for Unity's Object: name, instance id, the "destroyed equals null" comparison, Destroy (at frame end),
-// DestroyImmediate, DontDestroyOnLoad, Instantiate (deep clone with references remapped) and FindObjectOfType(s).
+// DontDestroyOnLoad, Instantiate (deep clone with references remapped) and FindObjectOfType(s).
 using System;
 using System.Collections.Generic;
 

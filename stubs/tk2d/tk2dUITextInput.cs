@@ -1,6 +1,7 @@
 // Stand-in for 2D Toolkit's tk2dUITextInput: a one-line text field (Text, focus, the label showing the
 // text and the label shown while it is empty). A click of its selection button (its own tk2dUIItem
-// when none is set) focuses it. There is no keyboard here: a test or the host sets Text.
+// when none is set) focuses it. There is no keyboard here: a test or the host sets Text, and a change
+// of the text is sent as the message SendMessageOnTextChangeMethodName to sendMessageTarget, as typing does.
 using UnityEngine;
 
 public class tk2dUITextInput : MonoBehaviour
@@ -17,6 +18,10 @@ public class tk2dUITextInput : MonoBehaviour
 	public string emptyDisplayText = "";
 
 	public int maxCharacterLength = 30;
+
+	/// <summary>The object told of a text change, and the message it gets (scene data).</summary>
+	public GameObject sendMessageTarget;
+	public string SendMessageOnTextChangeMethodName = "";
 
 	[SerializeField]
 	private string text = "";
@@ -36,6 +41,8 @@ public class tk2dUITextInput : MonoBehaviour
 				return;
 			text = v;
 			RefreshLabels();
+			if (sendMessageTarget != null && SendMessageOnTextChangeMethodName.Length > 0)
+				sendMessageTarget.SendMessage(SendMessageOnTextChangeMethodName);
 		}
 	}
 

@@ -67,29 +67,33 @@ public class ControlsTests : System.IDisposable
         Assert.True(pad.JumpPressed && pad.GUIActionPress);
     }
 
-    // GetJoystickNames is empty, so no generic joystick is found and the controls list never shows its page.
+    // A joystick that is no XBOX or DualShock pad is listed as a generic one; its page binds buttons and axis
+    // directions in order and refuses one in use.
     [Fact]
-    public void GenericJoystickPageBindsButtonsAndRefusesOneInUse()
+    public void GenericJoystickIsListedAndItsPageBindsButtonsAndAxesAndRefusesOneInUse()
     {
         MenuTests.Title();
-        Engine.Frames(70);
-        Assert.DoesNotContain(Inputs, i => i is GenericJoystickInput);
-        MenuTests.Keys(KeyCode.Return, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.Return, KeyCode.UpArrow, KeyCode.Return);
+        Input.SetJoystickNames("USB Gamepad"); // connected before the platform's scan, one second after its start
         GenericJoystickConfigPage page = Engine.Find<ControlsGUI>().joyPage;
         page.key = Many<tk2dTextMesh>(10);
-        var joy = new GenericJoystickInput(0);
-        page.gameObject.SetActive(true); // what ControlsGUI does on reaching a generic joystick
-        page.RefreshPage(joy);
+        Engine.Frames(70);
+        var joy = Assert.IsType<GenericJoystickInput>(Inputs[2]);
+        // title, Options, row 6 (Controls), two devices on to the joystick
+        MenuTests.Keys(KeyCode.Return, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.Return, KeyCode.UpArrow, KeyCode.Return,
+            KeyCode.RightArrow, KeyCode.RightArrow);
+        Assert.Equal("USB Gamepad", Engine.Find<ControlsGUI>().inputTitle.text);
         Assert.Equal("-", page.key[(int)PlayerInput.INPUT_TYPE.PUNCH].text);
-        page.InitConfig(); // what ControlsGUI's Configure does for a generic joystick
-        Engine.Frames(40); // the axes' resting values are sampled for half a second
+        MenuTests.Keys(KeyCode.DownArrow, KeyCode.Return); // Configure
+        Engine.Frames(20); // the axes' resting values are sampled for half a second
         foreach (KeyCode k in new[] { KeyCode.Joystick1Button3, KeyCode.Joystick1Button5, KeyCode.Joystick1Button3 })
         { EngineHost.HoldKey(k); Engine.Frames(3); EngineHost.ReleaseKey(k); Engine.Frames(3); }
         Assert.Equal("O 'botão 4' JÁ FOI USADO", page.alreadyInUseWarn.text);
-        EngineHost.HoldKey(KeyCode.Joystick2Button7); Engine.Frames(3); // another joystick's button
-        EngineHost.ReleaseKey(KeyCode.Joystick2Button7); EngineHost.HoldKey(KeyCode.Joystick1Button7); Engine.Frames(3);
-        Assert.Equal(new[] { "botão 4", "botão 6", "botão 8" }, new[] { page.key[0].text, page.key[1].text, page.key[2].text });
-        Assert.Equal((int)KeyCode.Joystick1Button5, joy.GetKeyBinding(PlayerInput.INPUT_TYPE.DOWN));
+        Input.SetAxis("joystick 1 analog 2", -1f);
+        Engine.Frames(3);
+        Assert.Equal(new[] { "botão 4", "botão 6", "Eixo 2 -" }, new[] { page.key[0].text, page.key[1].text, page.key[2].text });
+        float dir;
+        Assert.Equal("joystick 1 analog 2", joy.GetAxisBinding(PlayerInput.INPUT_TYPE.LEFT, out dir));
+        Assert.Equal(-1f, dir);
     }
 
     static int FramesToOpeningPressingReturn()

@@ -87,6 +87,15 @@ public class CutsceneTests
         Assert.NotNull(Engine.Find<CreditsGUI>());
     }
 
+    // The glyph quads of a text mesh that show (a collapsed quad is all zero).
+    static int Typed(tk2dTextMesh text)
+    {
+        Vector3[] v = text.GetComponent<MeshFilter>().sharedMesh.vertices;
+        int n = 0;
+        for (int i = 0; i < v.Length; i += 4) if (v[i + 3] != Vector3.zero) n++;
+        return n;
+    }
+
     [Theory]
     [InlineData(Language.English, "New Game")]
     [InlineData(Language.Portuguese, "Novo Jogo")]
@@ -109,10 +118,10 @@ public class CutsceneTests
         boxObject.SetActive(false);
         new GameObject("Visuals").transform.parent = boxObject.transform;
         var text = new GameObject("Text").AddComponent<tk2dTextMesh>();
-        text.gameObject.AddComponent<MeshRenderer>();
-        text.gameObject.AddComponent<MeshFilter>().sharedMesh = new Mesh { vertices = new Vector3[256] };
+        text.maxChars = 64;
         DialogBox box = boxObject.AddComponent<DialogBox>();
         box.Text = text;
+        box.WriteSpeed = 0.1f; // a glyph every 6 frames
         EngineHost.FillBlankSceneData(box);
         boxObject.SetActive(true);
         Engine.Set(box, "_dialogsInfo", data);
@@ -122,12 +131,16 @@ public class CutsceneTests
         Engine.Frames(30);
         Assert.True(boxObject.transform.GetChild(0).gameObject.activeSelf);
         Assert.Equal(first, text.text);
+        Assert.InRange(Typed(text), 3, first.Length - 1); // the line is being typed, glyph by glyph
+        Engine.Frames(6 * first.Length);
+        Assert.Equal(first.Length, Typed(text));
 
         Engine.Press(KeyCode.O);
         Engine.Frames(30);
         Assert.Equal(LocalizationTool.GetText(LocalizedTextID.IDS_HUD_GAME_OVER), text.text);
         Assert.True(cs.IsRunning);
 
+        Engine.Frames(150);
         Engine.Press(KeyCode.O);
         Engine.Frames(2);
         Assert.False(boxObject.transform.GetChild(0).gameObject.activeSelf);
@@ -144,8 +157,6 @@ public class CutsceneTests
         Session((int)FinalSceneController.PLAYERS.Jurandir);
         var ending = Engine.Find<FinalSceneController>();
         ending.fa_orbes = new FinalAction { b_dialog = true, str_textId = "IDS_HUD_GAME_OVER", f_showTime = 0.1f };
-        ending.txt_text.gameObject.AddComponent<MeshRenderer>();
-        ending.txt_text.gameObject.AddComponent<MeshFilter>().sharedMesh = new Mesh { vertices = new Vector3[256] };
         for (int i = 0; i < 400 && ending.txt_text.text == ""; i++) Engine.Frames(1);
         Assert.Equal(LocalizationTool.GetText(LocalizedTextID.IDS_HUD_GAME_OVER), ending.txt_text.text);
 

@@ -103,7 +103,7 @@ public class NetworkSyncTests : System.IDisposable
         RemoteRoom("BETA");
         ScrollLinePrefab();
 
-        // the search pane's name field (scene data): a text container whose input sends it OnTextChange
+        // the search pane's name field (scene data): a text container whose text input tells it OnTextChange
         var search = Engine.Find<SearchGUI>();
         var field = new GameObject("name");
         field.transform.SetParent(Engine.Get<Transform>(search, "m_pane"));
@@ -112,10 +112,11 @@ public class NetworkSyncTests : System.IDisposable
         container.m_selector = new GameObject("selector").AddComponent<tk2dSprite>();
         var input = field.AddComponent<TextInputController>();
         input.textInput = field.AddComponent<tk2dUITextInput>();
+        input.textInput.sendMessageTarget = field;
+        input.textInput.SendMessageOnTextChangeMethodName = "OnTextChange";
         search.Initialize();
 
         input.textInput.Text = "alp";
-        field.SendMessage("OnTextChange");
         GUIState.IsAllInputBlocked = false;
         search.GetType().GetMethod("OnSearchConfirmBtn", Any).Invoke(search, null);
         Engine.Frames(150);
