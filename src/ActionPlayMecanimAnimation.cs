@@ -55,9 +55,16 @@ public class ActionPlayMecanimAnimation : CustomEvent
 
 		if(m_waitAnimationEnd)
 		{
+			// Play takes effect on the next Animator update, so wait a frame first.
+			yield return null;
 			// Waits while the next state is the clip, meaning the transition into it is still
-			// going on; it does not wait for the clip to finish playing.
+			// going on, then while the clip is playing until it reaches its end.
 			while (m_animator.GetNextAnimatorStateInfo(0).IsName(m_clipName))
+			{
+				yield return null;
+			}
+			while (m_animator.GetCurrentAnimatorStateInfo(0).IsName(m_clipName)
+				&& m_animator.GetCurrentAnimatorStateInfo(0).normalizedTime < 1f)
 			{
 				yield return null;
 			}

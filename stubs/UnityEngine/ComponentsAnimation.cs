@@ -7,14 +7,16 @@ namespace UnityEngine
 {
     public struct AnimatorStateInfo
     {
-        /// <summary>Only the next state is ever asked for, and it is always none.</summary>
+        /// <summary>No state is ever playing, so the current and next states are always none.</summary>
         public bool IsName(string name) { return false; }
+        public float normalizedTime { get { return 0f; } }
     }
 
     public class Animator : Behaviour
     {
         public void Play(string stateName) { }
         public void Stop() { }
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
         public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
         public void SetFloat(string name, float value) { }
     }
