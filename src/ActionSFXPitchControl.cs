@@ -36,9 +36,12 @@ public class ActionSFXPitchControl : CustomEvent
 
     public override float Run()
     {
-        // Cleared on every call, so only a wait-on-finish transition started below keeps the step
-        // running.
-        isRunning = false;
+        // Cleared unless a transition is in progress, so only a wait-on-finish transition started
+        // below keeps the step running.
+        if (!onCoroutine)
+        {
+            isRunning = false;
+        }
 
         // onCoroutine is never cleared, so once a pitch or pan transition has started, later runs
         // of this instance do nothing.
@@ -191,8 +194,7 @@ public class ActionSFXPitchControl : CustomEvent
             m_fadeAmount = 0.1f;
         }
 
-        // The loop exits before t reaches 1, so the last value set is just short of the target;
-        // for example, 0.5 s at 60 fps ends about one frame's change short.
+        // The loop exits before t reaches 1, so the target is set once more after it ends.
         while (time < m_fadeAmount)
         {
             t = time / m_fadeAmount;//song go 0.0~1.0
@@ -216,6 +218,14 @@ public class ActionSFXPitchControl : CustomEvent
             lastRealtime = Time.realtimeSinceStartup;
             yield return null;
             time += Time.realtimeSinceStartup - lastRealtime;
+        }
+        if (m_audioPlayer != null)
+        {
+            m_audioPlayer.bgm.pitch = m_targetVol;
+        }
+        if (m_audioSFX != null)
+        {
+            m_audioSFX.sfx.pitch = m_targetVol;
         }
         isRunning = false;
     }
@@ -265,6 +275,14 @@ public class ActionSFXPitchControl : CustomEvent
             lastRealtime = Time.realtimeSinceStartup;
             yield return null;
             time += Time.realtimeSinceStartup - lastRealtime;
+        }
+        if (m_audioPlayer != null)
+        {
+            m_audioPlayer.bgm.panStereo = m_targetVol;
+        }
+        if (m_audioSFX != null)
+        {
+            m_audioSFX.sfx.panStereo = m_targetVol;
         }
         isRunning = false;
     }
