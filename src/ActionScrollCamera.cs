@@ -154,11 +154,6 @@ public class ActionScrollCamera : CustomEvent
 
         Vector3 targetPos = new Vector3(camTrasform.position.x + m_byOffset.x, camTrasform.position.y + m_byOffset.y, camTrasform.position.z + m_byOffset.z);
 
-        if (m_cameraTarget != null)
-        {
-            targetPos.x += m_cameraTarget.HalfCameraSize;
-        }
-
         float lastRealtime = Time.realtimeSinceStartup;
 
         // The loop only checks rightward progress; a zero or negative X offset skips the move, and
