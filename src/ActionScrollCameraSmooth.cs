@@ -100,9 +100,9 @@ public class ActionScrollCameraSmooth : CustomEvent
         }
 
         float lastRealtime = Time.realtimeSinceStartup;
-        // This is signed, so for a leftward scroll t becomes negative. With In/Out easing, Lerp
-        // then clamps to m_endSpeed for the whole move.
-        float distance = targetPos.x - cachedPosition.x;
+        // This is taken as an absolute value, so t stays within 0..1 for a scroll in either
+        // direction.
+        float distance = Mathf.Abs(targetPos.x - cachedPosition.x);
 
         while (Mathf.Abs(targetPos.x - cachedPosition.x) > 1)
         {
@@ -131,20 +131,20 @@ public class ActionScrollCameraSmooth : CustomEvent
 
             t = t > 1.0f ? 1.0f : t;
 
-            // Movement is applied to the cached vector so that flooring does not feed back through
-            // the transform. If m_endSpeed is 0 and the floored step stays under 1, the camera can
-            // stall.
+            // Movement is applied to the cached vector and flooring to a separate copy, so that
+            // flooring does not feed back into the movement.
             cachedPosition = Vector3.MoveTowards(cachedPosition, targetPos, Mathf.Lerp(m_endSpeed, m_speed, t) * (Time.realtimeSinceStartup - lastRealtime));
+            Vector3 drawPosition = cachedPosition;
             if (m_floorToIntPositions)
             {
-                // FloorToInt rounds down, so leftward or negative coordinates move a full unit
-                // further than fractional motion would.
-                cachedPosition.x = Mathf.FloorToInt(cachedPosition.x);
-                cachedPosition.y = Mathf.FloorToInt(cachedPosition.y);
-                cachedPosition.z = Mathf.FloorToInt(cachedPosition.z);
+                // FloorToInt rounds down, so the drawn position can sit up to a unit left of the
+                // cached one.
+                drawPosition.x = Mathf.FloorToInt(cachedPosition.x);
+                drawPosition.y = Mathf.FloorToInt(cachedPosition.y);
+                drawPosition.z = Mathf.FloorToInt(cachedPosition.z);
             }
 
-            camTrasform.position = cachedPosition;
+            camTrasform.position = drawPosition;
 
             while (StageController.IsGamePaused || StageController.SpecialInAction)
             {
@@ -190,17 +190,12 @@ public class ActionScrollCameraSmooth : CustomEvent
 
         Vector3 targetPos = new Vector3(cachedPosition.x + m_byOffset.x, cachedPosition.y + m_byOffset.y, cachedPosition.z + m_byOffset.z);
 
-        if (m_cameraTarget != null)
-        {
-            targetPos.x += m_cameraTarget.HalfCameraSize;
-        }
-
         float lastRealtime = Time.realtimeSinceStartup;
 
         float distance = targetPos.x - cachedPosition.x;
 
         // ScrollBy always uses smoothstep and ignores the ease setting.
-        while (cachedPosition.x < targetPos.x)
+        while (targetPos.x - cachedPosition.x > 1)
         {
             lastRealtime = Time.realtimeSinceStartup;
             yield return null;
@@ -210,14 +205,15 @@ public class ActionScrollCameraSmooth : CustomEvent
             t = t > 1.0f ? 1.0f : t;
 
             cachedPosition = Vector3.MoveTowards(cachedPosition, targetPos, Mathf.Lerp(m_endSpeed, m_speed, t) * (Time.realtimeSinceStartup - lastRealtime));
+            Vector3 drawPosition = cachedPosition;
             if(m_floorToIntPositions)
             {
-                cachedPosition.x = Mathf.FloorToInt(cachedPosition.x);
-                cachedPosition.y = Mathf.FloorToInt(cachedPosition.y);
-                cachedPosition.z = Mathf.FloorToInt(cachedPosition.z);
+                drawPosition.x = Mathf.FloorToInt(cachedPosition.x);
+                drawPosition.y = Mathf.FloorToInt(cachedPosition.y);
+                drawPosition.z = Mathf.FloorToInt(cachedPosition.z);
             }
 
-            camTrasform.position = cachedPosition;
+            camTrasform.position = drawPosition;
 
             while (StageController.IsGamePaused || StageController.SpecialInAction)
             {
