@@ -96,6 +96,7 @@ public class AttackConfigurations {
 			return;
 		}
 
+		this.str_animation = config.str_animation;
 		this.enum_effect = config.enum_effect;
 		this.enum_hitSpark = config.enum_hitSpark;
 
