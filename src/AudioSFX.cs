@@ -188,8 +188,9 @@ public class AudioSFX : MonoBehaviour
 
     IEnumerator FadeOutAudioRoutine(AudioSource aSource, float aFadeTime)
     {
-        // The rate comes from the target volume. For example, 0.6 over 3 s is 0.2 per second.
-        float _fadeFactor = volume / aFadeTime;
+        // The rate comes from the target volume, or from the source's current volume when the target
+        // is zero. For example, 0.6 over 3 s is 0.2 per second.
+        float _fadeFactor = (volume > 0f ? volume : aSource.volume) / aFadeTime;
 
         while (aSource.volume > 0.0f)
         {

@@ -164,9 +164,10 @@ public class EscortAudio : MonoBehaviour
     // Fade out audio coroutine
     IEnumerator FadeOutAudioRoutine(AudioSource aSource, float aFadeTime)
     {
-        // The fade rate is the saved SFX volume per second. For example, a volume of 0.8 with
-        // aFadeTime 1 falls by 0.8 each second of real time.
-        float fadeFactor = PlatformEnvironment.GetAppOwnerSaveData().GetPreferences().VolumeSFX / aFadeTime;
+        // The fade rate is the saved SFX volume per second, or the source's own volume when that is
+        // 0. For example, a volume of 0.8 with aFadeTime 1 falls by 0.8 each second of real time.
+        float sfxVolume = PlatformEnvironment.GetAppOwnerSaveData().GetPreferences().VolumeSFX;
+        float fadeFactor = (sfxVolume > 0f ? sfxVolume : aSource.volume) / aFadeTime;
 
 		while (aSource.volume > 0)
 		{
