@@ -84,7 +84,9 @@ public class BigBossAnimation : PlayerAnimation {
 		if (shadow_Shadow != null && shadow_Shadow.spr_shadow != null)
 			color_shadow = shadow_Shadow.spr_shadow.color;
 
-		mesh_spriteElement = spr_element.GetComponent<MeshRenderer>();
+		if (spr_element != null) {
+			mesh_spriteElement = spr_element.GetComponent<MeshRenderer>();
+		}
 
 		if (animator_sprAnimatorLeftHand != null) {
 			animator_sprAnimatorLeftHand.AnimationEventTriggered += AnimationEventTriggered;
