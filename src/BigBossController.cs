@@ -2170,7 +2170,9 @@ public class BigBossController : PlayerController {
 					}
 				}
 			} else {
-				enum_currentState = PLAYER_STATE.GRAB_RECOVERY;
+				if (GetPlayerState() != PLAYER_STATE.DEAD_START && GetPlayerState() != PLAYER_STATE.DEAD_LOOP) {
+					enum_currentState = PLAYER_STATE.GRAB_RECOVERY;
+				}
 				
 				if (GetPlayerCapturedByMe() != null) {
 					GetPlayerCapturedByMe().BreakGrab(false);
@@ -2616,6 +2618,15 @@ public class BigBossController : PlayerController {
 			}
 			break;
 		case ACTION_TYPE.GRAB_SEARCH :
+			if (!GetPlayerIsOwner() && GetPlayerAnimation() != null && (GetPlayerAnimation() is BigBossAnimation)) {
+				BigBossAnimation bbaSearch = (BigBossAnimation)GetPlayerAnimation();
+				if (bbaSearch.spr_rightHand != null) {
+					f_grabSearch = bbaSearch.spr_rightHand.transform.position.x - currentSetup.f_grabMargin;
+				}
+				if (go_grabSearchLimit != null) {
+					f_grabSearch = go_grabSearchLimit.transform.position.x;
+				}
+			}
 			enum_currentState = PLAYER_STATE.GRAB;
 			enum_currentAction = ACTION_TYPE.GRAB_SEARCH;
 			i_currentHitsInGrab = 0;
