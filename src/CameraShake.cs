@@ -247,6 +247,8 @@ public class CameraShake : MonoBehaviour {
             // Checked before the delta is applied, so the last frame still moves the camera.
             if (_time >= _shakeTime)
             {
+                _newPosition.Set(0, 0, 0);
+                _shakeDelta = _newPosition - _lastPosition;
                 EndShake();
             }
 
@@ -256,9 +258,8 @@ public class CameraShake : MonoBehaviour {
             if (_sceneAdjustedObjects != null)
             {
                 _posDelta.x = _shakeDelta.x;
-                // x uses this frame's delta but y uses the camera's whole local y, so the two axes
-                // are scaled differently.
-                _posDelta.y = _attachedCamera.transform.localPosition.y;
+                // y uses the shake's own offset, so the camera's resting height is not added.
+                _posDelta.y = _newPosition.y;
 
                 for (int i = 0; i < _sceneAdjustedObjects.Length; ++i)
                 {
