@@ -210,7 +210,7 @@ public class CameraTargetController : MonoBehaviour
         if (m_wasLocked)
         {
             m_wasLocked = false;
-            if (m_playersMedianDelta < 0.0f)
+            if (m_playersMedianDelta > 0.0f)
             {
                 m_moveDirection = MovementDirection.LEFT;
             }
