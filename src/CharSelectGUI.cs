@@ -163,7 +163,7 @@ public class CharSelectGUI : MonoBehaviour
 					}
 				}
 
-				if (!PlayableCharacterList.GetCharacter(aCharIdx).IsUnlockedForPlayer(charSlotArr[i].AssignedInput))
+				if (!PlayableCharacterList.GetCharacter(aCharIdx).IsUnlockedForPlayer(aIgnoreSlot.AssignedInput))
 				{
 					canUse = false;
 					break;
