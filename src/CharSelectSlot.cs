@@ -244,6 +244,8 @@ public class CharSelectSlot : MonoBehaviour
                         playerSprite.Play("Idle_" + charData.characterID);
                     }
 
+                    setaNext.SetActive(true);
+                    setaPrev.SetActive(true);
                     characterDetailsPane.SetActive(true);
                     waitInputPane.SetActive(false);
                     actionPane.SetActive(false);
