@@ -110,9 +110,9 @@ public class CreditsGUI : MonoBehaviour {
         {
             if (child.gameObject.activeInHierarchy)
             {
-                // The test reads the world y but stores the local y, so the two only agree while
-                // the body's parents add no offset.
-                if (child.position.y < currMinHeight)
+                // The test and the stored value both use the local y, so the body's parents add
+                // no offset.
+                if (child.localPosition.y < currMinHeight)
                 {
                     currMinHeight = child.localPosition.y;
                 }
