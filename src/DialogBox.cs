@@ -209,7 +209,7 @@ public class DialogBox : DynamicLevelObject
 
     /// <summary>
     /// Cuts the text from the end until it fits and ends on a space, so pages break between words.
-    /// Text with no space ends up cut to an empty string.
+    /// Text with no space to break on is cut by height alone, keeping at least one character.
     /// </summary>
     private string ClampTextByHeight(string remainingText)
     {
@@ -226,6 +226,18 @@ public class DialogBox : DynamicLevelObject
                 height = GetHeightSize(text);
                 imod++;
                 text = remainingText.Substring(0, remainingText.Length - imod);
+            }
+
+            if (text.Length == 0)
+            {
+                imod = 0;
+                text = remainingText;
+
+                while (text.Length > 1 && GetHeightSize(text) > maxSize)
+                {
+                    imod++;
+                    text = remainingText.Substring(0, remainingText.Length - imod);
+                }
             }
 
             return text;
