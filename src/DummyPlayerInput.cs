@@ -171,15 +171,14 @@ public class DummyPlayerInput : UserInput
     public bool SuperSpecialPressed
     {
         get{ return this.b_superSpecialPressed; }
-        // Unlike the other buttons, the super special setters change SpecialDown, not
-        // SuperSpecialDown, so SuperSpecialDown only changes through its own setter.
-        set{this.b_superSpecialPressed = value; if (value == true) this.SpecialDown = true; }
+        // Like the other buttons, the super special setters change SuperSpecialDown.
+        set{this.b_superSpecialPressed = value; if (value == true) this.SuperSpecialDown = true; }
     }
 
     public bool SuperSpecialRelease
     {
         get{ return this.b_superSpecialRelease; }
-        set{this.b_superSpecialRelease = value; if (value == true) this.SpecialDown = false; }
+        set{this.b_superSpecialRelease = value; if (value == true) this.SuperSpecialDown = false; }
     }
 
 
