@@ -75,8 +75,8 @@ public class EnemyHUD : MonoBehaviour
         }
         else if (curBarIdx == numOfBars)
         {
-            hpBar.color = hpBarColors[curBarIdx - 1];
-            hpBarBelow.color = hpBarColors[curBarIdx - 1];
+            hpBar.color = hpBarColors[Mathf.Min(curBarIdx, hpBarColors.Length) - 1];
+            hpBarBelow.color = hpBarColors[Mathf.Min(curBarIdx, hpBarColors.Length) - 1];
             hpBarBelow.gameObject.SetActive(true);
         }
         else
@@ -89,7 +89,7 @@ public class EnemyHUD : MonoBehaviour
                 hpBarBelow.color = hpBarColors[hpBarColors.Length - 2];
                 hpBarBelow.gameObject.SetActive(true);
                 hpBar.ClipRect = new Rect(0, 0, 1, 1);
-                return;
+                curLife = baseHPBarFullValue;
             }
             else
             {
