@@ -103,15 +103,15 @@ public class EnergyBallColliderInfo : PlayerColliderInfo {
 
 							bool confirm = false;
 							if(bossColliderInfo.b_head == true) {
-								// Boss parts are checked with the owner's last attack and ground
-								// point, not with the ball's own values.
-								confirm = boss.CheckHeadConfirmation(attackOwner.GetLastAttackInfo(), attackOwner.GetFriendlyFireOn(), attackOwner.PlayerIsEnemy(), attackOwner.GetGroundReference());
+								// Boss parts are checked with the ball's own attack and ground
+								// point.
+								confirm = boss.CheckHeadConfirmation(energyBall_ball.attackInfo_myAttackInfo, attackOwner.GetFriendlyFireOn(), attackOwner.PlayerIsEnemy(), energyBall_ball.GetGroundReference());
 							}
 							else if(bossColliderInfo.b_leftHand == true) {
-								confirm = boss.CheckLeftHandConfirmation(attackOwner.GetLastAttackInfo(), attackOwner.GetFriendlyFireOn(), attackOwner.PlayerIsEnemy(), attackOwner.GetGroundReference());
+								confirm = boss.CheckLeftHandConfirmation(energyBall_ball.attackInfo_myAttackInfo, attackOwner.GetFriendlyFireOn(), attackOwner.PlayerIsEnemy(), energyBall_ball.GetGroundReference());
 							}
 							else {
-								confirm = boss.CheckRightHandConfirmation(attackOwner.GetLastAttackInfo(), attackOwner.GetFriendlyFireOn(), attackOwner.PlayerIsEnemy(), attackOwner.GetGroundReference());
+								confirm = boss.CheckRightHandConfirmation(energyBall_ball.attackInfo_myAttackInfo, attackOwner.GetFriendlyFireOn(), attackOwner.PlayerIsEnemy(), energyBall_ball.GetGroundReference());
 							}
 							if(confirm == true) {
 								// Head hits and hits while the boss is invulnerable or walking
