@@ -47,6 +47,10 @@ public class EnergyPoint : DynamicObject {
             return;
         }
 
+        if (sprAnim_animator != null && sprAnim_animator.Paused == true) {
+            sprAnim_animator.Paused = false;
+        }
+
         // ON and OFF are static; only the two LAG states need per-frame work.
         if (enum_myState != CURRENT_STATE.LAG_ON_OFF && enum_myState != CURRENT_STATE.LAG_OFF_ON) {
             return;
