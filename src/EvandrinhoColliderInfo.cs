@@ -21,7 +21,7 @@ public class EvandrinhoColliderInfo : PlayerColliderInfo
 			return;
 
 		//se eu nao estou ativo, retorna
-		if(c_myController.GetPlayerState() == EvandrinhoController.PLAYER_STATE.DROP)
+		if(c_myController.GetPlayerState() == EvandrinhoController.PLAYER_STATE.WITH_ESPIRRO)
 			return;
 
 		NormalPlayerColliderInfo normalPlayerCollider = collider.gameObject.GetComponent<NormalPlayerColliderInfo>();
