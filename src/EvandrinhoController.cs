@@ -173,11 +173,11 @@ public class EvandrinhoController : PlayerController
 	{
 		float dropSpeed = 0;
 
-		// Drag lowers horizontal power each frame; once below the minimum it is set to the minimum
-		// times deltaTime, e.g. 2 * 0.016 = 0.032.
+		// Drag lowers horizontal power each frame; once below the minimum it is clamped to the
+		// minimum.
 		f_currentXPower -= f_xSpeedDrag * Time.deltaTime;
 		if(f_currentXPower < f_xSpeedMin)
-			f_currentXPower =  f_xSpeedMin * Time.deltaTime;
+			f_currentXPower =  f_xSpeedMin;
 
 		dropSpeed = f_currentXPower;
 		if(!OrientationIsRight)
