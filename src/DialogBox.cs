@@ -524,9 +524,9 @@ public class DialogBox : DynamicLevelObject
 
         Text.gameObject.GetComponent<MeshRenderer>().enabled = true;
 
-        // The extra 4 vertices go one quad past the text length; vertices[i + 3] goes out of range
-        // if the mesh has fewer quads than that.
-        for (int i = 0; i < _textToWrite.Length * 4 + 4; i += 4)
+        // The extra 4 vertices go one quad past the text length; the loop stops at the end of the
+        // mesh if it has fewer quads than that.
+        for (int i = 0; i < _textToWrite.Length * 4 + 4 && i + 4 <= vertices.Length; i += 4)
         {
             vertices[i] = verticesOriginal[i];
             vertices[i + 1] = verticesOriginal[i + 1];

@@ -620,7 +620,7 @@ public class FinalSceneController : MonoBehaviour
             {
                 // Only the slot using the app owner's input copies its progress and score into the
                 // continue data.
-                if (PlatformEnvironment.GetAppOwnerInput() == gs_gameSession.GetPlayer(i).AssignedInput)
+                if (gs_gameSession != null && PlatformEnvironment.GetAppOwnerInput() == gs_gameSession.GetPlayer(i).AssignedInput)
                 {
                     saveData.GetContinueData().UpdateFromPlayer(gs_gameSession.GetPlayer(i));
                     saveData.AmountXP = gs_gameSession.GetPlayer(i).TotalScore;
@@ -731,7 +731,7 @@ public class FinalSceneController : MonoBehaviour
         txt_text.gameObject.GetComponent<MeshRenderer>().enabled = true;
 
         //Write Text showing step by step
-        for (int i = 0; i < (dialog.Length * step) + step; i += step)
+        for (int i = 0; i < (dialog.Length * step) + step && i + step <= vertices.Length; i += step)
         {
             vertices[i] = verticesOriginal[i];
             vertices[i + 1] = verticesOriginal[i + 1];
