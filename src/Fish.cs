@@ -122,11 +122,11 @@ public class Fish : EnergyBall
         float f_nextXSpeed = 0;
 
         f_currentXPower -= f_xSpeedDrag * GetFrameTime();
-        // Below the minimum, the power is reset to the minimum scaled by frame time, not to the
-        // minimum itself; with a min of 2 and a frame of 0.02 it drops to 0.04.
+        // Below the minimum, the power is held at the minimum itself; a dropped fish keeps no
+        // sideways power, so it falls straight.
         if (f_currentXPower < f_xSpeedMin)
         {
-            f_currentXPower = f_xSpeedMin * GetFrameTime();
+            f_currentXPower = b_droped ? 0 : f_xSpeedMin;
         }
         f_nextXSpeed = f_currentXPower;
         if (!OrientationIsRight)
