@@ -1647,11 +1647,13 @@ public class HardIzzyController : PlayerController
 		{
 		    // StopAllCoroutines stops every coroutine on this component, not only the fade.
 		    StopAllCoroutines ();
+		    b_makeBWInAction = false;
 		    StartCoroutine (MakeColor());
 		}
 		else if (!makeColor && !b_makeBWInAction)
 		{
             StopAllCoroutines();
+            b_makeColorInAction = false;
             StartCoroutine(MakeBlackWhite());
 		}
 	}
