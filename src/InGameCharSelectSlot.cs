@@ -50,9 +50,11 @@ public class InGameCharSelectSlot : MonoBehaviour
 		{
 			int playerId = aGameSession.GetPlayer (aPlayerIdx).ChosenCharacter.characterID;
 
-			// Steps forward until the list reaches the previously chosen ID. This never ends if
-			// that character is locked or has an ID of 50 or more.
-			while (m_curCharIdx != playerId)
+			// Steps forward until the list reaches the previously chosen ID, giving up after one
+			// pass over the list if that character is locked or has an ID of 50 or more.
+			int steps = 0;
+			int stepLimit = PlayableCharacterList.Get().Count;
+			while (m_curCharIdx != playerId && steps++ < stepLimit)
 			{
 				OnNextCharacterBtn();
 			}
