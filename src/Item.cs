@@ -703,6 +703,7 @@ public class Item : DynamicObject
 			if (StageController.IsGamePaused || StageController.SpecialInAction || GetItemInAir() == true)
 			{
 				yield return null;
+				continue;
 			}
 
 			spr_sprite.color = new Color(spr_sprite.color.r, spr_sprite.color.g, spr_sprite.color.b, alpha);
