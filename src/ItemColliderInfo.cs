@@ -166,15 +166,15 @@ public class ItemColliderInfo : MonoBehaviour
                             // the hit
                             if (bossCollider_playerC.b_head)
                             {
-                                b_confirmed = bossController_boss.CheckHeadConfirmation(item_owner.GetLastAttackInfo(), item_owner.GetFriendlyFireOn(), item_owner.PlayerIsEnemy(), item_owner.GetGroundReference());
+                                b_confirmed = bossController_boss.CheckHeadConfirmation(weapon_weapon.attackInfo_throwItem, item_owner.GetFriendlyFireOn(), item_owner.PlayerIsEnemy(), weapon_weapon.GetGroundReference());
                             }
                             else if (bossCollider_playerC.b_leftHand)
                             {
-                                b_confirmed = bossController_boss.CheckLeftHandConfirmation(item_owner.GetLastAttackInfo(), item_owner.GetFriendlyFireOn(), item_owner.PlayerIsEnemy(), item_owner.GetGroundReference());
+                                b_confirmed = bossController_boss.CheckLeftHandConfirmation(weapon_weapon.attackInfo_throwItem, item_owner.GetFriendlyFireOn(), item_owner.PlayerIsEnemy(), weapon_weapon.GetGroundReference());
                             }
                             else
                             {
-                                b_confirmed = bossController_boss.CheckRightHandConfirmation(item_owner.GetLastAttackInfo(), item_owner.GetFriendlyFireOn(), item_owner.PlayerIsEnemy(), item_owner.GetGroundReference());
+                                b_confirmed = bossController_boss.CheckRightHandConfirmation(weapon_weapon.attackInfo_throwItem, item_owner.GetFriendlyFireOn(), item_owner.PlayerIsEnemy(), weapon_weapon.GetGroundReference());
                             }
                             
                             if (b_confirmed)
