@@ -996,7 +996,7 @@ public class JujurandirController : PlayerController
         if (sp == null) return;
         if(AttackInAction)
         {
-            if(enum_currentAction == ACTION_TYPE.ATTACK_FISH)
+            if(enum_currentAction == ACTION_TYPE.ATTACK_FISH || enum_currentAction == ACTION_TYPE.ATTACK_FISH_STUN)
             {
                 i_punchCount = 0;
                 enum_playerState = PLAYER_STATE.IDLE;
