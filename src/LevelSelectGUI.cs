@@ -120,9 +120,9 @@ public class LevelSelectGUI : Photon.MonoBehaviour, IPunObservable {
             availableStageList [6].isUnlocked = GameState.currentPlayMode == GameState.Game_Mode.CAMPAIGN && (int) PhotonNetwork.room.customProperties ["LevelEX1Unlocked"] == 1;
             availableStageList [7].isUnlocked = GameState.currentPlayMode == GameState.Game_Mode.CAMPAIGN && (int) PhotonNetwork.room.customProperties ["LevelEX2Unlocked"] == 1;
         } else {
-            // Offline, this line is reached even when saveData was null.
-            availableStageList [6].isUnlocked = GameState.currentPlayMode == GameState.Game_Mode.CAMPAIGN && saveData.IsLevelEX1Unlocked ();
-            availableStageList [7].isUnlocked = GameState.currentPlayMode == GameState.Game_Mode.CAMPAIGN && saveData.IsLevelEX2Unlocked ();
+            // Offline, this line is reached even when saveData was null; the bonus stages then stay locked.
+            availableStageList [6].isUnlocked = GameState.currentPlayMode == GameState.Game_Mode.CAMPAIGN && saveData != null && saveData.IsLevelEX1Unlocked ();
+            availableStageList [7].isUnlocked = GameState.currentPlayMode == GameState.Game_Mode.CAMPAIGN && saveData != null && saveData.IsLevelEX2Unlocked ();
         }
 
         if (availableStageList [6].isUnlocked) {
