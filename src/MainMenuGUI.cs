@@ -854,8 +854,8 @@ public class MainMenuGUI : MonoBehaviour
         {
             AudioPlayerMenus.Instance.PlaySelectedSfx();
             GUIState.CurSelectedItem.selectorElement.SetActive(false);
-            GUIState.CurSelectedItem = mainMenuItems[0];
-			m_mainMenuSelectedItem = 0;
+            GUIState.CurSelectedItem = m_curViewState == ViewState.VersusMenu ? versusMenuItems[0] : campaignMenuItems[0];
+			m_playModeSelectedItem = 0;
             GUIState.CurSelectedItem.selectorElement.SetActive(true);
         }
     }
@@ -872,8 +872,8 @@ public class MainMenuGUI : MonoBehaviour
         {
             AudioPlayerMenus.Instance.PlaySelectedSfx();
             GUIState.CurSelectedItem.selectorElement.SetActive(false);
-            GUIState.CurSelectedItem = mainMenuItems[1];
-			m_mainMenuSelectedItem = 1;
+            GUIState.CurSelectedItem = m_curViewState == ViewState.VersusMenu ? versusMenuItems[1] : campaignMenuItems[1];
+			m_playModeSelectedItem = 1;
             GUIState.CurSelectedItem.selectorElement.SetActive(true);
         }
     }
