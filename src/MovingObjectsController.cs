@@ -152,6 +152,8 @@ public class MovingObjectsController : MonoBehaviour
         }
         else
         {
+            m_wantToEnd = false;
+
             for (int i = 0; i < m_objectsToMove.Count; i++)
             {                
                 m_objectsToMove[i].Reset();
