@@ -45,6 +45,7 @@ public class MovingObjectsLayer
 
     private Vector3 m_objPosition;
     private Vector3 m_translation;
+    private Vector3 m_translationRemainder;
 
     private StageReferences m_stageReferences;
 
@@ -201,12 +202,13 @@ public class MovingObjectsLayer
                 continue;
             }
 
-            // Computed per piece but identical for all; flooring here truncates toward negative
-            // infinity, so a leftward step of -0.3 becomes -1 while a rightward 0.3 becomes 0.
+            // Computed per piece but identical for all; flooring here carries the dropped fraction
+            // to the next frame, so steps below one unit still add up in either direction.
             m_translation = LayerSpeed * m_moveDirection * p_deltaTime;
 
             if( FloorToIntPositions )
             {
+                m_translation += m_translationRemainder;
                 m_translation.x = Mathf.FloorToInt( m_translation.x );
                 m_translation.y = Mathf.FloorToInt( m_translation.y );
                 m_translation.z = Mathf.FloorToInt( m_translation.z );
@@ -217,10 +219,9 @@ public class MovingObjectsLayer
             m_objPosition = m_layerObjects[i].transform.position;
 
             //Check to see if all the object moved out of the screen.
-            if( m_wantToEnd && m_endWhenLastSpawnedPieceCrossScreen )
+            if( m_wantToEnd && m_endWhenLastSpawnedPieceCrossScreen && i == m_lastRespawnedObject )
             {
-                // Any single piece past the screen anchors ends the layer, not necessarily the
-                // last spawned one.
+                // The last spawned piece past the screen anchors ends the layer.
                 if( ( m_moveDirection.x < 0 && m_objPosition.x + m_layerObjects[i].ObjectLength.x < m_stageReferences.anchor_lowerLeft.transform.position.x ) ||
                     ( m_moveDirection.x > 0 && m_objPosition.x - m_layerObjects[i].ObjectLength.x > m_stageReferences.anchor_upperRight.transform.position.x ) ||
                     ( m_moveDirection.y < 0 && m_objPosition.y + m_layerObjects[i].ObjectLength.y < m_stageReferences.anchor_lowerLeft.transform.position.y ) ||
@@ -257,7 +258,13 @@ public class MovingObjectsLayer
             }
         }
 
-        if( !m_ended )
+        if( FloorToIntPositions )
+        {
+            Vector3 step = (Vector3)( LayerSpeed * m_moveDirection * p_deltaTime ) + m_translationRemainder;
+            m_translationRemainder = step - new Vector3( Mathf.Floor( step.x ), Mathf.Floor( step.y ), Mathf.Floor( step.z ) );
+        }
+
+        if( !m_ended && !( m_wantToEnd && m_endWhenLastSpawnedPieceCrossScreen ) )
         {
             // Respawns at most one piece per frame, so a piece may be pooled several frames before
             // the strip is refilled.
@@ -314,8 +321,9 @@ public class MovingObjectsLayer
         }
 
         m_nextObjectToSpawn = -1;
-        // Makes the next respawn line up behind the final piece in the list.
-        m_lastRespawnedObject = m_layerObjects.Count-1;
+        // Makes the next respawn line up behind the rear piece: the final one in the list, or the
+        // first when repositioned pieces move toward the positive axis.
+        m_lastRespawnedObject = ( m_repositionOnStart && ( ( m_compareX && m_moveDirection.x > 0 ) || ( m_compareY && m_moveDirection.y > 0 ) ) ) ? 0 : m_layerObjects.Count-1;
         if( m_isObjectPooled == null )
         {
             m_isObjectPooled = new bool[m_layerObjects.Count];
@@ -324,6 +332,11 @@ public class MovingObjectsLayer
         {
             for( int i = 0 ; i < m_isObjectPooled.Length ; i++ )
             {
+                if( m_isObjectPooled[i] )
+                {
+                    m_currentLengthX += m_layerObjects[i].ObjectLength.x;
+                    m_currentLengthY += m_layerObjects[i].ObjectLength.y;
+                }
                 m_isObjectPooled[i] = false;
             }
         }
