@@ -478,7 +478,7 @@ public class MovingObstacleEvent : MonoBehaviour
     {
         m_isObjectPooled[index] = false;
 
-        if( m_moveDirection.x > 0 )
+        if( m_moveDirection.x > 0 || ( m_moveDirection.x == 0 && m_moveDirection.y > 0 ) )
         {
             m_objPosition = m_startLimit.transform.position;
         }
@@ -512,6 +512,10 @@ public class MovingObstacleEvent : MonoBehaviour
         }
         else if( m_ended )
         {
+            if( m_photonView.isMine )
+            {
+                return ;
+            }
             Reset();
         }
 
