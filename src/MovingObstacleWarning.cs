@@ -300,7 +300,7 @@ public class MovingObstacleWarning : MonoBehaviour
 
             // The collider size is shifted back against the movement direction so the object's
             // leading edge is measured instead of its pivot.
-            m_distance = GetDistance(MovingPoints[i].position - (Mathf.Sign(m_displaceDirection.x) * m_movingPointsColliderSizes[i]));
+            m_distance = GetDistance(MovingPoints[i].position - new Vector3(Mathf.Sign(m_displaceDirection.x) * m_movingPointsColliderSizes[i].x, 0f, 0f));
 
             if (m_distance < m_closestDistance)
             {
