@@ -69,7 +69,7 @@ public class MovingObstacles : DynamicLevelObject
                     sfx.sfx.Play();
                 }
             }
-            else if (cam != null && !passOnce && transform.position.x > cam.anchor_lowerLeft.transform.position.x - 100f)
+            else if (cam != null && hornOnce && !passOnce && (sfx == null || !sfx.sfx.isPlaying) && transform.position.x > cam.anchor_lowerLeft.transform.position.x - 100f)
             {
                 passOnce = true;
 
@@ -222,6 +222,7 @@ public class MovingObstacles : DynamicLevelObject
     IEnumerator Vibrate(PlayerController controller)
     {
         var wait = 0f;
+        int rumbleSlot = -1;
 
         // Rumble stops when the time elapses, when the controller is destroyed, or when it belongs
         // to an enemy.
@@ -237,6 +238,7 @@ public class MovingObstacles : DynamicLevelObject
                 if (gameSession.GetPlayer(i).SlotState == PlayerSlot.PlayableState.InGame && gameSession.GetPlayer(i).PlayerController == controller)
                 {
                     gameSession.GetPlayer(i).AssignedInput.SetRumble(leftMotor, rightMotor);
+                    rumbleSlot = i;
                 }
             }
 
@@ -260,8 +262,8 @@ public class MovingObstacles : DynamicLevelObject
         //TURN OFF RUMBLE
         for (int i = 0; i < 4; i++)
         {
-            // Rumble is cleared at the end. A controller destroyed mid-rumble skips this.
-            if (gameSession.GetPlayer(i).SlotState == PlayerSlot.PlayableState.InGame && controller != null && controller.b_isEnemy == false && gameSession.GetPlayer(i).PlayerController == controller)
+            // Rumble is cleared at the end on the slot that received it, even if the controller was destroyed.
+            if (i == rumbleSlot)
             {
                 gameSession.GetPlayer(i).AssignedInput.SetRumble(0, 0);
             }
