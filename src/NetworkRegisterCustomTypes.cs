@@ -127,9 +127,9 @@ public class NetworkRegisterCustomTypes {
 	        {
                 _actionStruct.list_attackTypes.Add(AttackInfo.ATTACK_TYPE.NONE);
 	        }
-            // Writes slot by slot at 4 bytes each. With exactly 10 entries this fills bytes 0–39,
-            // and i_action starts at byte 40.
-            for (int i = 0; i < _actionStruct.list_attackTypes.Count; i++)
+            // Writes the first 10 slots at 4 bytes each, filling bytes 0–39, so i_action starts at
+            // byte 40; entries past the tenth are not sent.
+            for (int i = 0; i < 10; i++)
             {
                 Protocol.Serialize((int)_actionStruct.list_attackTypes[i], bytes, ref index);
             }
