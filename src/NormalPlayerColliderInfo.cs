@@ -320,7 +320,7 @@ public class NormalPlayerColliderInfo : PlayerColliderInfo {
 							if (((dad.PlayerIsEnemy() && enemy.GetPlayerIsOwner ()) || (!dad.PlayerIsEnemy() && dad.GetPlayerIsOwner () )) && laneConfirmation) {
 									if (otherPlayer.GetColliderType () == COLLIDER_TYPE.GRAB_AREA) {
 
-									if(!dad.GetPlayerIsOwner())
+									if(!dad.GetPlayerIsOwner() && !dad.PlayerIsEnemy())
 										return;
 
 										// The target must be grabbable: not stunned, recovering or
