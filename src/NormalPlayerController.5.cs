@@ -30,7 +30,7 @@ public partial class NormalPlayerController : PlayerController
 		CollisionStruct ret = new CollisionStruct();
 		if(GetStageController() != null && aabb != null){
 			ret.v2_point = point;
-			if(GetStageController().GetCollisionMap() != null &&
+			if(GetStageController().GetCollisionMap() != null && GetStageReferences() != null &&
 				GetStageReferences().anchor_lowerLeft != null && GetStageReferences().anchor_upperRight != null && !GetDisabledWallCollision()){
 				ret = GetStageController().GetCollisionMap().GetValidPoint(ret.v2_point, GenerateWalkArea());
 			}
@@ -587,6 +587,7 @@ public partial class NormalPlayerController : PlayerController
 		if (!GetItemInFoot ().GetItemInScene () || GetItemInFoot ().GetItemInUse ())
 		{
 			SetItemInFoot (null);
+			return;
 		}
 		if (GetPlayerState () != PLAYER_STATE.IDLE && GetPlayerState () != PLAYER_STATE.WALK)
 		{
@@ -814,6 +815,8 @@ public partial class NormalPlayerController : PlayerController
 								ball.DisableEnergyBall ();
 							}
 						}
+						if (ball == null)
+							break;
 						Vector3 energyPos = transform.position + col.origin;	
 						if(!OrientationIsRight)
 							energyPos.x = transform.position.x - col.origin.x;
