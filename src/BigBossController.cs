@@ -2266,10 +2266,10 @@ public class BigBossController : PlayerController {
 			return;
 		}
 		
-		// A non-screen special is ended at once, but the code still falls through and starts its
-		// animation.
+		// A non-screen special is ended at once and not started.
 		if (atk.enum_attackType != AttackInfo.ATTACK_TYPE.SPECIAL_SCREEN) {
 			SpecialEnd();
+			return;
 		}
 		
 		PlayAudio(specialContent_specials.GetAudioClip(GetLastAttackInfo()), 0);

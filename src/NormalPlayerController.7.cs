@@ -37,17 +37,20 @@ public partial class NormalPlayerController : PlayerController
 		if(attackInfo == null)
 		{
 			SpecialEnd();
+			return;
 		}
 
 		if(attackInfo.GetAttackConfigurations() == null)
 		{
 			SpecialEnd();
+			return;
 		}
 
 		//Verify type of attack
 		if(attackInfo.enum_attackType != AttackInfo.ATTACK_TYPE.SPECIAL_SCREEN)
 		{
 			SpecialEnd();
+			return;
 		}
 
 		//Call delegates
@@ -74,7 +77,7 @@ public partial class NormalPlayerController : PlayerController
 	public override void SpecialEnd ()
 	{
 		// Screen-wide specials hit every enemy and boss when the special ends, not when it starts.
-		if(GetLastAttackInfo().enum_attackType == AttackInfo.ATTACK_TYPE.SPECIAL_SCREEN)
+		if(GetLastAttackInfo() != null && GetLastAttackInfo().enum_attackType == AttackInfo.ATTACK_TYPE.SPECIAL_SCREEN)
 		{
 			if(HIT_ALL_ENEMIES != null)
 				HIT_ALL_ENEMIES(this, GetLastAttackInfo(), true);
