@@ -347,6 +347,7 @@ namespace OnlineScreen
                         tRoomProperties.Add("LevelEX2Unlocked", tUnlockedLevelEX2);
 
                         tRoomProperties.Add("OnlineService", (int)PlatformEnvironment.OnlineServiceType);
+                        PhotonNetwork.room.SetCustomProperties(tRoomProperties);
                     }
                     StartCoroutine(LobbyGUI.Instance.ChangeToScene("CharacterSelect"));
                 }
