@@ -238,8 +238,8 @@ namespace OnlineScreen
 
         public void SetFocus(bool aFocus)
         {
-            // The argument is ignored, so calling this always gives focus.
-            m_textInputController.SetFocus(true);
+            // Passes the requested focus state on to the text input.
+            m_textInputController.SetFocus(aFocus);
         }
 
         void OnTextChange()
