@@ -76,6 +76,7 @@ public class ParallaxLayer : MonoBehaviour {
 
         m_totaltranslation = Vector3.zero;
         m_cachedPosition = transform.position;
+        previousCameraPosition = cameraTransform.position;
         Encap();
 
         isActive = AlwaysActive;
