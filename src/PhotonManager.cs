@@ -211,6 +211,7 @@ public class PhotonManager : Photon.MonoBehaviour, IPunCallbacks
             }
         }
 
+        friendToFind = friendID;
         IsQuickMatch = true;
         customRoomName = null;
         TryConnectOnServer(callback);
@@ -500,10 +501,11 @@ public class PhotonManager : Photon.MonoBehaviour, IPunCallbacks
         }
 
         int selectedChar;
-        // Fails if any of the four "slotN" entries already holds this character; each entry must
-        // exist and parse as an int.
+        // Fails if any of the four "slotN" entries already holds this character; each entry that
+        // exists must parse as an int.
         for (int i = 0; i < 4; i++)
         {
+            if (room["slot" + i.ToString()] == null) continue;
             selectedChar = int.Parse(room["slot" + i.ToString()].ToString());
             if (object.Equals(characaterIdx, selectedChar))
             {
@@ -673,7 +675,7 @@ public class PhotonManager : Photon.MonoBehaviour, IPunCallbacks
     {
         // Quick match joins the first listed room with fewer than four players; otherwise it
         // creates a room with a server-assigned name.
-        if (IsQuickMatch)
+        if (IsQuickMatch && string.IsNullOrEmpty(friendToFind))
         {
             RoomInfo[] rooms = PhotonNetwork.GetRoomList();
 
@@ -802,15 +804,19 @@ public class PhotonManager : Photon.MonoBehaviour, IPunCallbacks
 
     public void OnUpdatedFriendList()
     {
-        // Joins the room of the first entry whose name matches friendToFind.
+        // Joins the room of the first entry whose name matches friendToFind and that is in a room.
         foreach (FriendInfo info in PhotonNetwork.Friends)
         {
-            if (info.Name == friendToFind)
+            if (info.Name == friendToFind && !string.IsNullOrEmpty(info.Room))
             {
                 PhotonNetwork.JoinRoom(info.Room);
                 return;
             }
         }
+
+        // Friend not found: quick match as without a friend.
+        friendToFind = string.Empty;
+        OnReceivedRoomListUpdate();
     }
 
     public void OnCustomAuthenticationFailed(string debugMessage)
