@@ -39,17 +39,16 @@ public class PhotonPlay : MonoBehaviour
     // salvo o valor de playerIndex que representa o personagem selecionado.
     static public void SetSelectedCharacter(int slot, int playerIndex)
     {
-        // All four keys are written each time, so choosing in one slot resets the other three to
-        // -1.
+        // Only the key of the chosen slot is written, so the other slots keep
+        // their current values.
         Hashtable characters = new Hashtable();
         
-        // Mesmo o jogador não selecionando o slot refernete a algum 
-        // personagem, foi deixado o valor -1 para os slots caso seja
-        // necessário saber depois slots não preenchidos.
-        characters.Add("s0", slot == 0 ? playerIndex : -1);
-        characters.Add("s1", slot == 1 ? playerIndex : -1);
-        characters.Add("s2", slot == 2 ? playerIndex : -1);
-        characters.Add("s3", slot == 3 ? playerIndex : -1);
+        // Apenas o slot selecionado é gravado, para não sobrescrever
+        // os slots escolhidos pelos outros jogadores.
+        if (slot == 0) characters.Add("s0", playerIndex);
+        if (slot == 1) characters.Add("s1", playerIndex);
+        if (slot == 2) characters.Add("s2", playerIndex);
+        if (slot == 3) characters.Add("s3", playerIndex);
         
         PhotonNetwork.room.SetCustomProperties(characters);
     }
