@@ -82,7 +82,7 @@ namespace Platform
 					{
 						m_lastFingerID = -1;
 					}
-					else if (t.phase == TouchPhase.Began || t.phase == TouchPhase.Moved)
+					else if (t.phase == TouchPhase.Began || t.phase == TouchPhase.Moved || t.phase == TouchPhase.Stationary)
 					{
 						Vector3 pos = new Vector3(t.position.x, t.position.y);
 						RaycastHit hit;

@@ -8,7 +8,8 @@ namespace UnityEngine
     public enum TouchPhase
     {
         Began = 0,
-        Moved = 1
+        Moved = 1,
+        Stationary = 2
     }
 
     public struct Touch
