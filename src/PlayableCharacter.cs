@@ -55,9 +55,10 @@ public class PlayableCharacter : MonoBehaviour
         SaveData lPlayerSaveData = PlatformEnvironment.GetSaveDataForPlayerInput(aPlayerInput);
         if (lPlayerSaveData == null)
         {
-            // Recursing with the owner's input would never end if the owner also has no save data,
-            // so the owner must always resolve to a save.
-            return this.IsUnlockedForPlayer(PlatformEnvironment.GetAppOwnerInput());
+            // The owner's save is looked up once; if the owner has no save data either,
+            // the character counts as locked.
+            lPlayerSaveData = PlatformEnvironment.GetSaveDataForPlayerInput(PlatformEnvironment.GetAppOwnerInput());
+            if (lPlayerSaveData == null) return false;
         }
         SaveData.CharacterUpgrades lCharUpgradesData = lPlayerSaveData.GetCharacterUpgrades(this.characterID);
         if (lCharUpgradesData == null) return false;
