@@ -608,8 +608,11 @@ public class PlayerAnimation : MonoBehaviour
             color_shadow = shadow_Shadow.spr_shadow.color;
         }
 
-        // Called without a null check on spr_element, unlike the other references in Start.
-        mesh_spriteElement = spr_element.GetComponent<MeshRenderer>();
+        // Checked for null on spr_element, like the other references in Start.
+        if (spr_element != null)
+        {
+            mesh_spriteElement = spr_element.GetComponent<MeshRenderer>();
+        }
     }
 
     /// <summary>
