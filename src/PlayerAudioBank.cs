@@ -45,8 +45,8 @@ public class PlayerAudioBank : AudioBank
 	#endregion
 
 	/// <summary>
-	/// Returns null for NONE and every value without a case; DANGER is the only fixed clip, the
-	/// rest draw at random.
+	/// Returns null for NONE and every value without a case; DANGER, ENEMY_DOWN, TAUNT and WIN are
+	/// fixed clips, the rest draw at random.
 	/// </summary>
 	public AudioClip GetAudioClip(PLAYERS_SFX type)
 	{
@@ -74,6 +74,15 @@ public class PlayerAudioBank : AudioBank
 			break;
 		case PLAYERS_SFX.GET_FOOD:
 			clip = GetRandomClip(list_food);
+			break;
+		case PLAYERS_SFX.ENEMY_DOWN:
+			clip = clip_enemyDown;
+			break;
+		case PLAYERS_SFX.TAUNT:
+			clip = clip_taunt;
+			break;
+		case PLAYERS_SFX.WIN:
+			clip = clip_win;
 			break;
 		}
 		return clip;
