@@ -655,7 +655,7 @@ public class PlayerInput : MonoBehaviour
 		// Keeps at most i_directionalCacheLenght entries, dropping the oldest first. A length of 0
 		// or less makes this remove everything before each add, so the cache holds only the newest
 		// input.
-		while(list_inputCache.Count >= i_directionalCacheLenght)
+		while(list_inputCache.Count > 0 && list_inputCache.Count >= i_directionalCacheLenght)
 		{
 			list_inputCache.RemoveAt(0);
 		}
@@ -755,7 +755,7 @@ public class PlayerInput : MonoBehaviour
 
 		// Trims the caller's list in place until it is shorter than the cache length, dropping the
 		// oldest entries first. For example, with a length of 10, a list of 12 keeps its last 9.
-		while(inputs.Count >= i_directionalCacheLenght)
+		while(inputs.Count > 0 && inputs.Count >= i_directionalCacheLenght)
 		{
 			inputs.RemoveAt(0);
 		}
