@@ -222,7 +222,7 @@ public class PlayerSlot
         m_playableState = PlayableState.GameOver;
         if (actionDead != null)
             actionDead(this, Vector2.zero, true);
-        SyncOnlineVars();
+        SyncOnlineVars(m_playerInput != null && !(m_playerInput is Platform.NetworkDummyInput));
     }
 
     public void CreateVisibleSprite(NormalPlayerController aController)
@@ -318,7 +318,7 @@ public class PlayerSlot
         if (SlotState == PlayableState.Continue)
         {
             SlotState = PlayableState.GameOver;
-            SyncOnlineVars();
+            SyncOnlineVars(true);
         }
     }
 
