@@ -239,6 +239,7 @@ public class ScenarioLoop : MonoBehaviour
 
             GameObject[] newForegroundPool = new GameObject[]{ ForegroundPool[0], dup };
             ForegroundPool = newForegroundPool;
+            ForegroundMovingObstacles = new MovingObstacles[]{ ForegroundMovingObstacles[0], dup.GetComponent<MovingObstacles>() };
         }
 
         if (BackgroundPool.Length == 1)
@@ -250,6 +251,7 @@ public class ScenarioLoop : MonoBehaviour
 
             GameObject[] newBackgroundPool = new GameObject[]{ BackgroundPool[0], dup };
             BackgroundPool = newBackgroundPool;
+            BackgroundMovingObstacles = new MovingObstacles[]{ BackgroundMovingObstacles[0], dup.GetComponent<MovingObstacles>() };
         }
 
         // Lengths are measured after the clone is added, so each length array matches its pool's
@@ -737,9 +739,9 @@ public class ScenarioLoop : MonoBehaviour
                 }
             }
 
-            // NextDouble is in [0,1) while RandomizePoolingChance ranges up to 100. This means any
-            // chance of 1 or above always shuffles.
-            if (m_rnd.NextDouble() <= RandomizePoolingChance && m_canScramble.Count > 1)
+            // NextDouble is in [0,1), so it is scaled to [0,100) to match RandomizePoolingChance,
+            // which is a percentage.
+            if (m_rnd.NextDouble() * 100.0 < RandomizePoolingChance && m_canScramble.Count > 1)
             {
                 int randIndex = UnityEngine.Random.Range(0, m_canScramble.Count);
 
