@@ -135,6 +135,7 @@ public class SelectableScrollController : ScrollController
 		if (!SelectorActive)
 		{
 			SelectorActive = true;
+			m_index -= m_screenIndex;
 			setIndexOnScreenAsFirst();
 			return false;
 		}
@@ -156,6 +157,7 @@ public class SelectableScrollController : ScrollController
 		if (!SelectorActive)
 		{
 			SelectorActive = true;
+			m_index -= m_screenIndex;
 			setIndexOnScreenAsFirst();
 			return false;
 		}
@@ -203,7 +205,8 @@ public class SelectableScrollController : ScrollController
 		}
 		// Rebuilds the item index from the scroll position; any change hides the cursor until the
 		// next key or click.
-		int num = Mathf.RoundToInt(Tk2dUIScrollableArea.Value / ScrollLinePercentage01);
+		float scrollLinePercentage = ScrollLinePercentage01;
+		int num = (scrollLinePercentage > 0f) ? Mathf.RoundToInt(Tk2dUIScrollableArea.Value / scrollLinePercentage) : 0;
 		int num2 = num + m_screenIndex;
 		// Marks a drag so the release is not treated as a click on an item.
 		if (!Mathf.Approximately(Tk2dUIScrollableArea.Value, m_scrollValueBeforeClick))
