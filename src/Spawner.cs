@@ -104,12 +104,23 @@ public class Spawner : MonoBehaviour {
 		
 		GameObject[] objects;
 		int cacheIndex = 0;
+		Transform parent;
+		
+		private void CreateObject(int i){
+			objects[i] = (GameObject) GameObject.Instantiate(prefab);
+			objects[i].SetActive(false);
+			objects[i].name += i;
+			objects[i].transform.parent = parent;
+			objects[i].SendMessage("Initialize" , SendMessageOptions.DontRequireReceiver);
+		}
 		
 		public IEnumerator Initialize(Transform trans){
 
 			objects = new GameObject[cacheSize];
+			parent = trans;
 			
 			for(int i=0; i<cacheSize; i++){
+				if(objects[i] != null) continue;
 				objects[i] = (GameObject) GameObject.Instantiate(prefab);
 				objects[i].SetActive(false);
 				// Appends the slot index to the name so copies can be told apart.
@@ -128,6 +139,7 @@ public class Spawner : MonoBehaviour {
 			
 			// Scans at most cacheSize slots from the current index for an inactive object.
 			for(int i=0; i<cacheSize; i++){
+				if(objects[cacheIndex] == null) CreateObject(cacheIndex);
 				obj = objects[cacheIndex];
 				if(!obj.activeSelf) {
 					break;
