@@ -140,9 +140,9 @@ public class StageController : Photon.MonoBehaviour
       timeLeft -= Time.deltaTime * gameTimeScale;
     }
 
-    // timeIsUp is never set to true here. While timeLeft stays at or below zero, this branch runs
-    // again on every unpaused frame. Online, isSendingRPC stops a second RPC until RPCOnTimeUp
-    // clears it. Offline, OnTimeUp fires on every frame.
+    // timeIsUp is set before the time-up event is raised, so the event fires once and a handler
+    // that calls ResetTime (the campaign HUD's) starts the clock again. Online, isSendingRPC also
+    // stops a second RPC until RPCOnTimeUp clears it.
     if (timeLeft <= 0)
     {
       if (OnTimeUp != null)
@@ -151,11 +151,13 @@ public class StageController : Photon.MonoBehaviour
         {
           if (PhotonNetwork.isMasterClient && !isSendingRPC)
           {
+            timeIsUp = true;
             RPCSendOnTimeUp();
           }
         }
         else
         {
+          timeIsUp = true;
           OnTimeUp();
         }
       }
@@ -243,9 +245,9 @@ public class StageController : Photon.MonoBehaviour
           yield return null;
         }
 
-        // After a phase is interrupted by the game pause, this waits here so the next on-phase
-        // does not start while the game is paused.
-        while (IsGamePaused)
+        // After a phase is interrupted by the game or timer pause, this waits here so the next
+        // on-phase does not start while the game or timer is paused.
+        while (IsGamePaused || isTimerPaused)
         {
           yield return null;
         }
