@@ -25,7 +25,7 @@ public class TextInputController : MonoBehaviour {
 	
 	private void ActivateFocus() {
 		textInput.SetFocus(true);
-        // masterInput is only assigned once focus has been activated through SetFocus.
+        // masterInput is assigned when focus is activated, or on first focused Update.
         masterInput = PlatformEnvironment.GetMasterInput();
 	}
 	
@@ -48,6 +48,7 @@ public class TextInputController : MonoBehaviour {
 		
         if (IsFocus && PlatformEnvironment.ShouldUseVirtualKeyboard == false)
         {
+            if (masterInput == null) masterInput = PlatformEnvironment.GetMasterInput();
             // Start counts only while input is unblocked; a GUI action press always counts.
             if ((!GUIState.IsAllInputBlocked && masterInput.StartPress(ref platformInput)) ||
                 masterInput.GUIActionPress(ref platformInput))
