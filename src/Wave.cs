@@ -129,10 +129,11 @@ public class Wave : EventTrigger
                 yield break;
             }
 
-            // A pause only skips one frame. The rest of the loop body still runs this frame.
+            // While paused, the loop waits a frame and skips the rest of its body.
             if (StageController.IsGamePaused || StageController.SpecialInAction )
             {
                 yield return null;
+                continue;
             }
 
             //Find out what type of wave this is, to see how it needs to be updated
