@@ -46,7 +46,10 @@ public class WaveShot : EnergyBall
 			f_horizontalSpeed = attackInfo_myAttackInfo.GetAttackConfigurations().f_attackDisplacementInX;
 		}
 
-        SetGroundReference(transform.position);
+        if(playerController_controller == null)
+        {
+            SetGroundReference(transform.position);
+        }
 	}
 	
 	private void LateUpdate () 
