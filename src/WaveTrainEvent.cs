@@ -159,7 +159,8 @@ public class WaveTrainEvent : MonoBehaviour
 	{
 		stageController = Wave.stageController_stageController;
 		Enemies = new NormalPlayerController[EnemiesEndPosition.Length];
-		for(int i = 0; i < EnemiesEndPosition.Length; i++){
+		for(int n = 0; n < EnemiesEndPosition.Length; n++){
+			int i = n;
 			
 			PlayableCharacter _playableCharacter = list_enemies_easy[i];
 			switch(GameState.currentDifficulty)
