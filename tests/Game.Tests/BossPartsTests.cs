@@ -225,4 +225,18 @@ public class BossPartsTests
         PhotonStandIn.DeserializeView(view, sent);
         Assert.Equal(42, boss.CurrentLife);
     }
+
+    // A wave shot placed above the boss's feet (its frame's origin) keeps the boss's ground as its lane.
+    [Fact]
+    public void WaveShotFiredAboveTheBossFeetKeepsTheBossLane()
+    {
+        var boss = Owner(false, new Vector2(0, 0), new Vector2(300, 0));
+        var shot = Part<WaveShot, EnergyBallColliderInfo>(out _, 5);
+        shot.transform.position = new Vector3(60, 30, 0);
+        shot.Setup(boss, null, false);
+        shot.EnableEnergyBall(false);
+        shot.SetDestroyReferences(new GameObject("left"), new GameObject("right"));
+        Engine.Frames(2);
+        Assert.Equal(0f, shot.GetGroundReference().y);
+    }
 }

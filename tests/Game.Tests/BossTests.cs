@@ -323,4 +323,36 @@ public class BossTests
         boss.CurrentLife = 0;
         Assert.True(Until(() => cut.IsRunning));
     }
+
+    /// <summary>Big final boss killed while it holds a player: it lets the player go and still sinks to
+    /// the end event.</summary>
+    [Fact]
+    public void BigFinalBoss_DeathWhileHoldingAPlayerStillReachesTheEndEvent()
+    {
+        var boss = Boss<BigBossController, BigBossAnimation>(out var art, (n, s) => ((BigBossSetup)s).f_timeToAuthorizeJokenpo = 10);
+        boss.gui_inGameGui.gameObject.SetActive(false); // the stage's HUD: its own job, kept asleep
+        boss.v2_deadVelocity = new Vector2(0, -100);
+        Place(boss.go_deadLimit, 0, -20);
+        boss.gameObject.SetActive(true);
+        var cut = EndEvent(boss);
+        Engine.Frames(2);
+        Assert.True(Until(() => boss.GetPlayerState() == BigBossController.PLAYER_STATE.IDLE));
+        Engine.Set(boss, "controller_playerCapturedByMe", player); // the grab holds the player
+        boss.CurrentLife = 0;
+        Assert.True(Until(() => cut.IsRunning));
+        Assert.Null(boss.GetPlayerCapturedByMe());
+    }
+
+    /// <summary>Big final boss art without an element sprite (the boss has no element): Start still
+    /// hooks the hands' and head's animation events.</summary>
+    [Fact]
+    public void BigFinalBoss_ArtWithoutElementStartsWithoutError()
+    {
+        var boss = Boss<BigBossController, BigBossAnimation>(out var art);
+        boss.gui_inGameGui.gameObject.SetActive(false); // the stage's HUD: its own job, kept asleep
+        art.spr_element = null;
+        boss.gameObject.SetActive(true);
+        Engine.Frames(2);
+        Assert.DoesNotContain(Engine.Log, l => l.Contains("NullReferenceException"));
+    }
 }

@@ -276,4 +276,83 @@ public class CutsceneTests
         Assert.True(gui.galleryOverlayGUI.ImageIsOpened);
         Assert.Equal("Art 1", Engine.Get<tk2dTextMesh>(gui, "m_itemNameLabel").text);
     }
+
+    // A smooth scroll to a point left of the camera target, easing out to an end speed of 0, gets there and
+    // the cut-scene goes on to its next step.
+    [Fact]
+    public void ASmoothScrollLeftwardReachesItsPointAndTheCutsceneGoesOn()
+    {
+        Boot();
+        CameraTargetController target = new GameObject("CameraTarget").AddComponent<CameraTargetController>();
+        target.transform.position = new Vector3(300, 0, 0);
+        Transform point = new GameObject("Point").transform;
+        point.position = new Vector3(200, 0, 0);
+        GameObject after = new GameObject("After");
+        AC.Cutscene cs = Cutscene(
+            Step<ActionScrollCameraSmooth>("m_cameraTarget", target, "m_target", point, "m_speed", 20000f, "ease", EaseType.Out),
+            Step<ActionEnableGameObject>("m_object", after, "m_enabled", false));
+
+        cs.Interact();
+        for (int i = 0; i < 600 && after.activeSelf; i++)
+        {
+            Engine.Frames(1);
+            System.Threading.Thread.Sleep(1); // the scroll runs on real time
+        }
+        Assert.False(after.activeSelf);
+        Assert.Equal(200f, target.transform.position.x);
+    }
+
+    // A line three lines tall (the box holds two) with no space to break on is paged by height and the
+    // dialog closes.
+    [Fact]
+    public void ATallDialogLineWithNoSpaceIsPagedByHeightAndCloses()
+    {
+        Boot();
+        Session(1);
+        string[] strings = Engine.Get<string[]>(typeof(LocalizationTool), "s_textArr");
+        string kept = strings[(int)LocalizedTextID.IDS_MENU_NEW_GAME];
+        strings[(int)LocalizedTextID.IDS_MENU_NEW_GAME] = "AAAA\nBBBB\nCCCC";
+        try
+        {
+            var data = ScriptableObject.CreateInstance<DialogData>();
+            var scene = new DialogData.Scene();
+            data.Scenes = new List<DialogData.Scene> { scene };
+            var info = scene.conditions[0].AddDialogReturn();
+            info.id = 0;
+            info.referenceName = "IDS_MENU_NEW_GAME";
+            info.FixID();
+
+            var boxObject = new GameObject("DialogBox");
+            boxObject.SetActive(false);
+            new GameObject("Visuals").transform.parent = boxObject.transform;
+            var text = new GameObject("Text").AddComponent<tk2dTextMesh>();
+            text.maxChars = 64;
+            DialogBox box = boxObject.AddComponent<DialogBox>();
+            box.Text = text;
+            box.WriteSpeed = 0.01f;
+            EngineHost.FillBlankSceneData(box);
+            boxObject.SetActive(true);
+            Engine.Set(box, "_dialogsInfo", data);
+
+            AC.Cutscene cs = Cutscene(Step<ActionDialog>("dialogObject", box, "_dialogId", 0));
+            cs.Interact();
+            Engine.Frames(30);
+            Assert.Equal("AAAA\nBBBB", text.text);
+            for (int i = 0; i < 10 && cs.IsRunning; i++) { Engine.Press(KeyCode.O); Engine.Frames(30); }
+            Assert.False(cs.IsRunning);
+        }
+        finally { strings[(int)LocalizedTextID.IDS_MENU_NEW_GAME] = kept; }
+    }
+
+    // The ending played with no game session (started on its own) still saves and goes on to the credits.
+    [Fact]
+    public void EndingWithoutASessionStillGoesToTheSave()
+    {
+        SaveData save = Boot();
+        EngineHost.LoadScene("Ending");
+        var ending = Engine.Find<FinalSceneController>();
+        ending.fa_orbes = new FinalAction { b_dialog = true, str_textId = "IDS_HUD_GAME_OVER", f_showTime = 0.1f };
+        Assert.True(Engine.RunUntilScene("SaveGameScene", 1200));
+        Assert.True(save.GetContinueData().IsNewGamePlus);
+    }
 }

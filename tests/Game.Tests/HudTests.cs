@@ -148,6 +148,8 @@ public class HudTests : System.IDisposable
         Engine.Frames(1);
         Assert.Equal(0f, slots[0].PlayerController.CurrentLife);
         Assert.InRange(stage.timeLeft, 98.9f, 99f);
+        Engine.Frames(60);
+        Assert.InRange(stage.timeLeft, 98f, 98.9f);
     }
 
     // A fighter down with lives left comes back with full life on the ground point nearest to where it fell

@@ -138,4 +138,16 @@ public class NetworkSyncTests : System.IDisposable
         Assert.Equal("QUICK", info.m_roomData.m_name);
         Assert.Equal(LobbyGUI.ViewState.RoomInfoView, Engine.Get<LobbyGUI.ViewState>(LobbyGUI.Instance, "m_curViewState"));
     }
+
+    // A local player dropped from an online game (a lost controller) sends its game over to the others.
+    [Fact]
+    public void ALocalPlayerDroppedFromAnOnlineGameSendsItsGameOver()
+    {
+        RoomWithGuest("DROP");
+        PlayerSlot slot = Engine.Slots()[0];
+        slot.JoinGame(new GameObject("hero").AddComponent<PlayableCharacter>(), PlatformEnvironment.GetPlayerInput(-1));
+        Assert.NotNull(slot.AssignedInput);
+        slot.DropFromGame();
+        Assert.Equal((int)PlayerSlot.PlayableState.GameOver, PhotonNetwork.player.customProperties["PSlot_0_state"]);
+    }
 }

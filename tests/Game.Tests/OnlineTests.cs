@@ -189,6 +189,18 @@ public class OnlineTests : System.IDisposable
         Assert.Equal(bytes, Protocol.Serialize(back));
     }
 
+    // An action struct with more than ten attack types (a long combo) still goes out as the fixed block.
+    [Fact]
+    public void AnActionStructWithMoreThanTenAttackTypesIsSent()
+    {
+        NetworkRegisterCustomTypes.RegisterGameCustomTypes();
+        var action = new ActionStruct { i_action = 7 };
+        for (int i = 0; i < 12; i++) action.list_attackTypes.Add((AttackInfo.ATTACK_TYPE)2);
+        var back = (ActionStruct)PhotonStandIn.RoundTrip(action);
+        Assert.Equal(10, back.list_attackTypes.Count);
+        Assert.Equal(7, back.i_action);
+    }
+
     static object Fill(System.Type type, ref int n)
     {
         object o = System.Activator.CreateInstance(type);

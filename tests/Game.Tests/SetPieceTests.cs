@@ -232,4 +232,31 @@ public class SetPieceTests
         Assert.False(a == null || a.activeSelf);
         Assert.Same(a, Spawner.Spawn(crate, Vector3.zero, Quaternion.identity));
     }
+
+    // A scenario loop given a single piece clones it so two pieces scroll; the clone, hidden past the right
+    // limit at first, comes into view once it scrolls in.
+    [Fact]
+    public void AOnePieceScenarioLoopShowsItsClonedPieceWhenItScrollsIn()
+    {
+        Engine.Reset();
+        GameObject go = new GameObject("Loop");
+        go.SetActive(false);
+        ScenarioLoop loop = go.AddComponent<ScenarioLoop>();
+        loop.BackgroundPool = new[] { new GameObject("Piece") };
+        loop.ForegroundPool = new GameObject[0];
+        loop.UseFixedLenghtForAll = true;
+        loop.FixedLenght = 100;
+        loop.Speed = 100;
+        loop.DisplaceDirection = Vector3.right;
+        loop.Left = new GameObject("Left").transform;
+        loop.Right = new GameObject("Right").transform;
+        loop.Right.position = new Vector3(100, 0, 0);
+        go.SetActive(true);
+        Engine.Frames(2);
+        GameObject clone = loop.BackgroundPool[1];
+        Assert.False(clone.activeSelf);
+
+        Engine.Frames(90); // the clone has scrolled from x 100 to about -50
+        Assert.True(clone.activeSelf);
+    }
 }

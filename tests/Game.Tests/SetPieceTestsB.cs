@@ -213,4 +213,52 @@ public class SetPieceTestsB
         Assert.True(door.activeSelf);
         Assert.False(target.IgnoreProcessing);
     }
+
+    // Online, the owner's own spawn comes back through the server; one that arrives after the cut-scene
+    // ended the event leaves it ended instead of starting the traffic again.
+    [Fact]
+    public void AnOwnSpawnArrivingAfterTheEndLeavesTheTrafficEventEnded()
+    {
+        Stage();
+        PhotonStandIn.Reset();
+        PhotonNetwork.ConnectUsingSettings("1");
+        PhotonStandIn.DeliverAll();
+        PhotonNetwork.CreateRoom("TRAFFIC");
+        PhotonStandIn.DeliverAll();
+        Assert.True(PhotonNetwork.inRoom);
+        GameState.isOnline = true;
+        try
+        {
+            MovingObstacles car = new GameObject("Car").AddComponent<MovingObstacles>();
+            car.hit = Blow(1);
+            car.Collider = Hitbox<MovingObstaclesInfo>(car, 40, 20);
+            Art(car, "Drive");
+            GameObject go = new GameObject("Traffic");
+            go.SetActive(false);
+            MovingObstacleEvent traffic = go.AddComponent<MovingObstacleEvent>();
+            traffic.Obstacles = new System.Collections.Generic.List<GameObject> { car.gameObject };
+            traffic.Speed = 600;
+            Transform start = new GameObject("Start").transform, end = new GameObject("End").transform;
+            start.position = new Vector3(-300, -60, 0);
+            end.position = new Vector3(300, -60, 0);
+            Engine.Set(traffic, "m_startLimit", start);
+            Engine.Set(traffic, "m_endLimit", end);
+            go.SetActive(true);
+            Engine.Frames(2);
+
+            traffic.Interact();
+            Engine.Frames(1); // the owner sends its spawn via the server
+            traffic.CutsceneEnded();
+            Assert.True(traffic.Ended);
+            PhotonStandIn.DeliverAll(); // the spawn arrives back
+            Engine.Frames(5);
+            Assert.True(traffic.Ended);
+            Assert.False(car.gameObject.activeSelf);
+        }
+        finally
+        {
+            GameState.isOnline = false;
+            PhotonStandIn.Reset();
+        }
+    }
 }

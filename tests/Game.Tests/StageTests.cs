@@ -351,4 +351,56 @@ public class StageTests
         Engine.Frames(5);
         Assert.Equal(cam + new Vector2(40, 10), hero.GetGroundReference());
     }
+
+    // The in-stage pick opened on a character its input has not unlocked (fighter 5 in a new save; online, a
+    // guest's pick) gives up after one pass over the roster instead of stepping forever.
+    [Fact]
+    public void TheInStagePickOpenedOnALockedCharacterDoesNotStepForever()
+    {
+        Engine.Reset(true);
+        GameState.isOnline = false;
+        Engine.Roster(5, true);
+        Engine.NewPlatform();
+        PlayerSlot[] slots = Engine.Slots();
+        PlatformEnvironment.GetConnectedControllerList()[0].AssociateWithPlayer(0);
+        slots[0].JoinGame(PlayableCharacterList.GetCharacter(5), PlatformEnvironment.GetPlayerInput(0));
+        GameSession session = GameSession.Create(slots);
+        InGameCharSelectSlot pick = new GameObject("Select").AddComponent<InGameCharSelectSlot>();
+        EngineHost.FillBlankSceneData(pick);
+
+        Assert.True(System.Threading.Tasks.Task.Run(() => pick.Init(session, 0)).Wait(5000));
+        Assert.Equal(PlayerSlot.PlayableState.SelectingCharacter, slots[0].SlotState);
+    }
+
+    // A wave started during the game pause spawns nobody and keeps its time until the pause ends.
+    [Fact]
+    public void AWaveWaitsOutTheGamePause()
+    {
+        Boot();
+        new GameObject("PhotonManager").AddComponent<PhotonManager>();
+        PhotonManager.PlayInOfflineMode();
+        GameObject stageGo = new GameObject("StageController");
+        stageGo.AddComponent<PhotonView>();
+        StageController stage = stageGo.AddComponent<StageController>();
+        new GameObject("P1").AddComponent<NormalPlayerController>();
+        GameObject enemyPrefab = Resources.Load<GameObject>("Enemies/StageEnemy");
+        enemyPrefab.AddComponent<NormalPlayerController>().b_isEnemy = true;
+        PlayableCharacter enemy = new GameObject("Enemy").AddComponent<PlayableCharacter>();
+        enemy.characterID = 51;
+        enemy.resourcePath = "Enemies/StageEnemy";
+        Wave wave = MakeWave(1, new GameObject("Spawn"), enemy);
+        Engine.Frames(2);
+
+        StageController.IsGamePaused = true;
+        try
+        {
+            wave.StartWave();
+            Engine.Frames(30);
+            Assert.Empty(stage.GetEnemyList());
+            Assert.Equal(0.2f, Engine.Get<float>(wave, "f_currentTime"));
+        }
+        finally { StageController.IsGamePaused = false; }
+        Engine.Frames(30);
+        Assert.Equal(2, stage.GetEnemyList().Count);
+    }
 }

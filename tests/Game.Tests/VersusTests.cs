@@ -234,4 +234,23 @@ public class VersusTests : System.IDisposable
             Assert.NotNull(session.GetPlayer(i).PlayerController.GetPhotonView());
         }
     }
+
+    // The time-out is raised once, not again on every later frame while the clock stays at zero.
+    [Fact]
+    public void TheTimeOutIsRaisedOnce()
+    {
+        PlayerSlot[] slots = Boot();
+        InGameGUI_Versus gui = Stage();
+        int raised = 0;
+        System.Action count = () => raised++;
+        StageController.OnTimeUp += count;
+        try
+        {
+            Engine.Set(Object.FindObjectOfType<StageController>(), "<timeLeft>k__BackingField", 0.2f);
+            Engine.Frames(40);
+            Assert.True(gui.IsGameOver);
+            Assert.Equal(1, raised);
+        }
+        finally { StageController.OnTimeUp -= count; }
+    }
 }
