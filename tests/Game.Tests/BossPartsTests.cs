@@ -5,7 +5,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// The bosses' parts (issue 11): their shots, laser and tiger dash built as their prefabs hold them and
+// The bosses' parts: their shots, laser and tiger dash built as their prefabs hold them and
 // fired at FightingTests' fighters, the intro events handing the fight over, Espirro's clone at MID and
 // a boss view's state read back.
 public class BossPartsTests

@@ -4,7 +4,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// The boss fights (issue 11): each boss built as its stage prefab holds it (controller, art with
+// The boss fights: each boss built as its stage prefab holds it (controller, art with
 // clips, BossLife and one setup per phase), fought with frames; phase change at the life its rule
 // names, the phase's attack, and the death reaching OnBossDeadEvent's receiver.
 public class BossTests

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Stage hazards (issue 9, part C): the bomb timer, the train's enemies, the boss's barrel, a projectile
+// Stage hazards: the bomb timer, the train's enemies, the boss's barrel, a projectile
 // that ends on its hit and a box that cracks, built as a stage (Level01) holds them.
 public class HazardTests
 {
@@ -24,7 +24,7 @@ public class HazardTests
     public void TheBombTimerRunningOutKillsThePlayersResetsTheBossAndTheDialogRestartsIt()
     {
         // P1 on a fighter with art (the flash pauses its animation)
-        Object.Destroy(SetPieceTestsB.Stage().gameObject);
+        Object.Destroy(MovingSetPieceAndItemTests.Stage().gameObject);
         NormalPlayerController hero = FightingTests.Fighter(false, -100, true);
         Engine.Set(Engine.Find<GameSession>().GetPlayer(0), "m_playerController", hero);
         StageController stage = Object.FindObjectOfType<StageController>();
@@ -67,7 +67,7 @@ public class HazardTests
     [Fact]
     public void TheTrainEnemiesSpawnAtTheirDoorsWalkToTheirMarksAndTheWaveEndLocksPlay()
     {
-        SetPieceTestsB.Stage();
+        MovingSetPieceAndItemTests.Stage();
         StageController stage = Object.FindObjectOfType<StageController>();
         Engine.Set(Engine.Find<CameraTargetController>(), "m_currentConfiguration", new CameraTargetConfiguration());
         // the enemy prefab: a fighter with its AI, where Resources finds it

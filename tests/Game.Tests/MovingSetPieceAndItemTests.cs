@@ -2,10 +2,10 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Stage set pieces and items (issue 9, part B): the Tigradas burst, the traffic event, the truck, the
+// Stage set pieces and items: the Tigradas burst, the traffic event, the truck, the
 // escort car, a weapon worn out in hand and a box that cracks before it breaks, each built on Level01
 // with the session's fighter as a stage prefab would hold it (art clips made here).
-public class SetPieceTestsB
+public class MovingSetPieceAndItemTests
 {
     internal static NormalPlayerController Stage()
     {
