@@ -602,12 +602,12 @@ public class BigBossController : PlayerController {
 		#endregion CALCULATE POSITION
 		
 		bool overrideDefinition = false;
-		tk2dSpriteAnimator spralor = null;
+		tk2dSpriteAnimator spark = null;
 		
 		if (spr != null) {
 			foreach (tk2dSpriteAnimator spa in list_hitSparks) {
 				if (!spa.gameObject.activeSelf) {
-					spralor = spa;
+					spark = spa;
 					overrideDefinition = true;
 					break;
 				}
@@ -617,17 +617,17 @@ public class BigBossController : PlayerController {
 		// When every spark is busy, or there is no attacker sprite, the first spark is reused and
 		// restarted.
 		if (!overrideDefinition && list_hitSparks.Count > 0) {
-			spralor = list_hitSparks[0];
+			spark = list_hitSparks[0];
 		}
 		
-		if (spralor != null) {
-			spralor.gameObject.SetActive(true);
-			spralor.transform.position = middle;
+		if (spark != null) {
+			spark.gameObject.SetActive(true);
+			spark.transform.position = middle;
 			
 			// The spark is unparented so it stays where the hit happened while the boss moves.
-			spralor.gameObject.transform.parent = null;
-			spralor.Sprite.SortingOrder = sortingOrder;
-			spralor.PlayFromFrame(color.ToString(), 0);
+			spark.gameObject.transform.parent = null;
+			spark.Sprite.SortingOrder = sortingOrder;
+			spark.PlayFromFrame(color.ToString(), 0);
 		}
 		hitSparkPosi = middle;
 		return hitSparkPosi;
@@ -2916,7 +2916,7 @@ public class BigBossController : PlayerController {
 		
 		CurrentStun = currentStun;
 
-		PlayerController kuka = GetStageController().GetControllerByViewID(badPlayerId);
+		PlayerController badPlayer = GetStageController().GetControllerByViewID(badPlayerId);
 		// The attack is rebuilt from the single configuration sent over the wire. Only that one
 		// configuration drives damage, sparks and sounds on this client.
 		AttackInfo fakeAttackInfo = new AttackInfo();
@@ -2929,17 +2929,17 @@ public class BigBossController : PlayerController {
 		if (fakeHit) {
 			// This passes blockRPC as false, but ReceiveHitFake only sends when the attacker is
 			// owned locally. On a receiving client the attacker is remote, so no echo goes out.
-			ReceiveHitFake(null, null, kuka, fakeAttackInfo, damageOrigin, headHit, false);
+			ReceiveHitFake(null, null, badPlayer, fakeAttackInfo, damageOrigin, headHit, false);
 		} else {
 			// blockRPC is true here so applying a hit received from the network does not echo it
 			// back out as a new RPC.
-			ReceiveHit(null, null, kuka, fakeAttackInfo, damageOrigin, forceHitSuccess, true);
+			ReceiveHit(null, null, badPlayer, fakeAttackInfo, damageOrigin, forceHitSuccess, true);
 		}
 		
-		ShowHitSparkFake(hitSparkPosi, kuka, fakeAttackInfo);
-		if (kuka != null) {
-			kuka.ConfirmHit(null, null, this, false);
-			kuka.PlayConfirmHitSound(fakeAttackInfo);
+		ShowHitSparkFake(hitSparkPosi, badPlayer, fakeAttackInfo);
+		if (badPlayer != null) {
+			badPlayer.ConfirmHit(null, null, this, false);
+			badPlayer.PlayConfirmHitSound(fakeAttackInfo);
 		}
 	}
 

@@ -703,12 +703,12 @@ public class HardIzzyController : PlayerController
 		{
 			f_currentTimeToRecoveryFromDamage -= GetFrameTime();
 
-			bool stim = false;
+			bool stunned = false;
 
 			//Stun time
 			if (f_currentTimeToRecoveryFromStun > 0)
 			{
-				stim = true;
+				stunned = true;
 				f_currentTimeToRecoveryFromStun -= GetFrameTime();
 			}
 
@@ -719,7 +719,7 @@ public class HardIzzyController : PlayerController
 
 				if (GetPlayerIsOwner())
 				{
-					if (stim)
+					if (stunned)
 					{
 						enum_playerState = PLAYER_STATE.STUN;
 					}
@@ -730,7 +730,7 @@ public class HardIzzyController : PlayerController
 				}
 			}
 			else if (f_currentTimeToRecoveryFromStun <= 0 &&
-				stim)
+				stunned)
 			{
 				f_currentTimeToRecoveryFromDamage = 0;
 				enum_playerState = PLAYER_STATE.STUN;

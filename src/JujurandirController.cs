@@ -1326,7 +1326,7 @@ public class JujurandirController : PlayerController
         }
 
         Vector3 scale = GetPlayerAnimation().ScaleFactor;
-        bool sorc = GetPlayerAnimation().GetFirstOrientationIsRight();
+        bool firstOrientationIsRight = GetPlayerAnimation().GetFirstOrientationIsRight();
         foreach (tk2dSpriteColliderDefinition coll in spr.CurrentSprite.customColliders)
         {
             switch (coll.name) {
@@ -1336,7 +1336,7 @@ public class JujurandirController : PlayerController
                         if(info == null) continue;
                         if(info.GetColliderInUse()) continue;
                         if (info.GetColliderType() != PlayerColliderInfo.COLLIDER_TYPE.BODY) continue;
-                        info.ConfigureCollider(coll, scale, OrientationIsRight, sorc);
+                        info.ConfigureCollider(coll, scale, OrientationIsRight, firstOrientationIsRight);
                         break;
                     }
                     break;
@@ -1346,7 +1346,7 @@ public class JujurandirController : PlayerController
                         if(info == null) continue;
                         if(info.GetColliderInUse()) continue;
                         if (info.GetColliderType() != PlayerColliderInfo.COLLIDER_TYPE.HIT) continue;
-                        info.ConfigureCollider(coll, scale, OrientationIsRight, sorc);
+                        info.ConfigureCollider(coll, scale, OrientationIsRight, firstOrientationIsRight);
                         break;
                     }
                     break;

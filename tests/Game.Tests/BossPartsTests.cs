@@ -186,14 +186,14 @@ public class BossPartsTests
     public void EspirroAtMidClonesItsFirstGhostWhichStartsItsFight()
     {
         var boss = BossTests.Boss<EspirroController, EspirroAnimation>(out var art);
-        var ghost = BossTests.Build<EspirroController, EspirroAnimation>(out var gart);
+        var ghost = BossTests.Build<EspirroController, EspirroAnimation>(out var ghostArt);
         foreach (FieldInfo f in typeof(EspirroController).GetFields())
             if (f.FieldType == typeof(BossLife) || f.Name.StartsWith("setup_")) f.SetValue(ghost, f.GetValue(boss));
         ghost.b_isGhost = true;
         var ctl = new GameObject("ghost1").AddComponent<EspirroGhostController>();
         ctl.espirro_myController = ghost; ctl.espirro_myMaster = boss;
         ghost.espirroGhost_myGhost = boss.espirroGhost_ghost1 = ctl;
-        EngineHost.FillBlankSceneData(ghost); EngineHost.FillBlankSceneData(gart);
+        EngineHost.FillBlankSceneData(ghost); EngineHost.FillBlankSceneData(ghostArt);
         ghost.go_myContent.SetActive(false);
         var frame = art.animator_sprAnimatorBase.Library.GetClipByName("str_clone").frames[1];
         frame.triggerEvent = true; frame.eventInfo = "Clone";
