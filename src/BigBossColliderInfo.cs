@@ -27,8 +27,8 @@ public class BigBossColliderInfo : PlayerColliderInfo {
 
 		// Default lane band for hit checks, replaced by the attack's own band when the last attack
 		// enables a custom lane.
-		f_auxLowerLane = -11f;
-		f_auxUpperLane = 9f;
+		f_auxLowerLane = PlayerColliderInfo.C_f_contactLowerLane;
+		f_auxUpperLane = PlayerColliderInfo.C_f_contactUpperLane;
 
 		if (playerController.GetLastAttackInfo () != null && playerController.GetLastAttackInfo().GetAttackConfigurations() != null && playerController.GetLastAttackInfo ().GetAttackConfigurations ().b_enableCustomLane) {
 			f_auxLowerLane = playerController.GetLastAttackInfo ().GetAttackConfigurations ().f_lowerLane;
@@ -87,8 +87,8 @@ public class BigBossColliderInfo : PlayerColliderInfo {
 				if (itemColliderInfo.enum_type == ItemColliderInfo.COLLIDER_TYPE.CONTAINER && itemColliderInfo.itemC_container != null) {
 					// For containers the band is widened to at least -11 to 15, so a custom lane
 					// of -5 to 5 becomes -11 to 15, while -20 to 20 stays.
-					f_auxLowerLane = f_auxLowerLane < -11f ? f_auxLowerLane : -11f;
-					f_auxUpperLane = f_auxUpperLane > 15f ? f_auxUpperLane : 15f;
+					f_auxLowerLane = f_auxLowerLane < PlayerColliderInfo.C_f_boxLowerLane ? f_auxLowerLane : PlayerColliderInfo.C_f_boxLowerLane;
+					f_auxUpperLane = f_auxUpperLane > PlayerColliderInfo.C_f_boxUpperLane ? f_auxUpperLane : PlayerColliderInfo.C_f_boxUpperLane;
 
 					
 					//Check if players is in the culling line

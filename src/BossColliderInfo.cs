@@ -28,8 +28,8 @@ public class BossColliderInfo : PlayerColliderInfo
 
         // Default lane limits, replaced by the last attack's custom lane when that attack enables
         // one.
-        var f_minLane = -11.0f;
-        var f_maxLane = 9.0f;
+        var f_minLane = PlayerColliderInfo.C_f_contactLowerLane;
+        var f_maxLane = PlayerColliderInfo.C_f_contactUpperLane;
 
         if (bossPC.GetLastAttackInfo() != null)
         {
@@ -205,8 +205,8 @@ public class BossColliderInfo : PlayerColliderInfo
                     {
                         // Widens the lane to at least -11 to 15 so containers are reached more
                         // easily than players; a custom lane inside that range is widened.
-                        f_minLane = f_minLane < -11 ? f_minLane : -11;
-                        f_maxLane = f_maxLane > 15 ? f_maxLane : 15;
+                        f_minLane = f_minLane < PlayerColliderInfo.C_f_boxLowerLane ? f_minLane : PlayerColliderInfo.C_f_boxLowerLane;
+                        f_maxLane = f_maxLane > PlayerColliderInfo.C_f_boxUpperLane ? f_maxLane : PlayerColliderInfo.C_f_boxUpperLane;
 
                         var b_objectInLane = itemColliderInfo.itemC_container.CheckObjectInLane(
                             bossPC.GetGroundReference(), f_minLane, f_maxLane);

@@ -17,8 +17,8 @@ public class CyberBrunoColliderInfo : PlayerColliderInfo {
 		ItemColliderInfo ici_item = collider.gameObject.GetComponent<ItemColliderInfo>();
 
     // Default lane band for container hits when the attack sets no custom lane.
-    float f_lowerLane = -11f;
-    float f_upperLane = 9f;
+    float f_lowerLane = PlayerColliderInfo.C_f_contactLowerLane;
+    float f_upperLane = PlayerColliderInfo.C_f_contactUpperLane;
 
 		if(cbc_controller.GetLastAttackInfo() != null && cbc_controller.GetLastAttackInfo().GetAttackConfigurations() != null && cbc_controller.GetLastAttackInfo().GetAttackConfigurations().b_enableCustomLane){
 			f_lowerLane = cbc_controller.GetLastAttackInfo().GetAttackConfigurations().f_lowerLane;
@@ -49,8 +49,8 @@ public class CyberBrunoColliderInfo : PlayerColliderInfo {
 		} else if(ici_item != null && GetColliderType() == COLLIDER_TYPE.HIT && ici_item.enum_type == ItemColliderInfo.COLLIDER_TYPE.CONTAINER){
 			// Containers get at least the band -11 to 15, widening a custom lane but never
 			// narrowing it; for example a custom 0 to 5 becomes -11 to 15.
-			f_lowerLane = f_lowerLane < -11 ? f_lowerLane : -11f;
-			f_upperLane = f_upperLane > 15 ? f_upperLane : 15f;
+			f_lowerLane = f_lowerLane < PlayerColliderInfo.C_f_boxLowerLane ? f_lowerLane : PlayerColliderInfo.C_f_boxLowerLane;
+			f_upperLane = f_upperLane > PlayerColliderInfo.C_f_boxUpperLane ? f_upperLane : PlayerColliderInfo.C_f_boxUpperLane;
 
 			if(ici_item.itemC_container == null){
 				return;

@@ -209,8 +209,8 @@ public class CyberBrunoController : PlayerController {
 	public override bool GenericHitConfirmation(AttackInfo attackInfo, bool friendlyFire, bool isEnemy, Vector2 otherGroundReference) {
 		bool returnValue = false;
 		// Default lane window of -11 to 9. An attack can replace it with a custom lane.
-		float laneDownReference = -11.0f;
-		float laneUpReference = 9.0f;
+		float laneDownReference = PlayerColliderInfo.C_f_contactLowerLane;
+		float laneUpReference = PlayerColliderInfo.C_f_contactUpperLane;
 		bool ignoreDamageRet = false;
 
 		if (attackInfo != null) {

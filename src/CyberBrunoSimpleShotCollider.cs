@@ -25,8 +25,8 @@ public class CyberBrunoSimpleShotCollider : EnergyBallColliderInfo {
         ItemColliderInfo itemColliderInfo_item = collider.gameObject.GetComponent<ItemColliderInfo>();
 
         //Verifica se a Energy Ball tem configurações de attack
-        float f_lowerLane = -11;
-        float f_upperLane = 9;
+        float f_lowerLane = PlayerColliderInfo.C_f_contactLowerLane;
+        float f_upperLane = PlayerColliderInfo.C_f_contactUpperLane;
         if (energyBall_ball.attackInfo_myAttackInfo != null && energyBall_ball.attackInfo_myAttackInfo.GetAttackConfigurations() != null && energyBall_ball.attackInfo_myAttackInfo.GetAttackConfigurations().b_enableCustomLane) {
             f_lowerLane = energyBall_ball.attackInfo_myAttackInfo.GetAttackConfigurations().f_lowerLane;
             f_upperLane = energyBall_ball.attackInfo_myAttackInfo.GetAttackConfigurations().f_upperLane;
@@ -114,11 +114,11 @@ public class CyberBrunoSimpleShotCollider : EnergyBallColliderInfo {
             if (GetColliderType() == COLLIDER_TYPE.HIT && itemColliderInfo_item.enum_type == ItemColliderInfo.COLLIDER_TYPE.CONTAINER && itemColliderInfo_item.itemC_container != null) {
                 // Containers get a lane band at least as wide as -11 to 15, so a narrow custom
                 // lane still reaches them.
-                if (f_lowerLane > -11) {
-                    f_lowerLane = -11;
+                if (f_lowerLane > PlayerColliderInfo.C_f_boxLowerLane) {
+                    f_lowerLane = PlayerColliderInfo.C_f_boxLowerLane;
                 }
-                if (f_upperLane < 15) {
-                    f_upperLane = 15;
+                if (f_upperLane < PlayerColliderInfo.C_f_boxUpperLane) {
+                    f_upperLane = PlayerColliderInfo.C_f_boxUpperLane;
                 }
 
                 if (itemColliderInfo_item.itemC_container.CheckObjectInLane(energyBall_ball.GetGroundReference(), f_lowerLane, f_upperLane) == false) {

@@ -40,8 +40,8 @@ public class EnergyBallColliderInfo : PlayerColliderInfo {
 		ItemColliderInfo itemInfo = collider.gameObject.GetComponent<ItemColliderInfo>();
 
 		// Default lane band in ground Y; the attack settings can replace it.
-		float lowLaneY = -11;
-		float upLaneY = 9;
+		float lowLaneY = PlayerColliderInfo.C_f_contactLowerLane;
+		float upLaneY = PlayerColliderInfo.C_f_contactUpperLane;
 		if(	energyBall_ball.attackInfo_myAttackInfo != null && 
 			energyBall_ball.attackInfo_myAttackInfo.GetAttackConfigurations() != null && 
 			energyBall_ball.attackInfo_myAttackInfo.GetAttackConfigurations().b_enableCustomLane == true) {
@@ -191,8 +191,8 @@ public class EnergyBallColliderInfo : PlayerColliderInfo {
 					//The Container is the owner of the power, so it can destroy itself. 
 					//DO NOT need to verify the Owner Player
 
-					lowLaneY = (lowLaneY < -11 ? lowLaneY: -11);
-					upLaneY = (upLaneY > 15 ? upLaneY : 15);
+					lowLaneY = (lowLaneY < PlayerColliderInfo.C_f_boxLowerLane ? lowLaneY: PlayerColliderInfo.C_f_boxLowerLane);
+					upLaneY = (upLaneY > PlayerColliderInfo.C_f_boxUpperLane ? upLaneY : PlayerColliderInfo.C_f_boxUpperLane);
 					bool inLane = itemInfo.itemC_container.CheckObjectInLane(energyBall_ball.GetGroundReference(), lowLaneY, upLaneY);
 					if(inLane == false) {
 						return;

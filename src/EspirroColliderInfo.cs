@@ -90,8 +90,8 @@ public class EspirroColliderInfo : PlayerColliderInfo
 					{
 						// For containers, the lane is widened to at least -11 to 15, so a narrow
 						// custom lane never shrinks container reach.
-						f_lower = f_lower < -11f ? f_lower : -11f;
-                        f_upper = f_upper > 15f ? f_upper : 15f;
+						f_lower = f_lower < PlayerColliderInfo.C_f_boxLowerLane ? f_lower : PlayerColliderInfo.C_f_boxLowerLane;
+                        f_upper = f_upper > PlayerColliderInfo.C_f_boxUpperLane ? f_upper : PlayerColliderInfo.C_f_boxUpperLane;
 						
 						bool b_onLane = itemCol.itemC_container.CheckObjectInLane(espirro.GetGroundReference(), f_lower, f_upper);
 

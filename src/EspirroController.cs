@@ -202,8 +202,8 @@ public class EspirroController : PlayerController {
 		bool b_return = false;
 		// Default vertical band, relative to this boss, in which another object's ground reference
 		// can hit. An attack with b_enableCustomLane replaces it with its own band.
-		float f_laneLower = -11;
-		float f_laneUpper = 9;
+		float f_laneLower = PlayerColliderInfo.C_f_contactLowerLane;
+		float f_laneUpper = PlayerColliderInfo.C_f_contactUpperLane;
 		
 		bool b_ignoreDamageForMultiHit = false;
 		

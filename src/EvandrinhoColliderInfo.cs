@@ -28,9 +28,9 @@ public class EvandrinhoColliderInfo : PlayerColliderInfo
 		ItemColliderInfo enemyItemCollider = collider.gameObject.GetComponent<ItemColliderInfo>();
 
         //armazena qual lane o attack cobre
-        float minLane = -11f;
+        float minLane = PlayerColliderInfo.C_f_contactLowerLane;
         // Default lane span when the attack has no custom lane, from -11 to 9.
-        float maxLane = 9f;
+        float maxLane = PlayerColliderInfo.C_f_contactUpperLane;
         // A custom lane replaces both bounds and can make the span narrower than the default.
         if(c_myController.GetLastAttackInfo() != null && c_myController.GetLastAttackInfo().GetAttackConfigurations() != null && c_myController.GetLastAttackInfo().GetAttackConfigurations().b_enableCustomLane)
         {
@@ -88,10 +88,10 @@ public class EvandrinhoColliderInfo : PlayerColliderInfo
 				if(enemyItemCollider.itemC_container != null)
 				{
 					//luta de cima para Evandrinho pegar os destroyable bombs
-					minLane = (minLane < -11f) ? minLane : -11f;
+					minLane = (minLane < PlayerColliderInfo.C_f_boxLowerLane) ? minLane : PlayerColliderInfo.C_f_boxLowerLane;
 					// The span is widened to at least -11..15 for containers, so a narrow custom
 					// lane still reaches them; a wider lane stays.
-					maxLane = (maxLane > 15f) ? maxLane : 15f;
+					maxLane = (maxLane > PlayerColliderInfo.C_f_boxUpperLane) ? maxLane : PlayerColliderInfo.C_f_boxUpperLane;
 
 					//verificando se o container eh do meu HIT
 					bool containerIsHit = enemyItemCollider.itemC_container.CheckObjectInLane(c_myController.GetGroundReference(), minLane, maxLane);

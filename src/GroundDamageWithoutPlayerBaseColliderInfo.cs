@@ -15,8 +15,8 @@ public class GroundDamageWithoutPlayerBaseColliderInfo : PlayerColliderInfo {
 			return;
 		}
 		
-		float lowLaneY = -11;
-		float upLaneY = 9;
+		float lowLaneY = PlayerColliderInfo.C_f_contactLowerLane;
+		float upLaneY = PlayerColliderInfo.C_f_contactUpperLane;
 		if(	groundDamage_base.attackInfo_damage != null && 
 			groundDamage_base.attackInfo_damage.GetAttackConfigurations() != null && 
 			groundDamage_base.attackInfo_damage.GetAttackConfigurations().b_enableCustomLane == true) {
@@ -54,8 +54,8 @@ public class GroundDamageWithoutPlayerBaseColliderInfo : PlayerColliderInfo {
 					//The Container is the owner of the power, so it can destroy itself. 
 					//DO NOT need to verify the Owner Player
 
-					lowLaneY = (lowLaneY < -11 ? lowLaneY: -11);
-					upLaneY = (upLaneY > 15 ? upLaneY : 15);
+					lowLaneY = (lowLaneY < PlayerColliderInfo.C_f_boxLowerLane ? lowLaneY: PlayerColliderInfo.C_f_boxLowerLane);
+					upLaneY = (upLaneY > PlayerColliderInfo.C_f_boxUpperLane ? upLaneY : PlayerColliderInfo.C_f_boxUpperLane);
 					bool inLane = itemInfo.itemC_container.CheckObjectInLane(groundDamage_base.trans_groundRef.position, lowLaneY, upLaneY);
 					if(inLane == false) {
 						return;

@@ -17,8 +17,8 @@ public class HardIzzyColliderInfo : PlayerColliderInfo {
         ItemColliderInfo info_item = collider.gameObject.GetComponent<ItemColliderInfo>();
         // Default lane range for this hit. An attack can replace it when b_enableCustomLane is
         // set.
-        float fLane = -11;
-        float lLane = 9;
+        float fLane = PlayerColliderInfo.C_f_contactLowerLane;
+        float lLane = PlayerColliderInfo.C_f_contactUpperLane;
         if(controller.GetLastAttackInfo() != null && controller.GetLastAttackInfo().GetAttackConfigurations() != null && controller.GetLastAttackInfo().GetAttackConfigurations().b_enableCustomLane) {
             fLane = controller.GetLastAttackInfo().GetAttackConfigurations().f_lowerLane;
             lLane = controller.GetLastAttackInfo().GetAttackConfigurations().f_upperLane;
@@ -55,8 +55,8 @@ public class HardIzzyColliderInfo : PlayerColliderInfo {
                     if(info_item.itemC_container != null) {
                         // Containers always use at least the range -11 to 15. A custom lane can
                         // widen this range but never narrow it.
-                        fLane = fLane < -11f ? fLane : -11f;
-                        lLane = lLane > 15f ? lLane : 15f;
+                        fLane = fLane < PlayerColliderInfo.C_f_boxLowerLane ? fLane : PlayerColliderInfo.C_f_boxLowerLane;
+                        lLane = lLane > PlayerColliderInfo.C_f_boxUpperLane ? lLane : PlayerColliderInfo.C_f_boxUpperLane;
                         if (info_item.itemC_container.CheckObjectInLane(controller.GetGroundReference(), fLane, lLane)) {
                             tk2dSprite sprite = null;
                             if(controller.GetPlayerAnimation() != null) {

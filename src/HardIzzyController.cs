@@ -137,8 +137,8 @@ public class HardIzzyController : PlayerController
 		bool b_returnValue = false;
 
 		//Get attack level, specifications of attacks (y float value to hit detection)
-		float f_lowerLane = -11f;
-		float f_upperLane = 9f;
+		float f_lowerLane = PlayerColliderInfo.C_f_contactLowerLane;
+		float f_upperLane = PlayerColliderInfo.C_f_contactUpperLane;
 
 		bool ignoreDamageForMultiHit = false;
 

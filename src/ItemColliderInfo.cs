@@ -72,8 +72,8 @@ public class ItemColliderInfo : MonoBehaviour
 	    
 		// Default vertical band, relative to the target's ground point, that counts as the same
 		// lane. A thrown weapon can replace it with its own custom lane.
-		float f_lowerLane = -11f;
-		float f_upperLane = 9f;
+		float f_lowerLane = PlayerColliderInfo.C_f_contactLowerLane;
+		float f_upperLane = PlayerColliderInfo.C_f_contactUpperLane;
         if (item_myItem != null && item_myItem is ItemWeapon)
         {
             ItemWeapon weapon_weapon = (ItemWeapon) item_myItem;
@@ -247,8 +247,8 @@ public class ItemColliderInfo : MonoBehaviour
                 // Container lanes are widened to at least -11..15. A custom weapon lane can only
                 // make this range larger, never smaller. Example: a custom lane of -5..5 becomes
                 // -11..15.
-                f_lowerLane = f_lowerLane < -11f ? f_lowerLane : -11f;
-                f_upperLane = f_upperLane > 15f ? f_upperLane : 15f;
+                f_lowerLane = f_lowerLane < PlayerColliderInfo.C_f_boxLowerLane ? f_lowerLane : PlayerColliderInfo.C_f_boxLowerLane;
+                f_upperLane = f_upperLane > PlayerColliderInfo.C_f_boxUpperLane ? f_upperLane : PlayerColliderInfo.C_f_boxUpperLane;
                 
                 bool b_inLane = itemCollider_other.itemC_container.CheckObjectInLane(item_myItem.GetGroundReference(), f_lowerLane, f_upperLane);
                 

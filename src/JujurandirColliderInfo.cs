@@ -24,8 +24,8 @@ public class JujurandirColliderInfo : PlayerColliderInfo
         ItemColliderInfo itemColliderInfo = collider.gameObject.GetComponent<ItemColliderInfo>();
 
         // Default lane limits, which an attack with b_enableCustomLane replaces with its own.
-        float f_lane_bottom = -11;
-        float f_lane_upper = 9;
+        float f_lane_bottom = PlayerColliderInfo.C_f_contactLowerLane;
+        float f_lane_upper = PlayerColliderInfo.C_f_contactUpperLane;
 
         if (jujurandir_controller.GetLastAttackInfo() != null && jujurandir_controller.GetLastAttackInfo().GetAttackConfigurations() != null)
         {
@@ -87,8 +87,8 @@ public class JujurandirColliderInfo : PlayerColliderInfo
 
                     // For containers the lane is widened to at least -11 to 15, so a narrow custom
                     // lane can still reach a crate; with 0 to 5 the check uses -11 to 15.
-                    f_lane_bottom = f_lane_bottom < -11f ? f_lane_bottom : -11;
-                    f_lane_upper = f_lane_upper > 15f ? f_lane_upper : 15f;
+                    f_lane_bottom = f_lane_bottom < PlayerColliderInfo.C_f_boxLowerLane ? f_lane_bottom : PlayerColliderInfo.C_f_boxLowerLane;
+                    f_lane_upper = f_lane_upper > PlayerColliderInfo.C_f_boxUpperLane ? f_lane_upper : PlayerColliderInfo.C_f_boxUpperLane;
                     bool b_inLane = itemColliderInfo.itemC_container.CheckObjectInLane(jujurandir_controller.GetGroundReference(), f_lane_bottom, f_lane_upper);
                     if (!b_inLane)
                     {

@@ -116,8 +116,8 @@ public class JujurandirController : PlayerController
     public override bool GenericHitConfirmation(AttackInfo attackInfo, bool friendlyFire, bool isEnemy, Vector2 otherGroundReference)
     {
         bool hit = false;
-        float lowerLane = -11f;
-        float upperLane = 9f;
+        float lowerLane = PlayerColliderInfo.C_f_contactLowerLane;
+        float upperLane = PlayerColliderInfo.C_f_contactUpperLane;
         bool ignoreDamage = false;
         if (attackInfo != null)
         {

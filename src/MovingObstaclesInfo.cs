@@ -17,8 +17,8 @@ public class MovingObstaclesInfo : PlayerColliderInfo
             return;
 
         // These are the default lanes. A custom lane from the attack configuration replaces both.
-        float lowerLane = -11;
-        float upperLane = 9;
+        float lowerLane = PlayerColliderInfo.C_f_contactLowerLane;
+        float upperLane = PlayerColliderInfo.C_f_contactUpperLane;
         if(hit != null && hit.GetAttackConfigurations() != null && hit.GetAttackConfigurations().b_enableCustomLane)
         {
             lowerLane = hit.GetAttackConfigurations().f_lowerLane;
@@ -77,8 +77,8 @@ public class MovingObstaclesInfo : PlayerColliderInfo
                     {
                         // For containers the lanes are widened to at least -11..15, never
                         // narrowed. For example, a custom 0..5 becomes -11..15.
-                        lowerLane = lowerLane < -11f ? lowerLane : -11f;
-						upperLane = upperLane > 15.0f ? upperLane : 15.0f;
+                        lowerLane = lowerLane < PlayerColliderInfo.C_f_boxLowerLane ? lowerLane : PlayerColliderInfo.C_f_boxLowerLane;
+						upperLane = upperLane > PlayerColliderInfo.C_f_boxUpperLane ? upperLane : PlayerColliderInfo.C_f_boxUpperLane;
                         bool checkIfIsInside = p2.itemC_container.CheckObjectInLane(Root.GetGroundReference(),lowerLane,upperLane);
                         if (!checkIfIsInside)
                             return;

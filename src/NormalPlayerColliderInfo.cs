@@ -63,8 +63,8 @@ public class NormalPlayerColliderInfo : PlayerColliderInfo {
 		
 		// Default lane band runs from -11 to 9 along the depth axis. An attack with
 		// b_enableCustomLane replaces both bounds with its own values.
-		float lowerLane = -11;
-		float upperLane = 9;
+		float lowerLane = PlayerColliderInfo.C_f_contactLowerLane;
+		float upperLane = PlayerColliderInfo.C_f_contactUpperLane;
 		
 		if (dad.GetLastAttackInfo () != null && dad.GetLastAttackInfo ().GetAttackConfigurations() != null && dad.GetLastAttackInfo ().GetAttackConfigurations().b_enableCustomLane == true) {
 						lowerLane = dad.GetLastAttackInfo().GetAttackConfigurations().f_lowerLane;
@@ -426,8 +426,8 @@ public class NormalPlayerColliderInfo : PlayerColliderInfo {
 				{
 					// Container lanes are widened to at least -11 through 15, so breakables can be
 					// hit from a bit further than fighters.
-					lowerLane = Mathf.Min(lowerLane, -11);
-					upperLane = Mathf.Max(upperLane, 15);
+					lowerLane = Mathf.Min(lowerLane, PlayerColliderInfo.C_f_boxLowerLane);
+					upperLane = Mathf.Max(upperLane, PlayerColliderInfo.C_f_boxUpperLane);
 
 					bool laneConfirmation = otherItem.itemC_container.CheckObjectInLane(dad.GetGroundReference(), lowerLane, upperLane);
 					if(!laneConfirmation)

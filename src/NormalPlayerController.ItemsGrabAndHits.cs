@@ -585,8 +585,8 @@ public partial class NormalPlayerController : PlayerController
 
         // Default lane window, relative to the ground reference, is -11 to 9. An attack with
         // b_enableCustomLane replaces both limits.
-        float laneLowerLimit = -11f;
-        float laneUpperLimit = 9f;
+        float laneLowerLimit = PlayerColliderInfo.C_f_contactLowerLane;
+        float laneUpperLimit = PlayerColliderInfo.C_f_contactUpperLane;
 
         bool ignoreDamageForMultiHit = false;
 

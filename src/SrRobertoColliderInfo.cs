@@ -72,7 +72,7 @@ public class SrRobertoColliderInfo : PlayerColliderInfo
             // Widens the lane for containers to at least -11 to 15; a custom lane wider than that
             // is kept, e.g. -13 to 12 becomes -13 to 15.
             f_laneStart = f_laneStart < -10f - 1 ? f_laneStart : -10f - 1;
-            f_laneFinish = f_laneFinish > 15f ? f_laneFinish : 15f;
+            f_laneFinish = f_laneFinish > PlayerColliderInfo.C_f_boxUpperLane ? f_laneFinish : PlayerColliderInfo.C_f_boxUpperLane;
             
             bool col = collider_item.itemC_container.CheckObjectInLane(sr_controller.GetGroundReference(), f_laneStart, f_laneFinish);
 

@@ -166,8 +166,8 @@ public class SrRobertoController : PlayerController
 
         // The default lane band is -11 to 9 around the ground reference. An attack can replace it
         // with its own band when b_enableCustomLane is set.
-        float lowerLane = -11.0f;
-        float upperLane = 9.0f;
+        float lowerLane = PlayerColliderInfo.C_f_contactLowerLane;
+        float upperLane = PlayerColliderInfo.C_f_contactUpperLane;
         bool ignoreMultihit = false;
 
         if (attackInfo != null)

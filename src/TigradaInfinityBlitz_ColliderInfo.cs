@@ -24,8 +24,8 @@ public class TigradaInfinityBlitz_ColliderInfo : PlayerColliderInfo
 
         // Default vertical lane around the ground reference, replaced when the attack enables a
         // custom lane.
-        float lane_down = -11;
-        float lane_up = 9;
+        float lane_down = PlayerColliderInfo.C_f_contactLowerLane;
+        float lane_up = PlayerColliderInfo.C_f_contactUpperLane;
 
         if (atacker.GetLastAttackInfo() != null && atacker.GetLastAttackInfo().GetAttackConfigurations() != null)
         {
@@ -91,8 +91,8 @@ public class TigradaInfinityBlitz_ColliderInfo : PlayerColliderInfo
                         // For containers the lane is widened to at least -11 to 15, so a narrow
                         // custom lane still reaches boxes. Example: a custom lane of -5 to 5
                         // becomes -11 to 15.
-                        lane_down = lane_down < -11 ? lane_down : -11;
-                        lane_up = lane_up > 15 ? lane_up : 15;
+                        lane_down = lane_down < PlayerColliderInfo.C_f_boxLowerLane ? lane_down : PlayerColliderInfo.C_f_boxLowerLane;
+                        lane_up = lane_up > PlayerColliderInfo.C_f_boxUpperLane ? lane_up : PlayerColliderInfo.C_f_boxUpperLane;
 
                         bool isValidCollider = itemInfo.itemC_container.CheckObjectInLane(atacker.GetGroundReference(), lane_down, lane_up);
 

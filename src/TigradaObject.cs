@@ -20,8 +20,8 @@ public class TigradaHitInfo : PlayerColliderInfo{
 		}
 		
 		// Default lane bounds, replaced when the attack configuration enables a custom lane.
-		float lowerLane = -11;
-		float upperLane = 9;
+		float lowerLane = PlayerColliderInfo.C_f_contactLowerLane;
+		float upperLane = PlayerColliderInfo.C_f_contactUpperLane;
 
 		if (hit != null && hit.GetAttackConfigurations ()!= null && hit.GetAttackConfigurations ().b_enableCustomLane) {
 			lowerLane = hit.GetAttackConfigurations ().f_lowerLane;

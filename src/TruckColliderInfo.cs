@@ -16,8 +16,8 @@ public class TruckColliderInfo : PlayerColliderInfo
         if (Root == null)
             return;
 
-        float _lowerLane = -11f;
-        float _upperLane = 9f;
+        float _lowerLane = PlayerColliderInfo.C_f_contactLowerLane;
+        float _upperLane = PlayerColliderInfo.C_f_contactUpperLane;
 
         if (hit != null && hit.GetAttackConfigurations() != null && hit.GetAttackConfigurations().b_enableCustomLane == true)
         {
