@@ -121,8 +121,7 @@ namespace UnityEngine
                     continue;
                 }
                 float t1 = (mn - oa) / da, t2 = (mx - oa) / da;
-                float s = -1f;
-                if (t1 > t2) { float tmp = t1; t1 = t2; t2 = tmp; s = 1f; }
+                if (t1 > t2) { float tmp = t1; t1 = t2; t2 = tmp; }
                 if (t1 > tmin) { tmin = t1; axisHit = a; sign = da > 0 ? -1f : 1f; }
                 if (t2 < tmax) tmax = t2;
                 if (tmin > tmax) return false;

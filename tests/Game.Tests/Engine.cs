@@ -117,8 +117,8 @@ public static class Engine
     /// <summary>The four player slots a session holds, all free.</summary>
     public static PlayerSlot[] Slots()
     {
-        PlayerSlot[] slots = new PlayerSlot[4];
-        for (int i = 0; i < 4; i++) slots[i] = new PlayerSlot(i, true);
+        PlayerSlot[] slots = new PlayerSlot[GameState.kMaxPlayerSlots];
+        for (int i = 0; i < GameState.kMaxPlayerSlots; i++) slots[i] = new PlayerSlot(i, true);
         return slots;
     }
 }

@@ -168,7 +168,7 @@ public class FightingTests
     [InlineData(true, 90)]   // blocking with the back turned: the block is cancelled and the hit lands
     public void BlockFromTheFrontTurnsIntoTheCounter(bool enemyFacesAway, float life)
     {
-        var (hero, enemy) = Pair();
+        var (_, enemy) = Pair();
         enemy.ForceOrientation(enemyFacesAway);
         enemy.MakeBlock();
         Engine.Frames(2);

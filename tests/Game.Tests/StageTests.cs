@@ -295,7 +295,7 @@ public class StageTests
     public void ASecondPadPressingStartDropsInWithAFreeCharacter()
     {
         PlayerSlot[] slots = Boot();
-        InGameGUI gui = Level01(slots);
+        Level01(slots);
 
         Engine.Press(KeyCode.KeypadEnter);
         Engine.Frames(2);
