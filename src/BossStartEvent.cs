@@ -278,7 +278,7 @@ public class BossStartEvent : MonoBehaviour
 				
 				t = t > 1 ? 1 : t;
 					
-				float step = Mathf.Lerp((float) endSpeed, (float) speed, t) * Time.deltaTime;
+				float step = Mathf.Lerp(endSpeed, speed, t) * Time.deltaTime;
 					
 				curPos.position = Vector3.MoveTowards(curPos.position, m_targetPosFloor.position, step);
 				Shadow.UpdateShadow();

@@ -2303,23 +2303,23 @@ public class CyberBrunoController : PlayerController {
 		}
 
 		if (energyPoint_lightLeft != null) {
-			if ((int)vo.i_leftPointOn == 1 && energyPoint_lightLeft.GetState() != EnergyPoint.CURRENT_STATE.ON) {
+			if (vo.i_leftPointOn == 1 && energyPoint_lightLeft.GetState() != EnergyPoint.CURRENT_STATE.ON) {
 				energyPoint_lightLeft.SetState(EnergyPoint.CURRENT_STATE.ON);
-			} else if ((int)vo.i_leftPointOn == 0 && energyPoint_lightLeft.GetState() != EnergyPoint.CURRENT_STATE.OFF) {
+			} else if (vo.i_leftPointOn == 0 && energyPoint_lightLeft.GetState() != EnergyPoint.CURRENT_STATE.OFF) {
 				energyPoint_lightLeft.SetState(EnergyPoint.CURRENT_STATE.OFF);
 			}
 		}
 		if (energyPoint_lightRight != null) {
-			if ((int)vo.i_rightPointOn == 1 && energyPoint_lightRight.GetState() != EnergyPoint.CURRENT_STATE.ON) {
+			if (vo.i_rightPointOn == 1 && energyPoint_lightRight.GetState() != EnergyPoint.CURRENT_STATE.ON) {
 				energyPoint_lightRight.SetState(EnergyPoint.CURRENT_STATE.ON);
-			} else if ((int)vo.i_rightPointOn == 0 && energyPoint_lightRight.GetState() != EnergyPoint.CURRENT_STATE.OFF) {
+			} else if (vo.i_rightPointOn == 0 && energyPoint_lightRight.GetState() != EnergyPoint.CURRENT_STATE.OFF) {
 				energyPoint_lightRight.SetState(EnergyPoint.CURRENT_STATE.OFF);
 			}
 		}
 		if (energyPoint_topNeon != null) {
-			if ((int)vo.i_centerPointOn == 1 && energyPoint_topNeon.GetState() != EnergyPoint.CURRENT_STATE.ON) {
+			if (vo.i_centerPointOn == 1 && energyPoint_topNeon.GetState() != EnergyPoint.CURRENT_STATE.ON) {
 				energyPoint_topNeon.SetState(EnergyPoint.CURRENT_STATE.ON);
-			} else if ((int)vo.i_centerPointOn == 0 && energyPoint_topNeon.GetState() != EnergyPoint.CURRENT_STATE.OFF) {
+			} else if (vo.i_centerPointOn == 0 && energyPoint_topNeon.GetState() != EnergyPoint.CURRENT_STATE.OFF) {
 				energyPoint_topNeon.SetState(EnergyPoint.CURRENT_STATE.OFF);
 			}
 		}

@@ -58,7 +58,7 @@ public class EnergyBallColliderInfo : PlayerColliderInfo {
 
 			// Knockback point sits 30 units behind the ball along its facing: x - 30 facing right,
 			// x + 30 facing left.
-			Vector3 pointToAttack = (Vector2)energyBall_ball.GetGroundReference();
+			Vector3 pointToAttack = energyBall_ball.GetGroundReference();
 			pointToAttack.x -= 30;
 			if(energyBall_ball.OrientationIsRight == false) {
 				pointToAttack.x += 60;

@@ -25,7 +25,7 @@ public class GameState
         CharSelect = -3,
         LevelSelect = -2,
         LevelTransition = -1,
-        Level1 = (int)0,
+        Level1 = 0,
         Level2,
         Level3,
         Level4,

@@ -98,8 +98,8 @@ public class NormalPlayerColliderInfo : PlayerColliderInfo {
 		}			
 		else 
 		{	
-			PlayerColliderInfo otherPlayer = (PlayerColliderInfo)collider.gameObject.GetComponent<PlayerColliderInfo>();
-			ItemColliderInfo otherItem = (ItemColliderInfo)collider.gameObject.GetComponent<ItemColliderInfo>();
+			PlayerColliderInfo otherPlayer = collider.gameObject.GetComponent<PlayerColliderInfo>();
+			ItemColliderInfo otherItem = collider.gameObject.GetComponent<ItemColliderInfo>();
 			
 			if (otherPlayer != null) 
 			{
@@ -114,7 +114,7 @@ public class NormalPlayerColliderInfo : PlayerColliderInfo {
 				    || otherPlayer.GetPlayerController() as BossController != null || otherPlayer.GetPlayerController() as BigBossController != null)
 				{				   
 					
-					PlayerController enemy = (PlayerController)otherPlayer.GetPlayerController();
+					PlayerController enemy = otherPlayer.GetPlayerController();
 
 						// Only the owning instance resolves hits on enemies, so a non-owned copy
 						// never applies damage a second time.
@@ -164,7 +164,7 @@ public class NormalPlayerColliderInfo : PlayerColliderInfo {
 											{
 												dad.ConfirmHit(GetCollider(), otherPlayer.GetCollider(), enemy, true);
 												
-												enemy.ReceiveHit(GetCollider(), otherPlayer.GetCollider(), (PlayerController) dad, dad.info_damage.attackInfo_stunAirDamage, dad.transform.position, false);
+												enemy.ReceiveHit(GetCollider(), otherPlayer.GetCollider(), dad, dad.info_damage.attackInfo_stunAirDamage, dad.transform.position, false);
 												
 											}
 										}
@@ -364,7 +364,7 @@ public class NormalPlayerColliderInfo : PlayerColliderInfo {
 														if(enemy.GenericHitConfirmation(dad.info_damage.attackInfo_stunAirDamage, true, dad.PlayerIsEnemy(), dad.GetGroundReference()))
 														{
 															
-															bool hitConfirmation = enemy.ReceiveHit(GetCollider(), otherPlayer.GetCollider(), (PlayerController) dad, dad.info_damage.attackInfo_stunAirDamage, dad.transform.position, false);
+															bool hitConfirmation = enemy.ReceiveHit(GetCollider(), otherPlayer.GetCollider(), dad, dad.info_damage.attackInfo_stunAirDamage, dad.transform.position, false);
 															
 															dad.ConfirmHit(GetCollider(), otherPlayer.GetCollider(), enemy, true, hitConfirmation);
 															
@@ -409,7 +409,7 @@ public class NormalPlayerColliderInfo : PlayerColliderInfo {
 									if(dad.GetFriendlyFireOn() || (dad.PlayerIsEnemy() && !enemy.PlayerIsEnemy()) || (!dad.PlayerIsEnemy() && enemy.PlayerIsEnemy() ))
 									{
 										dad.ConfirmHit(GetCollider(), otherPlayer.GetCollider(), enemy, true);
-										enemy.ReceiveHit(GetCollider(), otherPlayer.GetCollider(), (PlayerController) dad, dad.GetLastAttackInfo(),dad.transform.position, false);
+										enemy.ReceiveHit(GetCollider(), otherPlayer.GetCollider(), dad, dad.GetLastAttackInfo(),dad.transform.position, false);
 									}
 											
 								}

@@ -400,7 +400,7 @@ namespace Platform
 			{
 				if (((IPlatformInput)this).GetButtonPressed(aKeyCode))
 				{
-					m_inputPressingDic[aKeyCode] = (this as IPlatformInput);
+					m_inputPressingDic[aKeyCode] = this;
 					return true;
 				}
 			}
@@ -434,7 +434,7 @@ namespace Platform
 			{
 				if (((IPlatformInput)this).GetButtonHeld(aKeyCode))
 				{
-					m_inputPressingDic[aKeyCode] = (this as IPlatformInput);
+					m_inputPressingDic[aKeyCode] = this;
 					return true;
 				}
 			}
@@ -661,7 +661,7 @@ namespace Platform
 				// here. So on this object's own keys START is freed right away, and a master-owned
 				// START is dropped on the next update.
 				if (m_inputPressingDic[iteratorOne] != null &&
-					m_inputPressingDic[iteratorOne].GetButtonHeld((int)iteratorOne) == false)
+					m_inputPressingDic[iteratorOne].GetButtonHeld(iteratorOne) == false)
 				{
 					m_inputPressingDic[iteratorOne] = null;
 				}
