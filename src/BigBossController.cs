@@ -602,12 +602,12 @@ public class BigBossController : PlayerController {
 		#endregion CALCULATE POSITION
 		
 		bool overrideDefinition = false;
-		tk2dSpriteAnimator spralor = null;
+		tk2dSpriteAnimator spark = null;
 		
 		if (spr != null) {
 			foreach (tk2dSpriteAnimator spa in list_hitSparks) {
 				if (!spa.gameObject.activeSelf) {
-					spralor = spa;
+					spark = spa;
 					overrideDefinition = true;
 					break;
 				}
@@ -617,17 +617,17 @@ public class BigBossController : PlayerController {
 		// When every spark is busy, or there is no attacker sprite, the first spark is reused and
 		// restarted.
 		if (!overrideDefinition && list_hitSparks.Count > 0) {
-			spralor = list_hitSparks[0];
+			spark = list_hitSparks[0];
 		}
 		
-		if (spralor != null) {
-			spralor.gameObject.SetActive(true);
-			spralor.transform.position = middle;
+		if (spark != null) {
+			spark.gameObject.SetActive(true);
+			spark.transform.position = middle;
 			
 			// The spark is unparented so it stays where the hit happened while the boss moves.
-			spralor.gameObject.transform.parent = null;
-			spralor.Sprite.SortingOrder = sortingOrder;
-			spralor.PlayFromFrame(color.ToString(), 0);
+			spark.gameObject.transform.parent = null;
+			spark.Sprite.SortingOrder = sortingOrder;
+			spark.PlayFromFrame(color.ToString(), 0);
 		}
 		hitSparkPosi = middle;
 		return hitSparkPosi;
@@ -2170,7 +2170,9 @@ public class BigBossController : PlayerController {
 					}
 				}
 			} else {
-				enum_currentState = PLAYER_STATE.GRAB_RECOVERY;
+				if (GetPlayerState() != PLAYER_STATE.DEAD_START && GetPlayerState() != PLAYER_STATE.DEAD_LOOP) {
+					enum_currentState = PLAYER_STATE.GRAB_RECOVERY;
+				}
 				
 				if (GetPlayerCapturedByMe() != null) {
 					GetPlayerCapturedByMe().BreakGrab(false);
@@ -2264,10 +2266,10 @@ public class BigBossController : PlayerController {
 			return;
 		}
 		
-		// A non-screen special is ended at once, but the code still falls through and starts its
-		// animation.
+		// A non-screen special is ended at once and not started.
 		if (atk.enum_attackType != AttackInfo.ATTACK_TYPE.SPECIAL_SCREEN) {
 			SpecialEnd();
+			return;
 		}
 		
 		PlayAudio(specialContent_specials.GetAudioClip(GetLastAttackInfo()), 0);
@@ -2616,6 +2618,15 @@ public class BigBossController : PlayerController {
 			}
 			break;
 		case ACTION_TYPE.GRAB_SEARCH :
+			if (!GetPlayerIsOwner() && GetPlayerAnimation() != null && (GetPlayerAnimation() is BigBossAnimation)) {
+				BigBossAnimation bbaSearch = (BigBossAnimation)GetPlayerAnimation();
+				if (bbaSearch.spr_rightHand != null) {
+					f_grabSearch = bbaSearch.spr_rightHand.transform.position.x - currentSetup.f_grabMargin;
+				}
+				if (go_grabSearchLimit != null) {
+					f_grabSearch = go_grabSearchLimit.transform.position.x;
+				}
+			}
 			enum_currentState = PLAYER_STATE.GRAB;
 			enum_currentAction = ACTION_TYPE.GRAB_SEARCH;
 			i_currentHitsInGrab = 0;
@@ -2905,7 +2916,7 @@ public class BigBossController : PlayerController {
 		
 		CurrentStun = currentStun;
 
-		PlayerController kuka = GetStageController().GetControllerByViewID(badPlayerId);
+		PlayerController badPlayer = GetStageController().GetControllerByViewID(badPlayerId);
 		// The attack is rebuilt from the single configuration sent over the wire. Only that one
 		// configuration drives damage, sparks and sounds on this client.
 		AttackInfo fakeAttackInfo = new AttackInfo();
@@ -2918,17 +2929,17 @@ public class BigBossController : PlayerController {
 		if (fakeHit) {
 			// This passes blockRPC as false, but ReceiveHitFake only sends when the attacker is
 			// owned locally. On a receiving client the attacker is remote, so no echo goes out.
-			ReceiveHitFake(null, null, kuka, fakeAttackInfo, damageOrigin, headHit, false);
+			ReceiveHitFake(null, null, badPlayer, fakeAttackInfo, damageOrigin, headHit, false);
 		} else {
 			// blockRPC is true here so applying a hit received from the network does not echo it
 			// back out as a new RPC.
-			ReceiveHit(null, null, kuka, fakeAttackInfo, damageOrigin, forceHitSuccess, true);
+			ReceiveHit(null, null, badPlayer, fakeAttackInfo, damageOrigin, forceHitSuccess, true);
 		}
 		
-		ShowHitSparkFake(hitSparkPosi, kuka, fakeAttackInfo);
-		if (kuka != null) {
-			kuka.ConfirmHit(null, null, this, false);
-			kuka.PlayConfirmHitSound(fakeAttackInfo);
+		ShowHitSparkFake(hitSparkPosi, badPlayer, fakeAttackInfo);
+		if (badPlayer != null) {
+			badPlayer.ConfirmHit(null, null, this, false);
+			badPlayer.PlayConfirmHitSound(fakeAttackInfo);
 		}
 	}
 

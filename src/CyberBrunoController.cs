@@ -209,8 +209,8 @@ public class CyberBrunoController : PlayerController {
 	public override bool GenericHitConfirmation(AttackInfo attackInfo, bool friendlyFire, bool isEnemy, Vector2 otherGroundReference) {
 		bool returnValue = false;
 		// Default lane window of -11 to 9. An attack can replace it with a custom lane.
-		float laneDownReference = -11.0f;
-		float laneUpReference = 9.0f;
+		float laneDownReference = PlayerColliderInfo.C_f_contactLowerLane;
+		float laneUpReference = PlayerColliderInfo.C_f_contactUpperLane;
 		bool ignoreDamageRet = false;
 
 		if (attackInfo != null) {
@@ -2303,23 +2303,23 @@ public class CyberBrunoController : PlayerController {
 		}
 
 		if (energyPoint_lightLeft != null) {
-			if ((int)vo.i_leftPointOn == 1 && energyPoint_lightLeft.GetState() != EnergyPoint.CURRENT_STATE.ON) {
+			if (vo.i_leftPointOn == 1 && energyPoint_lightLeft.GetState() != EnergyPoint.CURRENT_STATE.ON) {
 				energyPoint_lightLeft.SetState(EnergyPoint.CURRENT_STATE.ON);
-			} else if ((int)vo.i_leftPointOn == 0 && energyPoint_lightLeft.GetState() != EnergyPoint.CURRENT_STATE.OFF) {
+			} else if (vo.i_leftPointOn == 0 && energyPoint_lightLeft.GetState() != EnergyPoint.CURRENT_STATE.OFF) {
 				energyPoint_lightLeft.SetState(EnergyPoint.CURRENT_STATE.OFF);
 			}
 		}
 		if (energyPoint_lightRight != null) {
-			if ((int)vo.i_rightPointOn == 1 && energyPoint_lightRight.GetState() != EnergyPoint.CURRENT_STATE.ON) {
+			if (vo.i_rightPointOn == 1 && energyPoint_lightRight.GetState() != EnergyPoint.CURRENT_STATE.ON) {
 				energyPoint_lightRight.SetState(EnergyPoint.CURRENT_STATE.ON);
-			} else if ((int)vo.i_rightPointOn == 0 && energyPoint_lightRight.GetState() != EnergyPoint.CURRENT_STATE.OFF) {
+			} else if (vo.i_rightPointOn == 0 && energyPoint_lightRight.GetState() != EnergyPoint.CURRENT_STATE.OFF) {
 				energyPoint_lightRight.SetState(EnergyPoint.CURRENT_STATE.OFF);
 			}
 		}
 		if (energyPoint_topNeon != null) {
-			if ((int)vo.i_centerPointOn == 1 && energyPoint_topNeon.GetState() != EnergyPoint.CURRENT_STATE.ON) {
+			if (vo.i_centerPointOn == 1 && energyPoint_topNeon.GetState() != EnergyPoint.CURRENT_STATE.ON) {
 				energyPoint_topNeon.SetState(EnergyPoint.CURRENT_STATE.ON);
-			} else if ((int)vo.i_centerPointOn == 0 && energyPoint_topNeon.GetState() != EnergyPoint.CURRENT_STATE.OFF) {
+			} else if (vo.i_centerPointOn == 0 && energyPoint_topNeon.GetState() != EnergyPoint.CURRENT_STATE.OFF) {
 				energyPoint_topNeon.SetState(EnergyPoint.CURRENT_STATE.OFF);
 			}
 		}

@@ -209,7 +209,7 @@ public class DialogBox : DynamicLevelObject
 
     /// <summary>
     /// Cuts the text from the end until it fits and ends on a space, so pages break between words.
-    /// Text with no space ends up cut to an empty string.
+    /// Text with no space to break on is cut by height alone, keeping at least one character.
     /// </summary>
     private string ClampTextByHeight(string remainingText)
     {
@@ -226,6 +226,18 @@ public class DialogBox : DynamicLevelObject
                 height = GetHeightSize(text);
                 imod++;
                 text = remainingText.Substring(0, remainingText.Length - imod);
+            }
+
+            if (text.Length == 0)
+            {
+                imod = 0;
+                text = remainingText;
+
+                while (text.Length > 1 && GetHeightSize(text) > maxSize)
+                {
+                    imod++;
+                    text = remainingText.Substring(0, remainingText.Length - imod);
+                }
             }
 
             return text;
@@ -512,9 +524,9 @@ public class DialogBox : DynamicLevelObject
 
         Text.gameObject.GetComponent<MeshRenderer>().enabled = true;
 
-        // The extra 4 vertices go one quad past the text length; vertices[i + 3] goes out of range
-        // if the mesh has fewer quads than that.
-        for (int i = 0; i < _textToWrite.Length * 4 + 4; i += 4)
+        // The extra 4 vertices go one quad past the text length; the loop stops at the end of the
+        // mesh if it has fewer quads than that.
+        for (int i = 0; i < _textToWrite.Length * 4 + 4 && i + 4 <= vertices.Length; i += 4)
         {
             vertices[i] = verticesOriginal[i];
             vertices[i + 1] = verticesOriginal[i + 1];

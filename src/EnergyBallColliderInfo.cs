@@ -40,8 +40,8 @@ public class EnergyBallColliderInfo : PlayerColliderInfo {
 		ItemColliderInfo itemInfo = collider.gameObject.GetComponent<ItemColliderInfo>();
 
 		// Default lane band in ground Y; the attack settings can replace it.
-		float lowLaneY = -11;
-		float upLaneY = 9;
+		float lowLaneY = PlayerColliderInfo.C_f_contactLowerLane;
+		float upLaneY = PlayerColliderInfo.C_f_contactUpperLane;
 		if(	energyBall_ball.attackInfo_myAttackInfo != null && 
 			energyBall_ball.attackInfo_myAttackInfo.GetAttackConfigurations() != null && 
 			energyBall_ball.attackInfo_myAttackInfo.GetAttackConfigurations().b_enableCustomLane == true) {
@@ -58,7 +58,7 @@ public class EnergyBallColliderInfo : PlayerColliderInfo {
 
 			// Knockback point sits 30 units behind the ball along its facing: x - 30 facing right,
 			// x + 30 facing left.
-			Vector3 pointToAttack = (Vector2)energyBall_ball.GetGroundReference();
+			Vector3 pointToAttack = energyBall_ball.GetGroundReference();
 			pointToAttack.x -= 30;
 			if(energyBall_ball.OrientationIsRight == false) {
 				pointToAttack.x += 60;
@@ -103,15 +103,15 @@ public class EnergyBallColliderInfo : PlayerColliderInfo {
 
 							bool confirm = false;
 							if(bossColliderInfo.b_head == true) {
-								// Boss parts are checked with the owner's last attack and ground
-								// point, not with the ball's own values.
-								confirm = boss.CheckHeadConfirmation(attackOwner.GetLastAttackInfo(), attackOwner.GetFriendlyFireOn(), attackOwner.PlayerIsEnemy(), attackOwner.GetGroundReference());
+								// Boss parts are checked with the ball's own attack and ground
+								// point.
+								confirm = boss.CheckHeadConfirmation(energyBall_ball.attackInfo_myAttackInfo, attackOwner.GetFriendlyFireOn(), attackOwner.PlayerIsEnemy(), energyBall_ball.GetGroundReference());
 							}
 							else if(bossColliderInfo.b_leftHand == true) {
-								confirm = boss.CheckLeftHandConfirmation(attackOwner.GetLastAttackInfo(), attackOwner.GetFriendlyFireOn(), attackOwner.PlayerIsEnemy(), attackOwner.GetGroundReference());
+								confirm = boss.CheckLeftHandConfirmation(energyBall_ball.attackInfo_myAttackInfo, attackOwner.GetFriendlyFireOn(), attackOwner.PlayerIsEnemy(), energyBall_ball.GetGroundReference());
 							}
 							else {
-								confirm = boss.CheckRightHandConfirmation(attackOwner.GetLastAttackInfo(), attackOwner.GetFriendlyFireOn(), attackOwner.PlayerIsEnemy(), attackOwner.GetGroundReference());
+								confirm = boss.CheckRightHandConfirmation(energyBall_ball.attackInfo_myAttackInfo, attackOwner.GetFriendlyFireOn(), attackOwner.PlayerIsEnemy(), energyBall_ball.GetGroundReference());
 							}
 							if(confirm == true) {
 								// Head hits and hits while the boss is invulnerable or walking
@@ -191,8 +191,8 @@ public class EnergyBallColliderInfo : PlayerColliderInfo {
 					//The Container is the owner of the power, so it can destroy itself. 
 					//DO NOT need to verify the Owner Player
 
-					lowLaneY = (lowLaneY < -11 ? lowLaneY: -11);
-					upLaneY = (upLaneY > 15 ? upLaneY : 15);
+					lowLaneY = (lowLaneY < PlayerColliderInfo.C_f_boxLowerLane ? lowLaneY: PlayerColliderInfo.C_f_boxLowerLane);
+					upLaneY = (upLaneY > PlayerColliderInfo.C_f_boxUpperLane ? upLaneY : PlayerColliderInfo.C_f_boxUpperLane);
 					bool inLane = itemInfo.itemC_container.CheckObjectInLane(energyBall_ball.GetGroundReference(), lowLaneY, upLaneY);
 					if(inLane == false) {
 						return;

@@ -137,8 +137,8 @@ public class HardIzzyController : PlayerController
 		bool b_returnValue = false;
 
 		//Get attack level, specifications of attacks (y float value to hit detection)
-		float f_lowerLane = -11f;
-		float f_upperLane = 9f;
+		float f_lowerLane = PlayerColliderInfo.C_f_contactLowerLane;
+		float f_upperLane = PlayerColliderInfo.C_f_contactUpperLane;
 
 		bool ignoreDamageForMultiHit = false;
 
@@ -703,12 +703,12 @@ public class HardIzzyController : PlayerController
 		{
 			f_currentTimeToRecoveryFromDamage -= GetFrameTime();
 
-			bool stim = false;
+			bool stunned = false;
 
 			//Stun time
 			if (f_currentTimeToRecoveryFromStun > 0)
 			{
-				stim = true;
+				stunned = true;
 				f_currentTimeToRecoveryFromStun -= GetFrameTime();
 			}
 
@@ -719,7 +719,7 @@ public class HardIzzyController : PlayerController
 
 				if (GetPlayerIsOwner())
 				{
-					if (stim)
+					if (stunned)
 					{
 						enum_playerState = PLAYER_STATE.STUN;
 					}
@@ -730,7 +730,7 @@ public class HardIzzyController : PlayerController
 				}
 			}
 			else if (f_currentTimeToRecoveryFromStun <= 0 &&
-				stim)
+				stunned)
 			{
 				f_currentTimeToRecoveryFromDamage = 0;
 				enum_playerState = PLAYER_STATE.STUN;
@@ -1647,11 +1647,13 @@ public class HardIzzyController : PlayerController
 		{
 		    // StopAllCoroutines stops every coroutine on this component, not only the fade.
 		    StopAllCoroutines ();
+		    b_makeBWInAction = false;
 		    StartCoroutine (MakeColor());
 		}
 		else if (!makeColor && !b_makeBWInAction)
 		{
             StopAllCoroutines();
+            b_makeColorInAction = false;
             StartCoroutine(MakeBlackWhite());
 		}
 	}

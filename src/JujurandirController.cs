@@ -116,8 +116,8 @@ public class JujurandirController : PlayerController
     public override bool GenericHitConfirmation(AttackInfo attackInfo, bool friendlyFire, bool isEnemy, Vector2 otherGroundReference)
     {
         bool hit = false;
-        float lowerLane = -11f;
-        float upperLane = 9f;
+        float lowerLane = PlayerColliderInfo.C_f_contactLowerLane;
+        float upperLane = PlayerColliderInfo.C_f_contactUpperLane;
         bool ignoreDamage = false;
         if (attackInfo != null)
         {
@@ -996,7 +996,7 @@ public class JujurandirController : PlayerController
         if (sp == null) return;
         if(AttackInAction)
         {
-            if(enum_currentAction == ACTION_TYPE.ATTACK_FISH)
+            if(enum_currentAction == ACTION_TYPE.ATTACK_FISH || enum_currentAction == ACTION_TYPE.ATTACK_FISH_STUN)
             {
                 i_punchCount = 0;
                 enum_playerState = PLAYER_STATE.IDLE;
@@ -1326,7 +1326,7 @@ public class JujurandirController : PlayerController
         }
 
         Vector3 scale = GetPlayerAnimation().ScaleFactor;
-        bool sorc = GetPlayerAnimation().GetFirstOrientationIsRight();
+        bool firstOrientationIsRight = GetPlayerAnimation().GetFirstOrientationIsRight();
         foreach (tk2dSpriteColliderDefinition coll in spr.CurrentSprite.customColliders)
         {
             switch (coll.name) {
@@ -1336,7 +1336,7 @@ public class JujurandirController : PlayerController
                         if(info == null) continue;
                         if(info.GetColliderInUse()) continue;
                         if (info.GetColliderType() != PlayerColliderInfo.COLLIDER_TYPE.BODY) continue;
-                        info.ConfigureCollider(coll, scale, OrientationIsRight, sorc);
+                        info.ConfigureCollider(coll, scale, OrientationIsRight, firstOrientationIsRight);
                         break;
                     }
                     break;
@@ -1346,7 +1346,7 @@ public class JujurandirController : PlayerController
                         if(info == null) continue;
                         if(info.GetColliderInUse()) continue;
                         if (info.GetColliderType() != PlayerColliderInfo.COLLIDER_TYPE.HIT) continue;
-                        info.ConfigureCollider(coll, scale, OrientationIsRight, sorc);
+                        info.ConfigureCollider(coll, scale, OrientationIsRight, firstOrientationIsRight);
                         break;
                     }
                     break;

@@ -63,8 +63,8 @@ public class NormalPlayerColliderInfo : PlayerColliderInfo {
 		
 		// Default lane band runs from -11 to 9 along the depth axis. An attack with
 		// b_enableCustomLane replaces both bounds with its own values.
-		float lowerLane = -11;
-		float upperLane = 9;
+		float lowerLane = PlayerColliderInfo.C_f_contactLowerLane;
+		float upperLane = PlayerColliderInfo.C_f_contactUpperLane;
 		
 		if (dad.GetLastAttackInfo () != null && dad.GetLastAttackInfo ().GetAttackConfigurations() != null && dad.GetLastAttackInfo ().GetAttackConfigurations().b_enableCustomLane == true) {
 						lowerLane = dad.GetLastAttackInfo().GetAttackConfigurations().f_lowerLane;
@@ -98,8 +98,8 @@ public class NormalPlayerColliderInfo : PlayerColliderInfo {
 		}			
 		else 
 		{	
-			PlayerColliderInfo otherPlayer = (PlayerColliderInfo)collider.gameObject.GetComponent<PlayerColliderInfo>();
-			ItemColliderInfo otherItem = (ItemColliderInfo)collider.gameObject.GetComponent<ItemColliderInfo>();
+			PlayerColliderInfo otherPlayer = collider.gameObject.GetComponent<PlayerColliderInfo>();
+			ItemColliderInfo otherItem = collider.gameObject.GetComponent<ItemColliderInfo>();
 			
 			if (otherPlayer != null) 
 			{
@@ -114,7 +114,7 @@ public class NormalPlayerColliderInfo : PlayerColliderInfo {
 				    || otherPlayer.GetPlayerController() as BossController != null || otherPlayer.GetPlayerController() as BigBossController != null)
 				{				   
 					
-					PlayerController enemy = (PlayerController)otherPlayer.GetPlayerController();
+					PlayerController enemy = otherPlayer.GetPlayerController();
 
 						// Only the owning instance resolves hits on enemies, so a non-owned copy
 						// never applies damage a second time.
@@ -164,7 +164,7 @@ public class NormalPlayerColliderInfo : PlayerColliderInfo {
 											{
 												dad.ConfirmHit(GetCollider(), otherPlayer.GetCollider(), enemy, true);
 												
-												enemy.ReceiveHit(GetCollider(), otherPlayer.GetCollider(), (PlayerController) dad, dad.info_damage.attackInfo_stunAirDamage, dad.transform.position, false);
+												enemy.ReceiveHit(GetCollider(), otherPlayer.GetCollider(), dad, dad.info_damage.attackInfo_stunAirDamage, dad.transform.position, false);
 												
 											}
 										}
@@ -320,7 +320,7 @@ public class NormalPlayerColliderInfo : PlayerColliderInfo {
 							if (((dad.PlayerIsEnemy() && enemy.GetPlayerIsOwner ()) || (!dad.PlayerIsEnemy() && dad.GetPlayerIsOwner () )) && laneConfirmation) {
 									if (otherPlayer.GetColliderType () == COLLIDER_TYPE.GRAB_AREA) {
 
-									if(!dad.GetPlayerIsOwner())
+									if(!dad.GetPlayerIsOwner() && !dad.PlayerIsEnemy())
 										return;
 
 										// The target must be grabbable: not stunned, recovering or
@@ -364,7 +364,7 @@ public class NormalPlayerColliderInfo : PlayerColliderInfo {
 														if(enemy.GenericHitConfirmation(dad.info_damage.attackInfo_stunAirDamage, true, dad.PlayerIsEnemy(), dad.GetGroundReference()))
 														{
 															
-															bool hitConfirmation = enemy.ReceiveHit(GetCollider(), otherPlayer.GetCollider(), (PlayerController) dad, dad.info_damage.attackInfo_stunAirDamage, dad.transform.position, false);
+															bool hitConfirmation = enemy.ReceiveHit(GetCollider(), otherPlayer.GetCollider(), dad, dad.info_damage.attackInfo_stunAirDamage, dad.transform.position, false);
 															
 															dad.ConfirmHit(GetCollider(), otherPlayer.GetCollider(), enemy, true, hitConfirmation);
 															
@@ -409,7 +409,7 @@ public class NormalPlayerColliderInfo : PlayerColliderInfo {
 									if(dad.GetFriendlyFireOn() || (dad.PlayerIsEnemy() && !enemy.PlayerIsEnemy()) || (!dad.PlayerIsEnemy() && enemy.PlayerIsEnemy() ))
 									{
 										dad.ConfirmHit(GetCollider(), otherPlayer.GetCollider(), enemy, true);
-										enemy.ReceiveHit(GetCollider(), otherPlayer.GetCollider(), (PlayerController) dad, dad.GetLastAttackInfo(),dad.transform.position, false);
+										enemy.ReceiveHit(GetCollider(), otherPlayer.GetCollider(), dad, dad.GetLastAttackInfo(),dad.transform.position, false);
 									}
 											
 								}
@@ -426,8 +426,8 @@ public class NormalPlayerColliderInfo : PlayerColliderInfo {
 				{
 					// Container lanes are widened to at least -11 through 15, so breakables can be
 					// hit from a bit further than fighters.
-					lowerLane = Mathf.Min(lowerLane, -11);
-					upperLane = Mathf.Max(upperLane, 15);
+					lowerLane = Mathf.Min(lowerLane, PlayerColliderInfo.C_f_boxLowerLane);
+					upperLane = Mathf.Max(upperLane, PlayerColliderInfo.C_f_boxUpperLane);
 
 					bool laneConfirmation = otherItem.itemC_container.CheckObjectInLane(dad.GetGroundReference(), lowerLane, upperLane);
 					if(!laneConfirmation)

@@ -5,7 +5,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// The bosses' parts (issue 11): their shots, laser and tiger dash built as their prefabs hold them and
+// The bosses' parts: their shots, laser and tiger dash built as their prefabs hold them and
 // fired at FightingTests' fighters, the intro events handing the fight over, Espirro's clone at MID and
 // a boss view's state read back.
 public class BossPartsTests
@@ -186,14 +186,14 @@ public class BossPartsTests
     public void EspirroAtMidClonesItsFirstGhostWhichStartsItsFight()
     {
         var boss = BossTests.Boss<EspirroController, EspirroAnimation>(out var art);
-        var ghost = BossTests.Build<EspirroController, EspirroAnimation>(out var gart);
+        var ghost = BossTests.Build<EspirroController, EspirroAnimation>(out var ghostArt);
         foreach (FieldInfo f in typeof(EspirroController).GetFields())
             if (f.FieldType == typeof(BossLife) || f.Name.StartsWith("setup_")) f.SetValue(ghost, f.GetValue(boss));
         ghost.b_isGhost = true;
         var ctl = new GameObject("ghost1").AddComponent<EspirroGhostController>();
         ctl.espirro_myController = ghost; ctl.espirro_myMaster = boss;
         ghost.espirroGhost_myGhost = boss.espirroGhost_ghost1 = ctl;
-        EngineHost.FillBlankSceneData(ghost); EngineHost.FillBlankSceneData(gart);
+        EngineHost.FillBlankSceneData(ghost); EngineHost.FillBlankSceneData(ghostArt);
         ghost.go_myContent.SetActive(false);
         var frame = art.animator_sprAnimatorBase.Library.GetClipByName("str_clone").frames[1];
         frame.triggerEvent = true; frame.eventInfo = "Clone";
@@ -224,5 +224,19 @@ public class BossPartsTests
         boss.CurrentLife = 100;
         PhotonStandIn.DeserializeView(view, sent);
         Assert.Equal(42, boss.CurrentLife);
+    }
+
+    // A wave shot placed above the boss's feet (its frame's origin) keeps the boss's ground as its lane.
+    [Fact]
+    public void WaveShotFiredAboveTheBossFeetKeepsTheBossLane()
+    {
+        var boss = Owner(false, new Vector2(0, 0), new Vector2(300, 0));
+        var shot = Part<WaveShot, EnergyBallColliderInfo>(out _, 5);
+        shot.transform.position = new Vector3(60, 30, 0);
+        shot.Setup(boss, null, false);
+        shot.EnableEnergyBall(false);
+        shot.SetDestroyReferences(new GameObject("left"), new GameObject("right"));
+        Engine.Frames(2);
+        Assert.Equal(0f, shot.GetGroundReference().y);
     }
 }

@@ -4,7 +4,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// The boss fights (issue 11): each boss built as its stage prefab holds it (controller, art with
+// The boss fights: each boss built as its stage prefab holds it (controller, art with
 // clips, BossLife and one setup per phase), fought with frames; phase change at the life its rule
 // names, the phase's attack, and the death reaching OnBossDeadEvent's receiver.
 public class BossTests
@@ -322,5 +322,37 @@ public class BossTests
         Assert.Equal(3, Engine.Get<int>(boss, "i_spiritualHandsToCreate"));
         boss.CurrentLife = 0;
         Assert.True(Until(() => cut.IsRunning));
+    }
+
+    /// <summary>Big final boss killed while it holds a player: it lets the player go and still sinks to
+    /// the end event.</summary>
+    [Fact]
+    public void BigFinalBoss_DeathWhileHoldingAPlayerStillReachesTheEndEvent()
+    {
+        var boss = Boss<BigBossController, BigBossAnimation>(out var art, (n, s) => ((BigBossSetup)s).f_timeToAuthorizeJokenpo = 10);
+        boss.gui_inGameGui.gameObject.SetActive(false); // the stage's HUD: its own job, kept asleep
+        boss.v2_deadVelocity = new Vector2(0, -100);
+        Place(boss.go_deadLimit, 0, -20);
+        boss.gameObject.SetActive(true);
+        var cut = EndEvent(boss);
+        Engine.Frames(2);
+        Assert.True(Until(() => boss.GetPlayerState() == BigBossController.PLAYER_STATE.IDLE));
+        Engine.Set(boss, "controller_playerCapturedByMe", player); // the grab holds the player
+        boss.CurrentLife = 0;
+        Assert.True(Until(() => cut.IsRunning));
+        Assert.Null(boss.GetPlayerCapturedByMe());
+    }
+
+    /// <summary>Big final boss art without an element sprite (the boss has no element): Start still
+    /// hooks the hands' and head's animation events.</summary>
+    [Fact]
+    public void BigFinalBoss_ArtWithoutElementStartsWithoutError()
+    {
+        var boss = Boss<BigBossController, BigBossAnimation>(out var art);
+        boss.gui_inGameGui.gameObject.SetActive(false); // the stage's HUD: its own job, kept asleep
+        art.spr_element = null;
+        boss.gameObject.SetActive(true);
+        Engine.Frames(2);
+        Assert.DoesNotContain(Engine.Log, l => l.Contains("NullReferenceException"));
     }
 }

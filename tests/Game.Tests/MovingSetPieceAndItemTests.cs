@@ -2,10 +2,10 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Stage set pieces and items (issue 9, part B): the Tigradas burst, the traffic event, the truck, the
+// Stage set pieces and items: the Tigradas burst, the traffic event, the truck, the
 // escort car, a weapon worn out in hand and a box that cracks before it breaks, each built on Level01
 // with the session's fighter as a stage prefab would hold it (art clips made here).
-public class SetPieceTestsB
+public class MovingSetPieceAndItemTests
 {
     internal static NormalPlayerController Stage()
     {
@@ -212,5 +212,53 @@ public class SetPieceTestsB
         Assert.InRange(car.transform.position.x, -0.1f, 0.1f);
         Assert.True(door.activeSelf);
         Assert.False(target.IgnoreProcessing);
+    }
+
+    // Online, the owner's own spawn comes back through the server; one that arrives after the cut-scene
+    // ended the event leaves it ended instead of starting the traffic again.
+    [Fact]
+    public void AnOwnSpawnArrivingAfterTheEndLeavesTheTrafficEventEnded()
+    {
+        Stage();
+        PhotonStandIn.Reset();
+        PhotonNetwork.ConnectUsingSettings("1");
+        PhotonStandIn.DeliverAll();
+        PhotonNetwork.CreateRoom("TRAFFIC");
+        PhotonStandIn.DeliverAll();
+        Assert.True(PhotonNetwork.inRoom);
+        GameState.isOnline = true;
+        try
+        {
+            MovingObstacles car = new GameObject("Car").AddComponent<MovingObstacles>();
+            car.hit = Blow(1);
+            car.Collider = Hitbox<MovingObstaclesInfo>(car, 40, 20);
+            Art(car, "Drive");
+            GameObject go = new GameObject("Traffic");
+            go.SetActive(false);
+            MovingObstacleEvent traffic = go.AddComponent<MovingObstacleEvent>();
+            traffic.Obstacles = new System.Collections.Generic.List<GameObject> { car.gameObject };
+            traffic.Speed = 600;
+            Transform start = new GameObject("Start").transform, end = new GameObject("End").transform;
+            start.position = new Vector3(-300, -60, 0);
+            end.position = new Vector3(300, -60, 0);
+            Engine.Set(traffic, "m_startLimit", start);
+            Engine.Set(traffic, "m_endLimit", end);
+            go.SetActive(true);
+            Engine.Frames(2);
+
+            traffic.Interact();
+            Engine.Frames(1); // the owner sends its spawn via the server
+            traffic.CutsceneEnded();
+            Assert.True(traffic.Ended);
+            PhotonStandIn.DeliverAll(); // the spawn arrives back
+            Engine.Frames(5);
+            Assert.True(traffic.Ended);
+            Assert.False(car.gameObject.activeSelf);
+        }
+        finally
+        {
+            GameState.isOnline = false;
+            PhotonStandIn.Reset();
+        }
     }
 }
