@@ -109,6 +109,7 @@ public class Spawner : MonoBehaviour {
 		private void CreateObject(int i){
 			objects[i] = (GameObject) GameObject.Instantiate(prefab);
 			objects[i].SetActive(false);
+			// Appends the slot index to the name so copies can be told apart.
 			objects[i].name += i;
 			objects[i].transform.parent = parent;
 			objects[i].SendMessage("Initialize" , SendMessageOptions.DontRequireReceiver);
@@ -121,12 +122,7 @@ public class Spawner : MonoBehaviour {
 			
 			for(int i=0; i<cacheSize; i++){
 				if(objects[i] != null) continue;
-				objects[i] = (GameObject) GameObject.Instantiate(prefab);
-				objects[i].SetActive(false);
-				// Appends the slot index to the name so copies can be told apart.
-				objects[i].name += i;
-				objects[i].transform.parent = trans;
-				objects[i].SendMessage("Initialize" , SendMessageOptions.DontRequireReceiver);
+				CreateObject(i);
 				yield return new WaitForEndOfFrame(); 
 			}
 			
