@@ -1842,7 +1842,7 @@ public class InGameGUI : MonoBehaviour
     /// <summary>
     /// Applies an area attack to every enemy. For a special, a copy of the attack is used so the
     /// damage edits below do not touch the caller's AttackInfo. Otherwise the passed instance
-    /// itself is mutated.
+    /// itself is edited, and its damage is put back after the loop.
     /// </summary>
     public void HitAllEnemies(PlayerController attacker, AttackInfo attack, bool special)
     {
@@ -1872,8 +1872,7 @@ public class InGameGUI : MonoBehaviour
 
         // Damage is rewritten per target on the shared AttackInfo. Owned objects take full damage
         // and remote copies take 0, so online each hit is counted only by its owning client. The
-        // value is not restored after the loop, so the last target decides what f_damage is left
-        // at.
+        // value is restored after the loop.
         float originalDamage = infoAttack.GetAttackConfigurations().f_damage;
 
         foreach (PlayerController playerController in controller.GetEnemyList())
@@ -1894,6 +1893,7 @@ public class InGameGUI : MonoBehaviour
 
             playerController.ReceiveHit(null, null, attacker, infoAttack, hitPoint, true);
         }
+        infoAttack.GetAttackConfigurations().f_damage = originalDamage;
     }
     /// <summary>
     /// Unlike HitAllEnemies, a special here uses m_currentSpecial directly, set when the last

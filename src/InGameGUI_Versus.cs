@@ -1391,8 +1391,8 @@ public class InGameGUI_Versus : MonoBehaviour
 		
 		// The damage value is shared by every target, so it is saved once here and written back
 		// before each target that this client owns. Other targets get zero, so a remote-owned
-		// fighter takes the hit reaction but no damage from this client. The last value written
-		// stays in the attack configuration after the loop ends.
+		// fighter takes the hit reaction but no damage from this client. The saved value is put
+		// back after the loop ends.
 		float _backupDamage = _attackInfo.GetAttackConfigurations().f_damage;
 
 		foreach (PlayerController _controller in controller.GetEnemyList())
@@ -1411,6 +1411,7 @@ public class InGameGUI_Versus : MonoBehaviour
 				_controller.ReceiveHit(null, null, attacker, _attackInfo, _direction, true, false);
 			}
 		}
+		_attackInfo.GetAttackConfigurations().f_damage = _backupDamage;
 	}
 
 	public void HitAllPlayers(PlayerController attacker, AttackInfo attack, bool special)
@@ -1464,6 +1465,7 @@ public class InGameGUI_Versus : MonoBehaviour
 				_controller.ReceiveHit(null, null, attacker, _attackInfo, _direction, true, false);
 			}
 		}
+		_attackInfo.GetAttackConfigurations().f_damage = _backupDamage;
 	}
 
 	public void HitAllBosses(PlayerController attacker, AttackInfo attack, bool special)
@@ -1523,6 +1525,7 @@ public class InGameGUI_Versus : MonoBehaviour
 				_controller.ReceiveHit(null, null, attacker, _attackInfo, _direction, true, false);
 			}
 		}
+		_attackInfo.GetAttackConfigurations().f_damage = _backupDamage;
 	}
 
 	public void MakeFlash(){

@@ -183,6 +183,43 @@ public class FighterMoveTests
         Assert.Equal(S.IDLE, hero.GetPlayerState());
     }
 
+    [Fact]
+    public void AnAreaHitOnlineHitsOnlyOwnedEnemiesAndLeavesTheAttackDamage()
+    {
+        Engine.Reset();
+        PhotonStandIn.Reset();
+        PhotonNetwork.ConnectUsingSettings("1");
+        PhotonStandIn.DeliverAll();
+        PhotonNetwork.CreateRoom("AREA");
+        PhotonStandIn.DeliverAll();
+        PhotonPlayer guest = PhotonStandIn.AddRemotePlayer("guest");
+        GameState.isOnline = true;
+        try
+        {
+            StageController stage = new GameObject("Stage").AddComponent<StageController>();
+            NormalPlayerController hero = Fighter(false, 0, true), own = Fighter(true, 30, false), remote = Fighter(true, 400, false);
+            remote.gameObject.AddComponent<PhotonView>().ownerId = guest.ID; // the last listed enemy is a remote copy
+            Engine.Frames(150);
+            AttackInfo area = Attack(T.SPECIAL_AREA, "Area", 20);
+            GameObject hud = new GameObject("HUD");
+            hud.SetActive(false);
+            InGameGUI gui = hud.AddComponent<InGameGUI>();
+            InGameGUI_Versus versus = hud.AddComponent<InGameGUI_Versus>();
+            gui.controller = versus.controller = stage;
+            gui.HitAllEnemies(hero, area, false);
+            Assert.Equal(20, area.GetAttackConfigurations().f_damage);
+            versus.HitAllEnemies(hero, area, false);
+            Assert.Equal(20, area.GetAttackConfigurations().f_damage);
+            Assert.Equal(60, own.CurrentLife);
+            Assert.Equal(100, remote.CurrentLife);
+        }
+        finally
+        {
+            GameState.isOnline = false;
+            PhotonStandIn.Reset();
+        }
+    }
+
     static ItemWeapon Pipe()
     {
         GameObject go = new GameObject("Pipe");
