@@ -1383,15 +1383,11 @@ public class InGameGUI : MonoBehaviour
         }
     }
 
-    /// <summary>
-    /// Touch super button handlers are cross-wired by name: the press handler triggers the
-    /// joystick's release and the release handler triggers its press.
-    /// </summary>
     private void OnSuperBtn(int aSlotIdx)
     {
         if(TouchJoystickInput.Instance != null && TouchJoystickInput.Instance.PlayerID == aSlotIdx && m_gameSession.GetPlayer(aSlotIdx).SlotState == PlayerSlot.PlayableState.InGame)
         {
-            TouchJoystickInput.Instance.OnBtnSpecialReleased();
+            TouchJoystickInput.Instance.OnBtnSpecialPressed();
         }
     }
 
@@ -1399,7 +1395,7 @@ public class InGameGUI : MonoBehaviour
     {
         if(TouchJoystickInput.Instance != null && TouchJoystickInput.Instance.PlayerID == aSlotIdx && m_gameSession.GetPlayer(aSlotIdx).SlotState == PlayerSlot.PlayableState.InGame)
         {
-            TouchJoystickInput.Instance.OnBtnSpecialPressed();
+            TouchJoystickInput.Instance.OnBtnSpecialReleased();
         }
     }
 

@@ -1051,7 +1051,7 @@ public class InGameGUI_Versus : MonoBehaviour
 	{
 		if (TouchJoystickInput.Instance != null && TouchJoystickInput.Instance.PlayerID == aSlotIdx && m_gameSession.GetPlayer(aSlotIdx).SlotState == PlayerSlot.PlayableState.InGame)
 		{
-			TouchJoystickInput.Instance.OnBtnSpecialReleased();
+			TouchJoystickInput.Instance.OnBtnSpecialPressed();
 		}
 	}
 
@@ -1059,7 +1059,7 @@ public class InGameGUI_Versus : MonoBehaviour
 	{
 		if (TouchJoystickInput.Instance != null && TouchJoystickInput.Instance.PlayerID == aSlotIdx && m_gameSession.GetPlayer(aSlotIdx).SlotState == PlayerSlot.PlayableState.InGame)
 		{
-			TouchJoystickInput.Instance.OnBtnSpecialPressed();
+			TouchJoystickInput.Instance.OnBtnSpecialReleased();
 		}
 	}
 	

@@ -160,6 +160,30 @@ public class VersusTests : System.IDisposable
         Assert.Equal(1u << (int)GameAchievement.WonVSMatch - 32, Engine.Get<uint>(save, "achieves2"));
     }
 
+    // The HUD's touch super button: its item sends the press and the release to P1's handlers (the campaign HUD's too).
+    [Fact]
+    public void TheTouchSuperButtonPressesTheSpecialAndItsReleaseLetsGo()
+    {
+        Boot();
+        InGameGUI_Versus gui = Stage();
+        GameObject hud = new GameObject("HUD");
+        hud.SetActive(false);
+        InGameGUI campaign = hud.AddComponent<InGameGUI>();
+        Engine.Set(campaign, "m_gameSession", Engine.Get<GameSession>(gui, "m_gameSession"));
+        Platform.TouchJoystickInput touch = new GameObject("Touch").AddComponent<Platform.TouchJoystickInput>();
+        touch.AssociateWithPlayer(0);
+        foreach (System.Action[] button in new[] { new System.Action[] { gui.OnP1SuperBtn, gui.OnP1SuperBtnRelease },
+            new System.Action[] { campaign.OnP1SuperBtn, campaign.OnP1SuperBtnRelease } })
+        {
+            button[0]();
+            touch.UpdateKeyStates();
+            Assert.True(touch.SpecialPressed);
+            button[1]();
+            touch.UpdateKeyStates();
+            Assert.True(touch.SpecialRelease);
+        }
+    }
+
     // At time-out every fighter is still in; the panel names the one with the most life left, or a draw.
     [Theory]
     [InlineData(30f, "wins", 1)]
