@@ -37,6 +37,7 @@ public class NetworkCreateJoinRoom : MonoBehaviour {
 		PhotonManager.OnRoomCreatedJoinedFailedEvent += CreatedOrJoinedRoomFailedEvent;
 		PhotonManager.OnPlayerPropertiesChangedEvent += PlayerTryingJoinOnRoomEvent;
 		PhotonManager.OnRoomErrorMsg += OnRoomErrorCallback;
+		NetworkEventManager.OnPlayerSlotRequestEvent += RoomCreatedSuccessfulEvent;
 	}
 	
 	void OnDisable()
@@ -44,6 +45,7 @@ public class NetworkCreateJoinRoom : MonoBehaviour {
 		PhotonManager.OnRoomCreatedJoinedFailedEvent -= CreatedOrJoinedRoomFailedEvent;
 		PhotonManager.OnPlayerPropertiesChangedEvent -= PlayerTryingJoinOnRoomEvent;
 		PhotonManager.OnRoomErrorMsg -= OnRoomErrorCallback;
+		NetworkEventManager.OnPlayerSlotRequestEvent -= RoomCreatedSuccessfulEvent;
 	}
 		
 	// Use this for initialization
@@ -233,8 +235,12 @@ public class NetworkCreateJoinRoom : MonoBehaviour {
 	}
 	
 	/* Metodo que eh chamado quando uma sala foi criada com sucesso */
-	void RoomCreatedSuccessfulEvent(int slot, IPlatformInput aInput)
+	void RoomCreatedSuccessfulEvent(int slot, int photonPlayerId)
 	{
+		// The master's slot answer goes to every client; only a slot given to this player counts.
+		if (PhotonNetwork.player.ID != photonPlayerId || slot < 0)
+			return;
+		
 		NetworkCharSelectOnRoom.SlotReserved = slot;
 		NetworkCharSelectOnRoom.RoomName = curruntRoomName;
 				

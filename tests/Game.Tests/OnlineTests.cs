@@ -94,6 +94,23 @@ public class OnlineTests : System.IDisposable
         Assert.Equal("SALA", PhotonNetwork.room.name);
     }
 
+    // The create-or-join screen of NetworkCreateJoinRoom, in the lobby scene in the place of its controller.
+    [Fact]
+    public void TheCreateOrJoinScreenGoesToCharacterSelectWhenTheMasterGivesItASlot()
+    {
+        Lobby().enabled = false;
+        GameObject go = new GameObject("NetworkCreateJoinRoom");
+        go.SetActive(false);
+        NetworkCreateJoinRoom screen = go.AddComponent<NetworkCreateJoinRoom>();
+        EngineHost.FillBlankSceneData(screen);
+        go.SetActive(true);
+        Engine.Frames(2);
+        screen.roomInputField.Text = "ROOM";
+        Call(screen, "OnCreateRoomBtn");
+        Assert.True(Engine.RunUntilScene("CharacterSelect", 300));
+        Assert.Equal("ROOM", NetworkCharSelectOnRoom.RoomName);
+    }
+
     [Fact]
     public void TheMasterGivesSlotsInOrderAndRefusesAFifthPlayer()
     {
